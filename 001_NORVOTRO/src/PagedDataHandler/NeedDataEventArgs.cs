@@ -1,6 +1,6 @@
 using System;
 
-using PagedDataConstants;
+using static PagedDataHandler.PagedDataConstants;
 
 namespace PagedDataHandler
 {

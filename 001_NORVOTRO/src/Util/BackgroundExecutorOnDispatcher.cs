@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using NORVOTRO.Interface.Util;
 //-- Signal changes upon values instead of callbacks
 //Using IObservable<T> interface

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reactive.Linq;
 //A rx implementation not referencing Microsoft.Practices.Prism.Events.*;
 using NORVOTRO.Interface.Util;
 

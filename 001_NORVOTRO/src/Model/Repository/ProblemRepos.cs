@@ -7,15 +7,12 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using NORVOTRO.Interface.Rpc;
-using NORVOTRO.Interface.Security;
-using NORVOTRO.Interface.Worklist;
-using NORVOTRO.Interface.Worklist.Data;
 using NORVOTRO.Util;
 using NORVOTRO.Util.Refresh;
 using NORVOTRO.VueCentric.Rpc;
-using FENLEVEL.VC.Common;
-using FENLEVEL.VC.Common.Service.Message;
-using FENLEVEL.VC.Common.VueCentric;
+using MSC.VC.Common;
+using MSC.VC.Common.Service.Message;
+using MSC.VC.Common.VueCentric;
 
 namespace NORVOTRO.Model.Repository
 {
@@ -32,7 +29,7 @@ namespace NORVOTRO.Model.Repository
             IsBEHPovCvg = GetBEHPovCvg;
         }
 
-        private static readonly IRpcClient RPCClient = new RpcClient();
+        private static readonly IRpcClient RPCClient = new VueCentric.Rpc.RpcClient();
         private static Dictionary<string, AsthmaClassRecord>  _classifications;
         private static Dictionary<string, TreatmentRecord>    _treatmentRecords;
         private static Dictionary<string, QualifierRecord>    _episodicityRecords;

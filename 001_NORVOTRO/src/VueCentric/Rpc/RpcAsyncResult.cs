@@ -68,6 +68,10 @@ namespace NORVOTRO.VueCentric.Rpc
 		{
 			ErrorCode = errorCode;
 			ErrorText = errorText;
+			IsCompleted = true;
+
+			_manualReset.Set();
+			Callback?.Invoke(this);
 		}
 		public TResult Data { get; private set; }
 		public Int32 ErrorCode { get; private set; }

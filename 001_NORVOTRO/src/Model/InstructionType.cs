@@ -1,0 +1,12 @@
+namespace NORVOTRO.Model
+{
+    public enum InstructionType
+    {
+        None,
+        VisitIns,
+        CarePlan,
+        GoalNote,
+        OBNote,
+        ProviderText,
+    }
+}

@@ -1,0 +1,33 @@
+using NORVOTRO.Util;
+
+namespace NORVOTRO.Model
+{
+    /// <summary>
+    /// A purpose of visit: a problem diagnosed at a visit. Read from a BGOVPOV GET row: 1 POV IEN,
+    /// 2 ICD, 3 provider text, 4 SNOMED description ID, 5 concept ID, 6 primary (1), 7 asthma
+    /// control, 8 visit, 9 inpatient (1), 10 episodicity, 11-15 injury (episodicity, associated
+    /// with, FM date, cause, place~code), 16 finding concept ID, 24 problem IEN, 25 injury code,
+    /// 30 fracture healing (description|concept ID).
+    /// </summary>
+    public class POVRecord
+    {
+        public POVRecord(string row)
+        {
+            POVIEN = row.Piece("^", 1).ToLongDef(0);
+            ICD = row.Piece("^", 2);
+            IsPrimaryPOV = row.Piece("^", 6) == "1";
+            AsthmaControl = row.Piece("^", 7);
+            EpisodicityTerm = row.Piece("^", 10);
+            ProblemIEN = row.Piece("^", 24).ToLongDef(0);
+            SelectedHealing = new HealingRecord(row.Piece("^", 30));
+        }
+
+        public long POVIEN { get; set; }
+        public long ProblemIEN { get; set; }
+        public string ICD { get; set; }
+        public bool IsPrimaryPOV { get; set; }
+        public string AsthmaControl { get; set; }
+        public string EpisodicityTerm { get; set; }
+        public HealingRecord SelectedHealing { get; set; }
+    }
+}

@@ -1,0 +1,35 @@
+using System.Collections.Generic;
+using NORVOTRO.Model.Const;
+
+namespace NORVOTRO.Model
+{
+    /// <summary>
+    /// A visit instruction or an OB note for a problem at a visit; signed through the e-signature
+    /// queue once saved.
+    /// </summary>
+    public class VisitInstruction : ISignable
+    {
+        private readonly InstructionType _type;
+
+        public VisitInstruction(InstructionType type)
+        {
+            _type = type;
+        }
+
+        public long IEN { get; set; }
+        public long VisitIEN { get; set; }
+        public long ProblemIEN { get; set; }
+        public long PatientIEN { get; set; }
+        public WordProcessingField Texts { get; set; } = new WordProcessingField();
+
+        public bool CanSign()
+        {
+            return IEN > 0;
+        }
+
+        public string SignatureGroupName { get { return _type == InstructionType.OBNote ? "OB Note" : "Visit Instruction"; } }
+        public string SignatureUID { get { return _type + ";" + IEN; } }
+        public string SignatureText { get { return Texts.Value; } }
+        public IEnumerable<int> SignatureGroups { get { return SigGroups.CVG; } }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for the EHR desktop shell's common library (MSC.VC.Common): M string functions,
+// FileMan dates, message helpers, the session accessor and the shell's RPC parameter types. The
+// shell is a host program that is not rebuilt here; these do the same work on plain .NET.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using MSC.VC.Common.Service.Message;
+using MSC.VC.Common.VueCentric;
+
+namespace MSC.VC.Common
+{
+    /// <summary>M's $PIECE and $LENGTH: pieces are numbered from 1; a piece past the end is "".</summary>
+    public static class MFunctions
+    {
+        public static string Piece(string data, string delim, int pos)
+        {
+            return Piece(data, delim, pos, pos);
+        }
+
+        /// <summary>The pieces from start to end, with their delimiters between them.</summary>
+        public static string Piece(string data, string delim, int start, int end)
+        {
+            if (string.IsNullOrEmpty(data) || string.IsNullOrEmpty(delim)) return "";
+            var pieces = data.Split(new[] { delim }, StringSplitOptions.None);
+            start = Math.Max(start, 1);
+            end = Math.Min(end, pieces.Length);
+            return start > end ? "" : string.Join(delim, pieces, start - 1, end - start + 1);
+        }
+
+        /// <summary>The number of pieces; an empty text has none.</summary>
+        public static int PieceCount(string data, string delim)
+        {
+            if (string.IsNullOrEmpty(data)) return 0;
+            return data.Split(new[] { delim }, StringSplitOptions.None).Length;
+        }
+    }
+
+    public static class Utility
+    {
+        public static void ShowError(string msg, string caption)
+        {
+            MessageService.Show(msg, caption, QuestionType.OK, System.Windows.Forms.MessageBoxIcon.Error);
+        }
+    }
+
+    /// <summary>FileMan dates: YYYMMDD.HHMMSS, where YYY is the year less 1700 (2026 is 326).</summary>
+    public static class DateFunctions
+    {
+        public static double DateToFMDate(DateTime date)
+        {
+            return double.Parse(DateToFMDateStr(date), CultureInfo.InvariantCulture);
+        }
+
+        /// <summary>The date and, when it is not midnight, the time (trailing zeros dropped).</summary>
+        public static string DateToFMDateStr(DateTime date)
+        {
+            var day = ((date.Year - 1700) * 10000 + date.Month * 100 + date.Day).ToString(CultureInfo.InvariantCulture);
+            var time = date.ToString("HHmmss", CultureInfo.InvariantCulture).TrimEnd('0');
+            return time.Length == 0 ? day : day + "." + time;
+        }
+
+        /// <summary>A date as shown to the user (e.g. "12/14/2026"), with or without its time.</summary>
+        public static string DateToFMDateStr(string display, bool withTime)
+        {
+            var date = DateTime.Parse(display, CultureInfo.InvariantCulture);
+            return DateToFMDateStr(withTime ? date : date.Date);
+        }
+
+        public static DateTime FMDateStrToDateTime(string fmDate)
+        {
+            var parts = fmDate.Split('.');
+            int day = int.Parse(parts[0], CultureInfo.InvariantCulture);
+            var time = (parts.Length > 1 ? parts[1] : "").PadRight(6, '0');
+            return new DateTime(day / 10000 + 1700, day / 100 % 100, day % 100,
+                int.Parse(time.Substring(0, 2)), int.Parse(time.Substring(2, 2)), int.Parse(time.Substring(4, 2)));
+        }
+    }
+
+    public static class VCInit
+    {
+        public static Session VCSession()
+        {
+            return Context.Session;
+        }
+    }
+
+    /// <summary>Word-processing text (one line a row), sent to the server as one list parameter.</summary>
+    public class WPList : List<string>
+    {
+        public List<string> GetAsParamList()
+        {
+            return this.ToList();
+        }
+    }
+
+    /// <summary>An M multiple: values under subscripts, sent to the server as one parameter.</summary>
+    public class TMultList : Dictionary<string, string>
+    {
+        public void Add(string[] subscripts, string value)
+        {
+            this[string.Join(",", subscripts)] = value;
+        }
+    }
+}
