@@ -5,6 +5,7 @@
 //   [snomed] subset, term, descid, conceptid          [treatment] desc, descid, conceptid, icd, status, group
 //   [problem] ien, patient, id, text, conceptid, descid, icd, icd2, status (letter), personal (1),
 //             laterality, asthma, finding, visit, qualifier = type|term|conceptid|by|date (repeated)
+//   [mapping] conceptid, icd (the ICD a concept maps to)
 //   [comment] ien, problem, facility, text            [visittreatment] ien, patient, visit, problem, conceptid, provider
 //   [pov] ien, visit, patient, problem, icd, text, descid, conceptid, primary, asthma, inpatient,
 //         episodicity, finding, healing, injassoc, injcode, injplace, injepisodicity, injdate
@@ -183,13 +184,15 @@ namespace Stubs.Server
             return Reply((ids.DefaultIfEmpty(0).Max() + 1).ToString());
         }
 
-        /// <summary>Stores a problem's row and its qualifier rows.</summary>
-        private static void SaveProblem(Record p, List<string> rows, string visit)
+        /// <summary>Stores a problem's row and its qualifier rows; a blank ICD is mapped from the concept.</summary>
+        private void SaveProblem(Record p, List<string> rows, string visit)
         {
             var row = rows.FirstOrDefault(r => P(r, 1) == "P") ?? "";
             var keys = new[] { "id", "text", "conceptid", "descid", "icd", "icd2", "status", "personal", "laterality", "asthma", "finding" };
             for (int i = 0; i < keys.Length; i++) p[keys[i]] = P(row, i + 3);
             if (visit.Length > 0) p["visit"] = visit;
+            var mapping = Data.Find("mapping", "conceptid", p["conceptid"]);
+            if (p["icd"].Length == 0) p["icd"] = mapping == null ? ".9999" : mapping["icd"];
             p["qualifier"] = null;
             foreach (var q in rows.Where(r => P(r, 1) == "Q" && P(r, 7) != "1"))
                 p.Add("qualifier", string.Join("|", P(q, 2), P(q, 3), P(q, 4), P(q, 5), P(q, 6)));

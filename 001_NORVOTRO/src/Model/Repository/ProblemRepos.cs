@@ -1424,9 +1424,9 @@ namespace NORVOTRO.Model.Repository
                 // The server expects "First" or "Revisit". Any episodicity other than "@" or
                 // "FIRST VISIT", including an empty one, is sent as "Revisit".
                 var episodicity = (injury.Episodicity == "@") ? "@" : (injury.Episodicity == "FIRST VISIT") ? "First" : "Revisit";
-                // True only when every injury field is "@". AssociatedWith is tested twice, and
-                // the result sends "@" as the fifth piece of the injury row.
-                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.AssociatedWith == "@") && (injury.Episodicity == "@");
+                // True only when every injury field is "@", and the result sends "@" as the
+                // fifth piece of the injury row.
+                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.Cause == "@") && (injury.Episodicity == "@");
                 var onset = (injury.Onset == null) ? "" : DateFunctions.DateToFMDateStr(injury.Onset.Display, false);
                 injurySeg = Params(injury.AssociatedWith, injury.Code, injury.Place, episodicity, (onffCondition) ? "@" : "", onset);
             }
@@ -1523,7 +1523,7 @@ namespace NORVOTRO.Model.Repository
             {
                 if (injury.Place == "~") injury.Place = "";
                 var episodicity = (injury.Episodicity == "@") ? "@" : (injury.Episodicity == "FIRST VISIT") ? "First" : "Revisit";
-                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.AssociatedWith == "@") && (injury.Episodicity == "@");
+                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.Cause == "@") && (injury.Episodicity == "@");
                 var onset = (injury.Onset == null) ? "" : DateFunctions.DateToFMDateStr(injury.Onset.Display, false);
                 rows[2] = Params(injury.AssociatedWith, injury.Code, injury.Place, episodicity, (onffCondition) ? "@" : "", onset);
             }
