@@ -135,6 +135,7 @@ namespace Tests.NORVOTRO
             var pov = ProblemRepos.GetPOVs(5001).Single(p => p.ProblemIEN == 2);
             Assert.Equal(("Follow-up", true, "M25.569", "371085004", true), (pov.EpisodicityTerm, pov.IsPrimaryPOV, pov.ICD, pov.SelectedHealing.SNOMEDConceptID, pov.SelectedHealing.IsSelected));
             Assert.False(ProblemRepos.GetPOV(5001, 1).IsPrimaryPOV);
+            Assert.Equal("263654008", Data.Find("pov", "ien", pov.POVIEN.ToString())["finding"]);
 
             var read = new ProblemRecord { IEN = 2 };
             var readVm = new ProblemViewModel { Problem = read, ActivePOV = pov };
