@@ -42,6 +42,16 @@ namespace MSC.VC.Common
         {
             MessageService.Show(msg, caption, QuestionType.OK, System.Windows.Forms.MessageBoxIcon.Error);
         }
+
+        public static void ShowWarning(string msg, string caption)
+        {
+            MessageService.Show(msg, caption, QuestionType.OK, System.Windows.Forms.MessageBoxIcon.Warning);
+        }
+
+        public static void ShowInfo(string msg, string caption)
+        {
+            MessageService.Show(msg, caption, QuestionType.OK, System.Windows.Forms.MessageBoxIcon.Information);
+        }
     }
 
     /// <summary>FileMan dates: YYYMMDD.HHMMSS, where YYY is the year less 1700 (2026 is 326).</summary>
