@@ -150,15 +150,15 @@ namespace Stubs.Server
 
         /// <summary>
         /// The problem's instructions of the types, newest first and at most the number given of
-        /// each type: a row "type^IEN^FM event^author^status^signed (1)", then "~" and a text line
-        /// for each line.
+        /// each type: a row "type^IEN^FM event^author^status^signed (1)^visit", then "~" and a text
+        /// line for each line.
         /// </summary>
         private List<string> ProblemData(string types, object[] a)
         {
             int max = int.Parse(Arg(a, 1));
             return types.SelectMany(type => Data.Of("instruction").Where(r => r["type"] == type.ToString() && r["problem"] == Arg(a, 0))
                                                 .Reverse().Take(max))
-                        .SelectMany(r => new[] { Row(r["type"], r["ien"], r["event"], r["author"], r["status"], r["signed"]) }
+                        .SelectMany(r => new[] { Row(r["type"], r["ien"], r["event"], r["author"], r["status"], r["signed"], r["visit"]) }
                                          .Concat(r.All("text").Select(line => "~" + line)))
                         .ToList();
         }

@@ -4,7 +4,8 @@
 // the duplicate and laterality checks. Each reply is computed from the data file's records:
 //   [snomed] subset, term, descid, conceptid          [treatment] desc, descid, conceptid, icd, status, group
 //   [problem] ien, patient, id, text, conceptid, descid, icd, icd2, status (letter), personal (1),
-//             laterality, asthma, finding, visit, qualifier = type|term|conceptid|by|date (repeated)
+//             laterality, asthma, finding, visit, qualifier = type|term|conceptid|by|date (repeated),
+//             desc (the SNOMED description)
 //   [mapping] conceptid, icd (the ICD a concept maps to)
 //   [comment] ien, problem, facility, text            [visittreatment] ien, patient, visit, problem, conceptid, provider
 //   [pov] ien, visit, patient, problem, icd, text, descid, conceptid, primary, asthma, inpatient,
@@ -152,12 +153,18 @@ namespace Stubs.Server
             return p["personal"] == "1" ? "P" : p["status"];
         }
 
-        private static IEnumerable<string> ProblemRows(Record p)
+        /// <summary>The problem's row, its qualifiers' rows and the rows of the treatments given for it.</summary>
+        private IEnumerable<string> ProblemRows(Record p)
         {
             yield return Row("P", p["ien"], p["id"], p["text"], p["conceptid"], p["descid"], p["icd"], p["icd2"], StatusOf(p),
-                             p["personal"], p["laterality"], p["asthma"], p["finding"], p["visit"]);
+                             p["personal"], p["laterality"], p["asthma"], p["finding"], p["visit"], p["desc"]);
             foreach (var q in p.All("qualifier"))
                 yield return Row("Q", q.Replace('|', '^'), "0");
+            foreach (var t in Data.Of("visittreatment").Where(t => t["problem"] == p["ien"]))
+            {
+                var treatment = Data.Find("treatment", "conceptid", t["conceptid"]) ?? new Record("treatment");
+                yield return Row("T", t["ien"], treatment["desc"], treatment["descid"], t["conceptid"], t["visit"]);
+            }
         }
 
         [Rpc("BGOPROB GET")]
@@ -413,7 +420,7 @@ namespace Stubs.Server
             int.TryParse(P(values, 2), out minutes);
             foreach (var row in rows)
             {
-                var topic = Find("edtopic", P(row, 4)) ?? Data.Find("edtopic", "topic", P(row, 3));
+                var topic = Data.Find("edtopic", "topic", P(row, 3)) ?? Find("edtopic", P(row, 4));
                 if (topic == null) return Fail("Unknown education topic " + P(row, 3));
                 var e = Data.Of("education").FirstOrDefault(o => o["visit"] == visit && o["problem"] == P(row, 1) && o["topic"] == topic["topic"]);
                 bool added = e == null;

@@ -17,6 +17,11 @@ namespace MSC.VC.Common.Service.Message
         /// <summary>Answers each message in place of the message box when set: (text, caption) to the answer.</summary>
         public static Func<string, string, InteractionResult> Responder;
 
+        public static void ErrorMessage(Exception e)
+        {
+            ErrorMessage(null, e, "Error");
+        }
+
         public static void ErrorMessage(Exception e, string caption)
         {
             ErrorMessage(null, e, caption);
@@ -36,6 +41,11 @@ namespace MSC.VC.Common.Service.Message
         public static InteractionResult Ask(string msg, string caption = "", QuestionType type = QuestionType.OKCancel)
         {
             return Show(msg, caption, type, MessageBoxIcon.Question);
+        }
+
+        public static InteractionResult Ask(string msg, QuestionType type)
+        {
+            return Ask(msg, "", type);
         }
 
         internal static InteractionResult Show(string msg, string caption, QuestionType type, MessageBoxIcon icon)

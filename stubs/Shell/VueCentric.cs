@@ -69,6 +69,27 @@ namespace MSC.VC.Common.VueCentric
         }
 
         public string VisitID { get { return Context.Current("visit"); } }
+
+        /// <summary>The visit's provider (its [visit] record's provider).</summary>
+        public int Provider { get { return Context.Number(Visit("provider")); } }
+
+        public string ProviderName
+        {
+            get
+            {
+                var user = RpcServer.Current.Data.Find("user", "ien", Visit("provider"));
+                return user == null ? "" : user["name"];
+            }
+        }
+
+        /// <summary>The visit is an inpatient stay ([visit] inpatient = 1).</summary>
+        public bool Inpatient { get { return Visit("inpatient") == "1"; } }
+
+        private static string Visit(string key)
+        {
+            var visit = RpcServer.Current.Data.Find("visit", "ien", Context.Current("visit"));
+            return visit == null ? "" : visit[key];
+        }
     }
 
     /// <summary>The shell's session: host time, hosted components and services, and events.</summary>

@@ -9,16 +9,17 @@ namespace Tests.NORVOTRO
 {
     /// <summary>
     /// Each test starts the server stand-in on tests/data/problems.txt (patient 101 at visit 5001,
-    /// user 1) and answers the shell's messages: they are kept in Shown and answered with Answer.
+    /// user 1), or on the data file it names, and answers the shell's messages: they are kept in
+    /// Shown and answered with Answer.
     /// </summary>
     public abstract class ProblemListTest
     {
         protected readonly List<string> Shown = new List<string>();
         protected InteractionResult Answer = InteractionResult.Yes;
 
-        protected ProblemListTest()
+        protected ProblemListTest(string dataFile = "problems.txt")
         {
-            RpcServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "problems.txt"));
+            RpcServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", dataFile));
             MessageService.Responder = (text, caption) => { Shown.Add(caption + ": " + text); return Answer; };
         }
 

@@ -15,6 +15,11 @@ namespace NORVOTRO.Model
         /// <summary>The date as shown to the user, e.g. "12/14/2026".</summary>
         public string Display { get { return DateTime.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture); } }
 
+        public IPDate IPAddDays(int days)
+        {
+            return new IPDate { DateTime = DateTime.AddDays(days) };
+        }
+
         /// <summary>
         /// Reads a FileMan date (YYYMMDD[.HHMMSS]) or a date as the user's culture writes it; null
         /// when the text is neither.

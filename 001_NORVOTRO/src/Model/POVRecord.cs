@@ -11,8 +11,18 @@ namespace NORVOTRO.Model
     /// </summary>
     public class POVRecord
     {
+        private readonly string _row;
+
         public POVRecord(string row)
         {
+            _row = row;
+            ReloadInitialState();
+        }
+
+        /// <summary>Sets every value back to what the row read gave.</summary>
+        public void ReloadInitialState()
+        {
+            var row = _row;
             POVIEN = row.Piece("^", 1).ToLongDef(0);
             ICD = row.Piece("^", 2);
             IsPrimaryPOV = row.Piece("^", 6) == "1";

@@ -18,6 +18,18 @@ namespace NORVOTRO.Model
         public string TypeCh { get { return IType == InstructionType.GoalNote ? "G" : "C"; } }
         public DateTime Event { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
+        /// <summary>The author's name.</summary>
+        public string Author { get; set; }
+        public bool IsSigned { get; set; }
+        public DateTime SignedDate { get; set; }
+
+        /// <summary>A copy with a text of its own.</summary>
+        public PlanningInstruction Clone()
+        {
+            var copy = (PlanningInstruction)MemberwiseClone();
+            copy.Texts = new WordProcessingField { Value = Texts.Value };
+            return copy;
+        }
 
         public bool CanSign()
         {

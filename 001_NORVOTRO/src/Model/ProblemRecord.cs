@@ -7,8 +7,11 @@ namespace NORVOTRO.Model
     /// <summary>
     /// A problem of the patient's problem list. The server sends and takes a problem as a row
     /// "P^IEN^problem ID^provider text^SNOMED concept ID^description ID^ICD^additional ICD^status
-    /// code^personal history (1)^laterality^asthma control^finding concept ID^visit IEN" followed
-    /// by a row "Q^type^term^concept ID^entered by^entered date^delete" for each qualifier.
+    /// code^personal history (1)^laterality^asthma control^finding concept ID^visit IEN^SNOMED description" (the
+    /// description is only read) followed
+    /// by a row "Q^type^term^concept ID^entered by^entered date^delete" for each qualifier and a
+    /// row "T^IEN^description^description ID^concept ID^visit IEN" for each treatment given for it.
+    /// The rest is the dialogs' state of the problem at the current visit.
     /// </summary>
     public class ProblemRecord
     {
@@ -19,6 +22,7 @@ namespace NORVOTRO.Model
         public string OriginalProviderText { get; set; }
         public string SNOMEDConceptID { get; set; }
         public string SNOMEDDescID { get; set; }
+        public string SNOMEDDesc { get; set; }
         public string ICD { get; set; }
         public string AdditionalICD { get; set; }
         public ProblemStatus Status { get; set; } = ProblemStatus.Active;
@@ -32,6 +36,18 @@ namespace NORVOTRO.Model
         public List<QualifierRecord> Qualifiers { get; set; } = new List<QualifierRecord>();
         public ObservableCollection<EducationRecord> Educations { get; set; } = new ObservableCollection<EducationRecord>();
         public ObservableCollection<HealingRecord> FractureHealings { get; set; } = new ObservableCollection<HealingRecord>();
+        public List<TreatmentRecord> Treatments { get; set; } = new List<TreatmentRecord>();
+        public bool HasFractureHealings { get { return FractureHealings.Count > 0; } }
+        public bool IsAsthmaRelated { get; set; }
+        /// <summary>The problem needs an abnormal, normal or unspecified finding when it is a POV.</summary>
+        public bool RequireAbNorm { get; set; }
+        /// <summary>The visit is an inpatient stay, where the problem is used for it rather than a POV.</summary>
+        public bool IsInpatient { get; set; }
+        /// <summary>The problem is a purpose of the current visit.</summary>
+        public bool IsPOV { get; set; }
+        public string ComprehensionLevel { get; set; }
+        public ReadinessRecord ReadinessToLearn { get; set; }
+        public int EducationDuration { get; set; }
 
         public static List<ProblemRecord> FromRecords(List<string> records)
         {
@@ -56,7 +72,8 @@ namespace NORVOTRO.Model
                         Laterality = row.Piece("^", 11),
                         AsthmaControl = row.Piece("^", 12),
                         FindingSNOMEDConceptID = row.Piece("^", 13),
-                        Visit = new Visit { IEN = row.Piece("^", 14).ToIntDef(0) }
+                        Visit = new Visit { IEN = row.Piece("^", 14).ToIntDef(0) },
+                        SNOMEDDesc = row.Piece("^", 15)
                     });
                 }
                 else if (row.Piece("^", 1) == "Q" && problems.Count > 0)
@@ -69,6 +86,18 @@ namespace NORVOTRO.Model
                         EnteredByIEN = row.Piece("^", 5).ToLongDef(0),
                         EnteredDate = row.Piece("^", 6),
                         Delete = row.Piece("^", 7)
+                    });
+                }
+                else if (row.Piece("^", 1) == "T" && problems.Count > 0)
+                {
+                    problems[problems.Count - 1].Treatments.Add(new TreatmentRecord
+                    {
+                        IEN = row.Piece("^", 2).ToLongDef(0),
+                        SNOMEDDesc = row.Piece("^", 3),
+                        SNOMEDDescID = row.Piece("^", 4),
+                        SNOMEDConceptID = row.Piece("^", 5),
+                        VisitIEN = row.Piece("^", 6).ToLongDef(0),
+                        IsSelected = true
                     });
                 }
             }

@@ -13,5 +13,8 @@ namespace NORVOTRO.Model
         public long EnteredByIEN { get; set; }
         public string EnteredDate { get; set; }
         public string Delete { get; set; }
+        public string IEN { get; set; }
+        public string EnteredBy { get; set; }
+        public bool IsSelected { get; set; }
     }
 }

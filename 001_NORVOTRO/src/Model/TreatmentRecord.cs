@@ -1,3 +1,5 @@
+using System;
+
 namespace NORVOTRO.Model
 {
     public class TreatmentRecord
@@ -14,5 +16,8 @@ namespace NORVOTRO.Model
         public long ProblemIEN { get; set; }
         public long PatientIEN { get; set; }
         public long ProviderIEN { get; set; }
+        public DateTime EnteredDate { get; set; }
+        /// <summary>The treatment given at the visit is to be removed.</summary>
+        public bool Delete { get; set; }
     }
 }

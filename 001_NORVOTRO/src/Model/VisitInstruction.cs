@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using NORVOTRO.Model.Const;
 
@@ -20,7 +21,17 @@ namespace NORVOTRO.Model
         public long VisitIEN { get; set; }
         public long ProblemIEN { get; set; }
         public long PatientIEN { get; set; }
+        public long ProviderIEN { get; set; }
+        public DateTime EnteredDate { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
+
+        /// <summary>A copy with a text of its own.</summary>
+        public VisitInstruction Clone()
+        {
+            var copy = (VisitInstruction)MemberwiseClone();
+            copy.Texts = new WordProcessingField { Value = Texts.Value };
+            return copy;
+        }
 
         public bool CanSign()
         {

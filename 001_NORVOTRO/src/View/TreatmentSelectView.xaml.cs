@@ -1,5 +1,3 @@
-using TelnoRen.DatabaseHandlers;
-using BEHSNMDSvc;
 using MSC.VC.Common;
 using MSC.VC.Common.Service.Message;
 using System.Windows;
@@ -7,10 +5,6 @@ using System.Windows.Controls;
 using NORVOTRO.Base;
 using NORVOTRO.Templates;
 using NORVOTRO.Util;
-using static NORVOTRO.Model.SiteParamsRepo;
-using MSC.VC.Common.MForms;
-using static NORVOTRO.Model.CoverSheetRepo;
-using static NORVOTRO.Model.SiteParamsRepo;
 
 namespace NORVOTRO.View
 {

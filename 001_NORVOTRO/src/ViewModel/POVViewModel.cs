@@ -1,6 +1,5 @@
 using NORVOTRO.Base;
 using NORVOTRO.Interface.ViewModel;
-using MSC.VC.Common.QuickList;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -9,7 +8,7 @@ using System.Text;
 using System.Windows;
 using System.Windows.Input;
 using NORVOTRO.Model;
-using NORVOTRO.LogService;
+using MSC.VC.Common.Service.Logging;
 using NORVOTRO.Repository;
 using NORVOTRO.Model.Repository;
 using MSC.VC.Common.Service.Message;
@@ -53,7 +52,6 @@ namespace NORVOTRO.ViewModel
         public POVViewModel(MainViewModel mvmodel, VisitContext visitContext)
         {
             MVM = mvmodel;
-            VisitContext = visitContext;
             foreach (ReadinessRecord readinessRecord in ProblemRepos.ReadinessRecords)
             {
                 _readinessDic.Add(readinessRecord.Term, readinessRecord.IEN);
@@ -70,6 +68,9 @@ namespace NORVOTRO.ViewModel
             _fillEandM();
 
             SelectedPatientType = EMPatientType.EstablishedPatient;
+
+            // Set last: it reads the visit's saved CPT code, which needs the E&M levels filled.
+            VisitContext = visitContext;
         }
 
         public ICommand AddTreatmentCommand
@@ -315,7 +316,7 @@ namespace NORVOTRO.ViewModel
 
         public bool IsTelnoRen
         {
-            get { return ProblemRepos.IsTelnoRen; }
+            get { return ProblemRepos.IsBEHPovCvg; }
         }
 
         public string AsthmaControl
@@ -580,20 +581,16 @@ namespace NORVOTRO.ViewModel
         bool SetLaterality(ProblemRecord problem)
         {
             bool lateralitySet = false;
-            LateralityViewModel lateralityContext = new LateralityViewModel {Title = "Set the Laterality for " + problem.SNOMEDDesc};
-            LateralityView dlg = new LateralityView {Context = lateralityContext};
+            GalvoZa.SNOMEDCTSearch.Laterality dlg = new GalvoZa.SNOMEDCTSearch.Laterality {Text = "Set the Laterality for " + problem.SNOMEDDesc};
             // The dialog is modal, so lateralitySet is final by the time ShowDialog returns. A
             // null laterality (cancel) leaves the problem unchanged and returns false.
-            lateralityContext.CloseCallback = laterality =>
-                                                    {
-                                                        dlg.Close();
-                                                        if (laterality != null)
-                                                        {
-                                                            problem.Laterality = laterality;
-                                                            lateralitySet = true;
-                                                        }
-                                                    };
             dlg.ShowDialog();
+            string laterality = dlg.LateralityValue;
+            if (laterality != null)
+            {
+                problem.Laterality = laterality;
+                lateralitySet = true;
+            }
             return lateralitySet;
         }
 
@@ -904,8 +901,8 @@ namespace NORVOTRO.ViewModel
                         sb.Append("\r\n");
                     }
 
-                    OKCancelMessageViewModel okContext = new OKCancelMessageViewModel { Title = "Warning!", Message = sb.ToString() };
-                    OKCancelMessageView dlg = new OKCancelMessageView { DataContext = okContext };
+                    ConfirmDialogViewModel okContext = new ConfirmDialogViewModel { Title = "Warning!", Message = sb.ToString() };
+                    ConfirmDialogView dlg = new ConfirmDialogView { Context = okContext };
                     okContext.CloseCallback = ok =>
                         {
                             dlg.Close();
@@ -1166,7 +1163,7 @@ namespace NORVOTRO.ViewModel
                                                                IPLType.PlanningInstruction,
                                                                IPLType.InstructionText,
                                                                InstructionType.CarePlan,
-                                                               previousText) {NewIEN = plD.PlanningInstruction.IEN};
+                                                               previousText, plD.PlanningInstruction.IEN);
             ChangeManager.RegisterRPCAction(snapshop);
 
             if (pvm != null)
@@ -1206,7 +1203,7 @@ namespace NORVOTRO.ViewModel
                                                                IPLType.PlanningInstruction,
                                                                IPLType.InstructionText,
                                                                InstructionType.GoalNote,
-                                                               previousText) {NewIEN = glD.PlanningInstruction.IEN};
+                                                               previousText, glD.PlanningInstruction.IEN);
             ChangeManager.RegisterRPCAction(snapshop);
 
             if (pvm != null)
@@ -1296,7 +1293,7 @@ namespace NORVOTRO.ViewModel
                                                                IPLType.VisitInstruction,
                                                                IPLType.InstructionText,
                                                                InstructionType.VisitIns,
-                                                               previousText) {NewIEN = viD.VisitInstruction.IEN};
+                                                               previousText, viD.VisitInstruction.IEN);
             ChangeManager.RegisterRPCAction(snapshop);
 
             if (pvm != null)
@@ -1375,7 +1372,7 @@ namespace NORVOTRO.ViewModel
                                                                IPLType.OBNote,
                                                                IPLType.InstructionText,
                                                                InstructionType.OBNote,
-                                                               previousText) { NewIEN = obD.VisitInstruction.IEN };
+                                                               previousText, obD.VisitInstruction.IEN);
             ChangeManager.RegisterRPCAction(snapshop);
 
             if (pvm != null)

@@ -1,7 +1,6 @@
 using NORVOTRO.Base;
 using NORVOTRO.Model;
-using FENLEVEL.VC.Common.Enumeration;
-using FENLEVEL.VC.Common.VueCentric;
+using MSC.VC.Common.VueCentric;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -230,7 +229,7 @@ namespace NORVOTRO.ViewModel
                                 rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item });
                             }
                             else
-                                rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item, PreviousText = oldText });
+                                rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item, PreviousText = ins.Value });
                         }
                 }
             return rtnList;
@@ -267,7 +266,7 @@ namespace NORVOTRO.ViewModel
                                 rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item });
                             }
                             else
-                                rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item, PreviousText = oldText });
+                                rtnList.Add(new PlanninInstructionDTO { PlanningInstruction = item, PreviousText = ins.Value });
                         }
                 }
             return rtnList;
@@ -303,7 +302,7 @@ namespace NORVOTRO.ViewModel
                                 rtn = new VisitInstructionDTO { VisitInstruction = item };
                             }
                             else
-                                rtn = new VisitInstructionDTO { VisitInstruction = item, PreviousText = oldText };
+                                rtn = new VisitInstructionDTO { VisitInstruction = item, PreviousText = ins.Value };
                         }
                 }
             return rtn;
@@ -339,7 +338,7 @@ namespace NORVOTRO.ViewModel
                                 rtn = new VisitInstructionDTO { VisitInstruction = item };
                             }
                             else
-                                rtn = new VisitInstructionDTO { VisitInstruction = item, PreviousText = oldText };
+                                rtn = new VisitInstructionDTO { VisitInstruction = item, PreviousText = ins.Value };
                         }
                 }
             return rtn;
