@@ -20,10 +20,36 @@ namespace Example
             Application.EnableVisualStyles();
             switch (part)
             {
+                case "pov":
+                    return Pov();
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;
             }
+        }
+
+        /// <summary>
+        /// The host's part for 001's purpose-of-visit dialog: the problem list of the data file's
+        /// patient at its visit (MainViewModel), every problem selected, and POVView on a
+        /// POVViewModel of them. WPF does not run on Mono: this is compiled, not run, here.
+        /// </summary>
+        private static int Pov()
+        {
+            var mvm = new NORVOTRO.ViewModel.MainViewModel();
+            mvm.SelectedProblemViewModels = new System.Collections.Generic.List<NORVOTRO.ViewModel.ProblemViewModel>(mvm.AllProblems);
+            var visit = new NORVOTRO.Model.VisitContext { Visit = new NORVOTRO.Model.Visit { IEN = MSC.VC.Common.VueCentric.Context.Encounter.Handle } };
+            var vm = new NORVOTRO.ViewModel.POVViewModel(mvm, visit)
+            {
+                ProblemViewModels = new System.Collections.ObjectModel.ObservableCollection<NORVOTRO.ViewModel.ProblemViewModel>(mvm.SelectedProblemViewModels)
+            };
+            var view = new NORVOTRO.View.POVView { Context = vm };
+            vm.CloseCallback = saved =>
+            {
+                Console.WriteLine(saved ? "saved" : "cancelled");
+                view.Close();
+            };
+            view.ShowDialog();
+            return 0;
         }
     }
 }
