@@ -20,7 +20,6 @@ namespace NORVOTRO.Model
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
         /// <summary>The author's name.</summary>
         public string Author { get; set; }
-        public bool IsSigned { get; set; }
         public DateTime SignedDate { get; set; }
 
         /// <summary>A copy with a text of its own.</summary>

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using MSC.VC.Common;
 using MSC.VC.Common.VueCentric;
 using NORVOTRO.Base;
 using NORVOTRO.Model;
@@ -190,9 +191,8 @@ namespace NORVOTRO.ViewModel
                         IType = type == "G" ? InstructionType.GoalNote : InstructionType.CarePlan,
                         PatientIEN = Context.Patient.Handle,
                         ProblemIEN = Problem.IEN,
-                        Event = MSC.VC.Common.DateFunctions.FMDateStrToDateTime(row.Piece("^", 3)),
+                        Event = DateFunctions.FMDateStrToDateTime(row.Piece("^", 3)),
                         ProviderIEN = row.Piece("^", 4).ToLongDef(0),
-                        IsSigned = row.Piece("^", 6) == "1",
                         Texts = text
                     };
                     (type == "G" ? GoalNotes : CarePlans).Add(plan);
@@ -206,7 +206,7 @@ namespace NORVOTRO.ViewModel
                         VisitIEN = row.Piece("^", 7).ToLongDef(0),
                         PatientIEN = Context.Patient.Handle,
                         ProblemIEN = Problem.IEN,
-                        EnteredDate = MSC.VC.Common.DateFunctions.FMDateStrToDateTime(row.Piece("^", 3)),
+                        EnteredDate = DateFunctions.FMDateStrToDateTime(row.Piece("^", 3)),
                         ProviderIEN = row.Piece("^", 4).ToLongDef(0),
                         Texts = text
                     };
