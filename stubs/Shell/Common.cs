@@ -34,6 +34,30 @@ namespace MSC.VC.Common
             if (string.IsNullOrEmpty(data)) return 0;
             return data.Split(new[] { delim }, StringSplitOptions.None).Length;
         }
+
+        /// <summary>Sets pieces start to end (an end before start: piece start alone) to the value, adding delimiters as needed.</summary>
+        public static void SetPiece(ref string data, string delim, string value, int start, int end)
+        {
+            var pieces = (data ?? "").Split(new[] { delim }, StringSplitOptions.None).ToList();
+            end = Math.Max(end, start);
+            while (pieces.Count < end) pieces.Add("");
+            pieces.RemoveRange(start - 1, end - start + 1);
+            pieces.Insert(start - 1, value);
+            data = string.Join(delim, pieces);
+        }
+
+        /// <summary>M's $TRANSLATE: each character of from becomes the one at its place in to, or is dropped past to's end.</summary>
+        public static string Xlate(string data, string from, string to)
+        {
+            var result = new System.Text.StringBuilder();
+            foreach (var c in data)
+            {
+                int i = from.IndexOf(c);
+                if (i < 0) result.Append(c);
+                else if (i < to.Length) result.Append(to[i]);
+            }
+            return result.ToString();
+        }
     }
 
     public static class Utility
@@ -41,6 +65,17 @@ namespace MSC.VC.Common
         public static void ShowError(string msg, string caption)
         {
             MessageService.Show(msg, caption, QuestionType.OK, System.Windows.Forms.MessageBoxIcon.Error);
+        }
+
+        public static void ShowError(string msg)
+        {
+            ShowError(msg, "Error");
+        }
+
+        /// <summary>The value held within low to high.</summary>
+        public static int EnforceRange(int value, int low, int high)
+        {
+            return Math.Min(Math.Max(value, low), high);
         }
 
         public static void ShowWarning(string msg, string caption)
@@ -77,6 +112,26 @@ namespace MSC.VC.Common
             return DateToFMDateStr(withTime ? date : date.Date);
         }
 
+        /// <summary>
+        /// A date as FileMan takes it in: an FM date ("3261214.0930"), today or now ("T", "NOW",
+        /// with "+n"/"-n" days), or a shown date ("12/14/2026"); 0 when it is none of these.
+        /// </summary>
+        public static double FMDateStrToFMDate(string text)
+        {
+            double fm;
+            text = text.Trim().ToUpperInvariant();
+            if (double.TryParse(text, NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out fm)) return fm;
+            var rel = System.Text.RegularExpressions.Regex.Match(text, @"^(T|TODAY|N|NOW)\s*(([+-])\s*(\d+))?$");
+            if (rel.Success)
+            {
+                var date = rel.Groups[1].Value.StartsWith("N") ? DateTime.Now : DateTime.Today;
+                if (rel.Groups[2].Success) date = date.AddDays(int.Parse(rel.Groups[3].Value + rel.Groups[4].Value));
+                return DateToFMDate(date);
+            }
+            DateTime shown;
+            return DateTime.TryParse(text.Replace('@', ' '), CultureInfo.InvariantCulture, DateTimeStyles.None, out shown) ? DateToFMDate(shown) : 0;
+        }
+
         public static DateTime FMDateStrToDateTime(string fmDate)
         {
             var parts = fmDate.Split('.');
@@ -92,6 +147,17 @@ namespace MSC.VC.Common
         public static Session VCSession()
         {
             return Context.Session;
+        }
+
+        /// <summary>The reply's lines into the list.</summary>
+        public static void CallRPCList(string rpcName, System.Collections.ArrayList list, params object[] args)
+        {
+            list.AddRange(RpcClient.CallList(rpcName, args).ToList());
+        }
+
+        public static string CallRPCStr(string rpcName, params object[] args)
+        {
+            return RpcClient.CallString(rpcName, args);
         }
     }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Windows.Forms;
-using FENLEVEL.VC.Common;
+using MSC.VC.Common;
 
 namespace NORVOTRO.Templates
 {
@@ -139,7 +139,7 @@ namespace NORVOTRO.Templates
 			ArrayList al = new ArrayList();
 			try
 			{
-                FENLEVEL.VC.Common.VCInit.CallRPCList(rpcName, al, args);
+                MSC.VC.Common.VCInit.CallRPCList(rpcName, al, args);
 				// retList is assigned only on success; on failure the exception is rethrown, so
 				// the caller never reads an unset value.
 				retList = al;
@@ -177,7 +177,7 @@ namespace NORVOTRO.Templates
 			string str;
 			try
 			{
-				str = FENLEVEL.VC.Common.VCInit.CallRPCStr(rpcName, args);
+				str = MSC.VC.Common.VCInit.CallRPCStr(rpcName, args);
 				TraceOut(str);
 			}
 			catch (Exception ex)

@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 using MSC.VC.Common;
 using MSC.VC.Common.Service.Logging;
-using MSC.VC.Common.VueCentric.Service;
 namespace NORVOTRO.Templates
 {
     /// <summary>
@@ -10,6 +9,28 @@ namespace NORVOTRO.Templates
     public class FieldLabel : Label
     {
         public bool Exclude { get; set; }
+    }
+
+    /// <summary>
+    /// Label of a hyperlink field: shown as a link, it opens its URL when clicked.
+    /// </summary>
+    public class WebLabel : FieldLabel
+    {
+        private string _url;
+
+        public void Init(string url)
+        {
+            _url = url;
+            ForeColor = System.Drawing.Color.Blue;
+            Font = new System.Drawing.Font(Font, System.Drawing.FontStyle.Underline);
+            Cursor = Cursors.Hand;
+        }
+
+        protected override void OnClick(System.EventArgs e)
+        {
+            base.OnClick(e);
+            if (!string.IsNullOrEmpty(_url)) System.Diagnostics.Process.Start(_url);
+        }
     }
 
     /// <summary>

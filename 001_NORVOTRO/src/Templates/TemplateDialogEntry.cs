@@ -83,10 +83,10 @@ namespace NORVOTRO.Templates
                     size = txt.Substring(n + "{FLD:".Length + 1, 5).ToIntDef(0);
                     txt = txt.Remove(n + "{FLD:".Length, 6);
                 }
-                // i is the offset of "}" after the marker; i > 1 requires a field id of at least
-                // two characters, so "{FLD:}" and a missing "}" both fall to the else branch.
+                // i is the offset of "}" after the marker; i > 0 requires a field id of at least
+                // one character, so "{FLD:}" and a missing "}" both fall to the else branch.
                 int i = txt.Substring(n + "{FLD:".Length).IndexOf("}", StringComparison.InvariantCultureIgnoreCase);
-                if (i > 1)
+                if (i > 0)
                 {
                     // Converts i to the absolute index of the id's last character, so idLength
                     // counts only the id, e.g. n = 0 with "{FLD:ABC}" gives i = 7 and idLength =
@@ -160,10 +160,10 @@ namespace NORVOTRO.Templates
                 int idx = list.IndexOf(istr);
                 if (idx >= 0)
                 {
-                    // The originals are appended after the stripped items, so list[idx] is read
-                    // from this combined list.
+                    // The originals are appended after the stripped items, so the original of
+                    // item idx sits Items.Count further on in this combined list.
                     list.AddRange(templateField.Items);
-                    return list[idx];
+                    return list[templateField.Items.Count + idx];
                 }
 
             }
@@ -370,8 +370,7 @@ namespace NORVOTRO.Templates
                     {
                         while (text != "")
                         {
-                            // The text is measured in pixels and compared with its character
-                            // count.
+                            // fit is the number of characters that fit in the rest of the row.
                             int fit = NumCharsFitInWidth(FFont, text, maxLen - _x);
                             if (fit >= text.Length)
                             {
@@ -389,7 +388,7 @@ namespace NORVOTRO.Templates
                                     // Searches backward from fit for a space to break at; the text
                                     // up to fit goes on this row, the space is dropped and the
                                     // rest continues on the next row.
-                                    if (text[fit + 1] == ' ')
+                                    if (text[fit] == ' ')
                                     {
                                         DoLabel(text.Substring(0, fit));
                                         NextLine();
@@ -463,8 +462,10 @@ namespace NORVOTRO.Templates
 
         private static int NumCharsFitInWidth(Font font, string txt, int width)
         {
-            Size size = new Size(width, font.Height);
-            return TextRenderer.MeasureText(txt, font, size).Width;
+            int fit = txt.Length;
+            while (fit > 0 && TextRenderer.MeasureText(txt.Substring(0, fit), font).Width > width)
+                fit--;
+            return fit;
         }
 
         public void UpDownChange(object sender, EventArgs e)

@@ -367,9 +367,8 @@ namespace NORVOTRO.Templates
             do
             {
                 vEmbed = vRet.IndexOf("{FLD:", StringComparison.Ordinal);
-                // vEmbed > 0 excludes an embed at position 0; brkt is the offset of "}" measured
-                // from the embed start.
-                int brkt = vEmbed > 0 ? vRet.Substring(vEmbed).IndexOf("}", StringComparison.Ordinal) : 0;
+                // brkt is the offset of "}" measured from the embed start.
+                int brkt = vEmbed >= 0 ? vRet.Substring(vEmbed).IndexOf("}", StringComparison.Ordinal) : 0;
                 if (brkt > 0)
                 {
                     endx = vRet.Substring(vEmbed + "{FLD:".Length).IndexOf("{FLD:", StringComparison.Ordinal);
@@ -380,7 +379,7 @@ namespace NORVOTRO.Templates
                 // A marker with no closing brace is treated as plain text.
                 if (vEmbed > 0 && brkt == 0) vEmbed = 0;
 
-                if (vEmbed > 0 && brkt > 0)
+                if (vEmbed >= 0 && brkt > 0)
                 {
                     // The next "{FLD:" comes before this embed's "}", so the text up to it is
                     // emitted as-is without protecting spaces.
@@ -568,9 +567,9 @@ namespace NORVOTRO.Templates
                 List<string> vData;
 
                 if (byIEN)
-                    vData = Repository.TemplateRepo.LoadTemplateFieldByIEN(fld);
+                    vData = Model.Repository.TemplateRepo.LoadTemplateFieldByIEN(fld);
                 else
-                    vData = Repository.TemplateRepo.LoadTemplateField(fld);
+                    vData = Model.Repository.TemplateRepo.LoadTemplateField(fld);
 
                 if (vData.Count > 1)
                     vTmplFld = new TemplateField(vData);
@@ -596,8 +595,8 @@ namespace NORVOTRO.Templates
         }
 
         /// <summary>
-        /// Removes every "{FLD:...}" embed from value; null gives "". An embed at position 0 stops
-        /// the loop because embPos must be &gt; 0.
+        /// Removes every "{FLD:...}" embed from value; null gives "". embPos is the next embed's
+        /// offset from vRpOff, where the text after the last removed embed starts.
         /// </summary>
         public static string StripEmbedded(string value)
         {
@@ -605,7 +604,7 @@ namespace NORVOTRO.Templates
             var vRet = value;
             int embPos = vRet.IndexOf("{FLD:", StringComparison.Ordinal);
             int vRpOff = 0;
-            while (embPos > 0)
+            while (embPos >= 0)
             {
                 // brkt > 0 requires a non-empty name; an empty or unclosed embed ends the
                 // stripping.
@@ -613,10 +612,10 @@ namespace NORVOTRO.Templates
                 if (brkt > 0)
                 {
                     vRet = vRet.Remove(embPos + vRpOff, "{FLD:".Length + brkt + "}".Length);
-                    vRpOff += embPos - 1;
-                    embPos = vRet.Substring(vRpOff + 1).IndexOf("{FLD:", StringComparison.Ordinal);
+                    vRpOff += embPos;
+                    embPos = vRet.Substring(vRpOff).IndexOf("{FLD:", StringComparison.Ordinal);
                 }
-                else embPos = 0;
+                else embPos = -1;
             }
             return vRet;
         }

@@ -52,7 +52,7 @@ namespace NORVOTRO.Util
             return str;
         }
 
-        public static int ToIntDef(this string data, int defaultValue)
+        public static int ToIntDef(this string data, int defaultValue = 0)
         {
             return int.TryParse(data,  out var result) ? result : defaultValue;
         }

@@ -3,13 +3,11 @@ using NORVOTRO.Templates;
 using System.Windows;
 using NORVOTRO.Util;
 using System.Windows.Controls;
-using MSC.VC.Common.MForms;
 using MSC.VC.Common.Service.Message;
 using NORVOTRO.Templates;
 using MSC.VC.Common;
 using NORVOTRO.Util;
 using NORVOTRO.Model;
-using MSC.VC.Common.MForms;
 using MSC.VC.Controls;
 
 namespace NORVOTRO.View

@@ -8,13 +8,11 @@ using NORVOTRO.Util;
 using System.Windows.Controls;
 using System.Drawing;
 using System.Collections;
-using MSC.VC.Common.MForms;
 using MSC.VC.Common.Service.Message;
 using NORVOTRO.Templates;
 using MSC.VC.Common;
 using NORVOTRO.Util;
 using NORVOTRO.Model;
-using MSC.VC.Common.MForms;
 using MSC.VC.Controls;
 
 namespace NORVOTRO.View
@@ -221,7 +219,7 @@ namespace NORVOTRO.View
             {
                 try
                 {
-                    var kids = Repository.TemplateRepo.GetTemplateChildren(template.FID);
+                    var kids = Model.Repository.TemplateRepo.GetTemplateChildren(template.FID);
                     foreach (var kidDataString in kids)
                     {
                         AddTemplate(kidDataString, template);

@@ -9,7 +9,7 @@ using NORVOTRO.Model.Repository;
 using NORVOTRO.Templates;
 using NORVOTRO.Util;
 using NORVOTRO.View;
-using FENLEVEL.VC.Common.Service.Message;
+using MSC.VC.Common.Service.Message;
 
 namespace NORVOTRO.ViewModel
 {
@@ -174,7 +174,7 @@ namespace NORVOTRO.ViewModel
 						// Boilerplate is split into lines, filled from the live view, then
 						// concatenated; keepCarriageControls keeps line breaks in the joined text.
 						List<string> textList = StringExtensions.ToList(Template.FBoilerplate);
-						Template.View.GetText(ref textList, keepCarriageControls: true);
+						Template.View.GetText(ref textList, includeEmbeddedFields: true);
 						foreach (string TText in textList)
 						{
 							templatePreViewModel.TemplateText += TText;

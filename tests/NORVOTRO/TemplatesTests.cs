@@ -1,0 +1,164 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using MSC.VC.Common.Service.Message;
+using MSC.VC.Controls;
+using NORVOTRO.Model;
+using NORVOTRO.Model.Repository;
+using NORVOTRO.Templates;
+using NORVOTRO.Util;
+using Stubs.Server;
+using Xunit;
+
+namespace Tests.NORVOTRO
+{
+    /// <summary>
+    /// The note template engine against the server stand-in on tests/data/templates.txt (patient 101
+    /// at visit 5001, user 1). TemplateView (a WPF window) is left out: a dialog entry is built on a
+    /// Windows Forms panel as the view builds it, and its text resolved as the view's GetText does.
+    /// </summary>
+    public class TemplatesTests
+    {
+        private readonly List<string> _shown = new List<string>();
+
+        public TemplatesTests()
+        {
+            RpcServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "templates.txt"));
+            MessageService.Responder = (text, caption) => { _shown.Add(caption + ": " + text); return InteractionResult.OK; };
+            TemplateField.UDlgEntries.Clear();
+        }
+
+        /// <summary>A field marker with the next field ID, as TemplateView.AssignFieldIDs writes it.</summary>
+        private static string Fld(string name)
+        {
+            return "{FLD:" + TemplateField.UDlgEntries.GetNewFieldID() + name + "}";
+        }
+
+        [Fact]
+        public void TheTemplateIdIsLookedUpAmongTheChildrenOfTheUsersRoots()
+        {
+            Assert.Equal("30^T^A^My exam^^^^0", TemplateRepo.TemplateIDInfo("30"));
+            Assert.Equal("10^G^A^Asthma visit^^1^^3^1", TemplateRepo.TemplateIDInfo("10"));
+            Assert.Equal("", TemplateRepo.TemplateIDInfo("40"));
+            Assert.Equal("", TemplateRepo.TemplateIDInfo("11"));
+        }
+
+        [Fact]
+        public void TheTemplateTextHasItsObjectsFilledInForThePatientAndVisit()
+        {
+            var lines = TemplateRepo.GetTemplateText(new[] { "Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" });
+            Assert.Equal(new[] { "Asthma review for DOE,JANE on 3261214.093.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" }, lines);
+            Assert.Equal("101^11;3261214.093;A;5001^(Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^,<@>^@=0010;0;11;10;1^@@^)",
+                         RpcServer.Current.Log.Last().Substring("TIU TEMPLATE GETTEXT^".Length));
+        }
+
+        [Theory]
+        [InlineData("COMPLAINT", TemplateFieldType.DftEditBox, "cough", "", false)]
+        [InlineData("RELIEVER", TemplateFieldType.DftComboBox, "", "none|{FLD:PUFFS} puffs daily|{FLD:PUFFS} puffs at night", false)]
+        [InlineData("SIDE", TemplateFieldType.DftButton, "", "left|right|both", false)]
+        [InlineData("SYMPTOMS", TemplateFieldType.DftCheckBoxes, "", "wheeze|night waking|chest tightness", true)]
+        [InlineData("TREND", TemplateFieldType.DftRadioButtons, "", "better|worse", false)]
+        [InlineData("ONSET", TemplateFieldType.DftDate, "3261100", "", false)]
+        [InlineData("PUFFS", TemplateFieldType.DftNumber, "2", "", false)]
+        [InlineData("GUIDE", TemplateFieldType.DftHyperlink, "Asthma guide", "", false)]
+        [InlineData("ADVICE", TemplateFieldType.DftText, "", "Review inhaler technique.", false)]
+        [InlineData("PLAN", TemplateFieldType.DftWP, "", "Continue inhaled steroid.", false)]
+        public void AFieldsDefinitionLoads(string name, TemplateFieldType type, string editDefault, string items, bool required)
+        {
+            var field = TemplateField.GetTemplateField(name, false);
+            Assert.Equal((type, editDefault, items, required), (field.FldType, field.EditDefault, string.Join("|", field.Items), field.Required));
+            Assert.Same(field, TemplateField.GetTemplateField(name, false));
+        }
+
+        [Fact]
+        public void AnUnknownFieldLoadsNothing()
+        {
+            Assert.Null(TemplateField.GetTemplateField("NO SUCH FIELD", false));
+            Assert.Equal("http://localhost/asthma", TemplateField.GetTemplateField("GUIDE", false).URL);
+        }
+
+        /// <summary>A form holding the main panel the dialog entries are built on, as TemplateView's.</summary>
+        private static Panel MainPanel()
+        {
+            var form = new Form { Width = 900, Height = 600 };
+            var main = new Panel { Parent = form, Dock = DockStyle.Fill };
+            form.Show();
+            return main;
+        }
+
+        private static readonly string[] Source =
+        {
+            "|RELIEVER| of reliever; complaint |COMPLAINT| on the |SIDE| side, worse when cold.",
+            "Symptoms |SYMPTOMS| trend |TREND|",
+            "Onset |ONSET|, next review |NEXT|, |PUFFS| puffs a day. The patient tells that |X| minutes of exercise bring the symptoms on, and that rest eases them.",
+            "See |GUIDE|. |ADVICE| |O2|Plan: |PLAN|Seen."
+        };
+
+        /// <summary>The source lines with each |NAME| a field marker.</summary>
+        private static List<string> TemplateLines()
+        {
+            return Source.Select(l => string.Join("", l.Split('|').Select((part, i) => i % 2 == 1 ? Fld(part) : part))).ToList();
+        }
+
+        [Fact]
+        public void ADialogEntryCreatesItsFieldsControlsAndLaysThemOutWithinTheWidth()
+        {
+            var main = MainPanel();
+            try
+            {
+                var entry = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", TemplateLines().ToStr());
+                Assert.Equal(new[] { "TvcComboBox", "TextBox", "TemplateFieldButton", "TvcCheckBox", "TvcCheckBox", "TvcCheckBox", "TvcCheckBox", "TvcCheckBox",
+                                     "TvcDateCombo", "TvcDateBox", "Panel", "TextBox", "WebLabel", "FieldLabel", "RichTextBox" },
+                             entry.FControls.Where(c => c.Control != null).Select(c => c.Control.GetType().Name));
+                Assert.Equal(new[] { "none", " puffs daily", " puffs at night" }, ((ComboBox)entry.FControls[1].Control).Items.Cast<string>());
+                Assert.Contains(entry.FControls, c => c.Text == "¶Symptoms *");
+
+                int width = (int)(main.Font.Size * 80);
+                var panel = entry.GetPanel(width, main);
+                Assert.InRange(panel.Width, 1, width);
+                var labels = panel.Controls.Cast<Control>().Where(c => c.GetType() == typeof(Label)).Select(c => c.Text);
+                var words = Source.SelectMany(l => l.Split('|').Where((part, i) => i % 2 == 0)).SelectMany(s => s.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries));
+                Assert.Equal(words, labels.SelectMany(s => s.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)).Where(w => w != "*"));
+            }
+            finally { main.FindForm().Close(); }
+        }
+
+        [Fact]
+        public void TheFilledInFieldsResolveToTheNoteText()
+        {
+            var main = MainPanel();
+            try
+            {
+                var text = TemplateLines().ToStr();
+                var entry = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", text);
+                var controls = entry.FControls.Select(c => c.Control).Where(c => c != null).ToList();
+                // checking the row enables its fields
+                foreach (var c in controls) c.Enabled = true;
+                ((ComboBox)controls[0]).SelectedIndex = 1;
+                controls[1].Text = "wheeze at night";
+                ((Button)controls[2]).PerformClick();
+                ((Button)controls[2]).PerformClick();
+                ((CheckBox)controls[3]).Checked = ((CheckBox)controls[5]).Checked = true;
+                Assert.True(((CheckBox)controls[6]).Checked);
+                ((CheckBox)controls[7]).Checked = true;
+                ((TvcDateCombo)controls[8]).FMDate = 3261000;
+                controls[10].Controls.OfType<NumericUpDown>().Single().Value = 4;
+                controls[11].Text = "10";
+                ((RichTextBox)controls[14]).Lines = new[] { "Continue inhaled steroid.", "Review in 3 months." };
+
+                // the chosen item keeps its embedded field; lines over 80 characters are wrapped
+                Assert.Equal("{FLD:PUFFS} puffs daily of reliever; complaint wheeze at night on the both\r\n" +
+                             "side, worse when cold.\r\n" +
+                             "Symptoms wheeze, chest tightness trend worse\r\n" +
+                             "Onset Oct 2026, next review Dec 21, 2026, 4 puffs a day. The patient tells that\r\n" +
+                             "10 minutes of exercise bring the symptoms on, and that rest eases them.\r\n" +
+                             "See Asthma guide. Review inhaler technique. Plan: Continue inhaled steroid.\r\n" +
+                             "Review in 3 months.Seen.\r\n\r\n",
+                             TemplateField.ResolveTemplateFields(text, false, false, true));
+            }
+            finally { main.FindForm().Close(); }
+        }
+    }
+}
