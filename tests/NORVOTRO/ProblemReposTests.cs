@@ -209,6 +209,8 @@ namespace Tests.NORVOTRO
         [Fact]
         public void EMLevelsAreTheOfficeVisitsAndARowWithFewerThanSevenPiecesFailsThem()
         {
+            // the levels are kept for the life of the process: other tests may have read them already
+            typeof(EMRepository).GetField("_emCache", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
             var limited = Data.Of("emlevel").ElementAt(1);
             limited["ien"] = null;
             Assert.Throws<InvalidOperationException>(() => EMRepository.GetEMOptions());
