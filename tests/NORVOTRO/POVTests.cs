@@ -13,9 +13,9 @@ namespace Tests.NORVOTRO
     /// <summary>
     /// The POV dialog's jobs through MainViewModel and POVViewModel against the server stand-in on
     /// tests/data/pov.txt: asthma (with a POV at the visit), knee pain (needs a finding; a goal note,
-    /// a visit instruction and a treatment) and a wrist fracture (has fracture healings). The
-    /// dialog's own windows are WPF: Save, Cancel and Add Treatment open them in the same methods,
-    /// so their parts that write are called as those methods call them.
+    /// a visit instruction and a treatment) and a wrist fracture (has fracture healings). Save,
+    /// Cancel and Add Treatment open WPF windows in the same methods, which therefore do not load
+    /// under Mono: the private methods they write through are called (by reflection) as they call them.
     /// </summary>
     public class POVTests : ProblemListTest
     {
@@ -32,9 +32,9 @@ namespace Tests.NORVOTRO
             };
         }
 
-        private static object Call(POVViewModel vm, string method, params object[] args)
+        private static void Call(POVViewModel vm, string method, params object[] args)
         {
-            return typeof(POVViewModel).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
+            typeof(POVViewModel).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
         }
 
         /// <summary>Save's writes when every problem stays ticked (the dialog's Save runs SaveCommand's loop, then these).</summary>
