@@ -3,7 +3,9 @@
 //   [instruction] ien, type (C care plan, G goal note, V visit instruction, O OB note), patient,
 //                 problem, visit, event (FM date), author, status (A active, E entered in error,
 //                 R replaced, or as set), signed (1), signer, reason, comment, text (one a line)
-// A signed instruction can no longer be changed or deleted, only replaced or marked in error.
+// A signed instruction can no longer be changed or deleted, only replaced or marked in error; set
+// again with its text unchanged and another status it takes that status (a care plan set active
+// again).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,20 +15,22 @@ namespace Stubs.Server
 {
     public partial class RpcServer
     {
-        /// <summary>Saves an instruction of the type: a new one for an empty IEN (or 0), else the one named.</summary>
+        /// <summary>Saves an instruction of the type: a new one for an empty IEN (or 0), else the one named; with the status if one is given.</summary>
         private List<string> SetInstruction(string type, string ien, string patient, string problem, string visit, string eventDate,
-                                            string author, List<string> text, string replaces = "")
+                                            string author, List<string> text, string replaces = "", string status = "")
         {
             if (Find("problem", problem) == null) return Fail("Problem not found");
             var r = Instruction(type, ien == "0" ? "" : ien);
             if (r == null && ien.Length > 0 && ien != "0") return Fail("Instruction not found");
-            if (r != null && r["signed"] == "1") return Fail("A signed instruction cannot be changed");
+            if (r != null && r["signed"] == "1" && (!r.All("text").SequenceEqual(text) || status.Length == 0 || status == r["status"]))
+                return Fail("A signed instruction cannot be changed");
             if (r == null)
             {
                 r = New("instruction");
                 r["type"] = type;
                 r["status"] = "A";
             }
+            if (status.Length > 0) r["status"] = status;
             r["patient"] = patient;
             r["problem"] = problem;
             r["visit"] = visit;
@@ -65,7 +69,7 @@ namespace Stubs.Server
         {
             string head = Arg(a, 2), more = Arg(a, 3);
             if (P(head, 1) != "C" && P(head, 1) != "G") return Fail("Unknown care plan type " + P(head, 1));
-            return SetInstruction(P(head, 1), P(head, 2), Arg(a, 0), Arg(a, 1), "", P(head, 3), P(head, 4), Rows(a, 4), P(more, 5));
+            return SetInstruction(P(head, 1), P(head, 2), Arg(a, 0), Arg(a, 1), "", P(head, 3), P(head, 4), Rows(a, 4), P(more, 5), P(more, 2));
         }
 
         private List<string> Sign(string types, object[] a)

@@ -45,6 +45,16 @@ namespace MSC.VC.Common.VueCentric
     public class UserContext
     {
         public int Handle { get { return Context.Number(Context.Current("user")); } }
+
+        /// <summary>The user's name (the [user] record's name).</summary>
+        public string Name
+        {
+            get
+            {
+                var user = RpcServer.Current.Data.Find("user", "ien", Context.Current("user"));
+                return user == null ? "" : user["name"];
+            }
+        }
     }
 
     public class SiteContext
@@ -57,6 +67,16 @@ namespace MSC.VC.Common.VueCentric
         public int Handle { get { return Context.Number(Context.Current("visit")); } }
 
         public int Location { get { return Context.Number(Context.Current("location")); } }
+
+        /// <summary>The name of the location (its [location] record's name).</summary>
+        public string LocationName
+        {
+            get
+            {
+                var location = RpcServer.Current.Data.Find("location", "ien", Context.Current("location"));
+                return location == null ? "" : location["name"];
+            }
+        }
 
         /// <summary>The visit's identity for the server: "location;FM date;service category".</summary>
         public string VisitStr

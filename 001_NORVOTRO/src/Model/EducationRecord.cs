@@ -15,6 +15,8 @@ namespace NORVOTRO.Model
         public string Description { get; set; }
         public string EducationType { get; set; }
         public string Topic { get; set; }
+        /// <summary>The topic as a reader writes it: "DISEASE PROCESS" is "Disease Process".</summary>
+        public string NormalizedTopic { get { return System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(Topic.ToLower()); } }
         public string EdMneumonic { get; set; }
         public string ComprehensionLevel { get; set; }
         public string ReadinessToLearn { get; set; }

@@ -17,10 +17,14 @@ namespace NORVOTRO.Model
         /// <summary>The server's type code: G for a goal note, C for a care plan.</summary>
         public string TypeCh { get { return IType == InstructionType.GoalNote ? "G" : "C"; } }
         public DateTime Event { get; set; }
+        public DateTime EnteredDate { get; set; }
+        public long EnteredByIEN { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
         /// <summary>The author's name.</summary>
         public string Author { get; set; }
         public DateTime SignedDate { get; set; }
+        /// <summary>A signed instruction is replaced, not changed.</summary>
+        public bool IsSigned { get; set; }
 
         /// <summary>A copy with a text of its own.</summary>
         public PlanningInstruction Clone()

@@ -7,5 +7,6 @@ namespace NORVOTRO.Model
         /// <summary>The visit's identity for the server: "location;FM date;service category".</summary>
         public string VisitStr { get; set; }
         public StringId Provider { get; set; }
+        public System.DateTime ResolvedVisitDate { get; set; }
     }
 }

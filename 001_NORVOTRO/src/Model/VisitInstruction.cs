@@ -23,6 +23,12 @@ namespace NORVOTRO.Model
         public long PatientIEN { get; set; }
         public long ProviderIEN { get; set; }
         public DateTime EnteredDate { get; set; }
+        public DateTime VisitDate { get; set; }
+        public string Facility { get; set; }
+        public string Location { get; set; }
+        /// <summary>The author's name.</summary>
+        public string ProviderName { get; set; }
+        public bool IsSelected { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
 
         /// <summary>A copy with a text of its own.</summary>

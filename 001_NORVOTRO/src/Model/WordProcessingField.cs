@@ -9,6 +9,12 @@ namespace NORVOTRO.Model
     {
         public string Value { get; set; } = "";
 
+        /// <summary>Adds a line at the end of the text.</summary>
+        public void AddRow(string row)
+        {
+            Value = Value.Length == 0 ? row : Value + "\r\n" + row;
+        }
+
         public string[] GetRows()
         {
             return Value.Split(new[] { "\r\n" }, StringSplitOptions.None);

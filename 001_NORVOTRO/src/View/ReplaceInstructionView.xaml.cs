@@ -77,12 +77,12 @@ namespace NORVOTRO.View
             {
                 try
                 {
-                    // The parameter is the whole template plus "^" and the first two characters of
-                    // the menu name. The header shows piece 2 of the template, split on "^".
+                    // The parameter is the whole template plus "^" and the note group of the cell
+                    // (GN, CP or VI). The header shows piece 2 of the template, split on "^".
                     MenuItem item = new MenuItem
                         {
                             DataContext = this._vm,
-                            CommandParameter = t + "^" + contextMenu.Name.Substring(0, 2),
+                            CommandParameter = t + "^" + this._vm.NoteGroup,
                             Header = NORVOTRO.Util.StringExtensions.Piece(t, "^", 2),
                             Icon = new Image { Source = new BitmapImage(new Uri(@"../Images/List.ico", UriKind.Relative)), Width = 15, Height = 25 },
                             Command = this._vm.TemplateSelectionCommand

@@ -17,10 +17,10 @@ namespace NORVOTRO.ViewModel
 {
     public class CVGViewModel : BaseViewModel, ICloseCommandProvider, ISaveCommandProvider
     {
-        private readonly string _savedVI;
-        private readonly string _savedOB;
-        private readonly string _savedCP;
-        private readonly string _savedGN;
+        private string _savedVI;
+        private string _savedOB;
+        private string _savedCP;
+        private string _savedGN;
 
         public long OldIEN { get; set; }
         public long NewIEN { get; set; }
@@ -58,7 +58,7 @@ namespace NORVOTRO.ViewModel
 
             try
             {
-                foreach (ReadinessRecord rr in Repository.ProblemRepos.ReadinessRecords)
+                foreach (ReadinessRecord rr in Model.Repository.ProblemRepos.ReadinessRecords)
                 {
                     _readinessDic.Add(rr.Term, rr.IEN);
                 }
@@ -100,7 +100,7 @@ namespace NORVOTRO.ViewModel
         {
             get
             {
-                return Repository.ProblemRepos.IsTelnoRen;
+                return Model.Repository.ProblemRepos.IsBEHPovCvg;
             }
         }
 
@@ -110,6 +110,10 @@ namespace NORVOTRO.ViewModel
             set
             {
                 _vi = value;
+                // The note the caller opens the dialog on gives the baseline in place of the
+                // constructor's empty one.
+                _savedVI = _vi.Texts.Value.Trim();
+                OriginalVisitText = _savedVI;
                 NotifyPropertyChanged("VI");
             }
         }
@@ -119,6 +123,8 @@ namespace NORVOTRO.ViewModel
             set
             {
                 _ob = value;
+                _savedOB = _ob.Texts.Value.Trim();
+                OriginalOBNoteText = _savedOB;
                 NotifyPropertyChanged("OB");
             }
         }
@@ -128,6 +134,8 @@ namespace NORVOTRO.ViewModel
             set
             {
                 _cp = value;
+                _savedCP = _cp.Texts.Value.Trim();
+                OriginalCarePlanText = _savedCP;
                 NotifyPropertyChanged("CP");
             }
         }
@@ -137,6 +145,8 @@ namespace NORVOTRO.ViewModel
             set
             {
                 _gn = value;
+                _savedGN = _gn.Texts.Value.Trim();
+                OriginalGoalNoteText = _savedGN;
                 NotifyPropertyChanged("GN");
             }
         }
@@ -262,7 +272,7 @@ namespace NORVOTRO.ViewModel
                 // selected entries.
                 if (_edSubtopics == null)
                 {
-                    _edSubtopics = Repository.ProblemRepos.GetEdSubtopics();
+                    _edSubtopics = Model.Repository.ProblemRepos.GetEdSubtopics();
 
                     foreach (EducationRecord edu in Problem.Educations)
                     {
@@ -298,7 +308,7 @@ namespace NORVOTRO.ViewModel
             {
                 if (_comprehensionLevels == null)
                 {
-                    _comprehensionLevels = Repository.ProblemRepos.GetComprehensionLevels();
+                    _comprehensionLevels = Model.Repository.ProblemRepos.GetComprehensionLevels();
                     // An empty entry is added so the comprehension level can be cleared.
                     _comprehensionLevels.Add("");
                 }
@@ -315,7 +325,7 @@ namespace NORVOTRO.ViewModel
         {
             get
             {
-                return Repository.ProblemRepos.ReadinessRecords;
+                return Model.Repository.ProblemRepos.ReadinessRecords;
             }
         }
         private bool _problemHasEducations;
@@ -433,7 +443,7 @@ namespace NORVOTRO.ViewModel
             VI.ProviderName = Context.User.Name;
             VI.PatientIEN = Context.Patient.Handle;
             VI.IsSelected = true;
-            OperationResult result = Repository.ProblemRepos.AddVisitInstruction(VI);
+            OperationResult result = Model.Repository.ProblemRepos.AddVisitInstruction(VI);
             if (result.StatusOk.HasValue && result.StatusOk.Value)
             {
                 // An IEN of 0 before the call means this was a create, and the IEN is taken from
@@ -543,7 +553,7 @@ namespace NORVOTRO.ViewModel
             OB.ProviderName = Context.User.Name;
             OB.PatientIEN = Context.Patient.Handle;
             OB.IsSelected = true;
-            OperationResult result = Repository.ProblemRepos.AddOBNote(OB);
+            OperationResult result = Model.Repository.ProblemRepos.AddOBNote(OB);
             if (result.StatusOk.HasValue && result.StatusOk.Value)
             {
                 if (OB.IEN == 0)
@@ -643,7 +653,7 @@ namespace NORVOTRO.ViewModel
             OperationResult result;
             PlanningInstruction planningInstruction = new PlanningInstruction();
             // When the problem has no goal notes yet, the original text is set to the text being
-            // saved. Otherwise it keeps the value captured at construction, which the update
+            // saved. Otherwise it keeps the value captured when GN was set, which the update
             // snapshot uses as the text to restore.
             if (PVM != null)
                 if (PVM.GoalNotes != null && PVM.GoalNotes.Count == 0)
@@ -652,7 +662,7 @@ namespace NORVOTRO.ViewModel
             {
                 // An IEN of 0 means the goal note is not stored yet. On success result.Code
                 // carries the new IEN, which later saves use to take the update path.
-                result = Repository.ProblemRepos.AddCarePlan(GN);
+                result = Model.Repository.ProblemRepos.AddCarePlan(GN);
                 if (result.StatusOk.HasValue && result.StatusOk.Value)
                 {
                     GN.IEN = result.Code;
@@ -672,7 +682,7 @@ namespace NORVOTRO.ViewModel
             }
             else if (!GN.IsSigned)
             {
-                result = Repository.ProblemRepos.AddCarePlan(GN);
+                result = Model.Repository.ProblemRepos.AddCarePlan(GN);
                 if (result.StatusOk.HasValue && result.StatusOk.Value)
                 {
                     PlanningInstruction planningInstructionRA = GN.Clone();
@@ -727,7 +737,7 @@ namespace NORVOTRO.ViewModel
                 // rollback entry.
                 OldPlanningInstruction = GN.Clone();
                 OldPlanningInstruction.Texts.Value = OriginalGoalNoteText;
-                result = Repository.ProblemRepos.ReplaceCarePlan(NewPlanningInstruction, GN.IEN);
+                result = Model.Repository.ProblemRepos.ReplaceCarePlan(NewPlanningInstruction, GN.IEN);
                 if (result.StatusOk.HasValue && result.StatusOk.Value)
                 {
                     NewPlanningInstruction.IEN = result.Code;
@@ -794,7 +804,7 @@ namespace NORVOTRO.ViewModel
                     OriginalCarePlanText = CP.Texts.Value;
             if (CP.IEN == 0)
             {
-                result = Repository.ProblemRepos.AddCarePlan(CP);
+                result = Model.Repository.ProblemRepos.AddCarePlan(CP);
                 // This is the only save that checks result for null before reading StatusOk.
                 if (result != null && result.StatusOk.HasValue && result.StatusOk.Value)
                 {
@@ -817,7 +827,7 @@ namespace NORVOTRO.ViewModel
             }
             else if (!CP.IsSigned)
             {
-                result = Repository.ProblemRepos.AddCarePlan(CP);
+                result = Model.Repository.ProblemRepos.AddCarePlan(CP);
                 if (result.StatusOk.HasValue && result.StatusOk.Value)
                 {
                     PlanningInstruction planningInstructionRA = CP.Clone();
@@ -869,7 +879,7 @@ namespace NORVOTRO.ViewModel
                 OldIEN = CP.IEN;
                 OldPlanningInstruction = CP.Clone();
                 OldPlanningInstruction.Texts.Value = OriginalCarePlanText;
-                result = Repository.ProblemRepos.ReplaceCarePlan(NewPlanningInstruction, CP.IEN);
+                result = Model.Repository.ProblemRepos.ReplaceCarePlan(NewPlanningInstruction, CP.IEN);
                 if (result.StatusOk.HasValue && result.StatusOk.Value)
                 {
                     NewPlanningInstruction.IEN = result.Code;
@@ -1160,7 +1170,7 @@ namespace NORVOTRO.ViewModel
                 // DeleteTreatment here.
                 if (treatmentRecords[i].Delete || string.IsNullOrEmpty(treatmentRecords[i].SNOMEDDesc))
                 {
-                    Repository.ProblemRepos.DeleteTreatment(treatmentRecords[i]);
+                    Model.Repository.ProblemRepos.DeleteTreatment(treatmentRecords[i]);
                     treatmentRecords.Remove(treatmentRecords[i]);
                 }
                 else
@@ -1174,7 +1184,7 @@ namespace NORVOTRO.ViewModel
             {
                 if (treatmentRecord.IsSelected && treatmentRecord.IEN == 0)
                 {
-                    Repository.ProblemRepos.AddTreatment(treatmentRecord);
+                    Model.Repository.ProblemRepos.AddTreatment(treatmentRecord);
                 }
             }
         }
@@ -1212,8 +1222,8 @@ namespace NORVOTRO.ViewModel
                             if (!string.IsNullOrEmpty(CP.Texts.Value))
                                 Signing.Enqueue(CP, 837);
                             
-                            // Compares against the trimmed texts captured in the constructor, not
-                            // the Original*Text properties, which the save methods overwrite when
+                            // Compares against the trimmed texts captured when the notes were set,
+                            // not the Original*Text properties, which the save methods overwrite when
                             // a list is empty. If nothing differs, the dialog closes without a
                             // signing review.
                             if (((VI.Texts.Value.Trim() != _savedVI) || (OB.Texts.Value.Trim() != _savedOB) || 

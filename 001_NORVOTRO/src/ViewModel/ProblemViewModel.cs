@@ -18,6 +18,7 @@ namespace NORVOTRO.ViewModel
         private const int MaxInstructions = 5;
 
         private bool _localIsPOV;
+        private string _povProviderText;
         private EpisodicityResolution _episodicityResolution;
 
         public MainViewModel MVM { get; set; }
@@ -25,7 +26,15 @@ namespace NORVOTRO.ViewModel
         /// <summary>The POV of this problem that the dialog works on: a new one until ResetActivePOV.</summary>
         public POVRecord ActivePOV { get; set; } = new POVRecord("");
         public HealingRecord SelectedFractureHealing { get; set; }
-        public string POVProviderText { get; set; }
+        public string POVProviderText
+        {
+            get { return _povProviderText; }
+            set
+            {
+                _povProviderText = value;
+                NotifyPropertyChanged("POVProviderText");
+            }
+        }
         public bool IsPrimaryPOV { get; set; }
 
         public string ProviderText { get { return Problem.ProviderText; } set { Problem.ProviderText = value; } }
@@ -143,6 +152,8 @@ namespace NORVOTRO.ViewModel
         public IList<PlanningInstruction> CarePlans { get; private set; } = new List<PlanningInstruction>();
         public IList<VisitInstruction> VisitInstructions { get; private set; } = new List<VisitInstruction>();
         public IList<VisitInstruction> OBNotes { get; private set; } = new List<VisitInstruction>();
+        /// <summary>Where the dialogs register their writes, so that the POV dialog's Cancel can undo them.</summary>
+        public RPCChangeManager ChangeManager { get; set; }
         public PlanningInstruction SelectedGoalNote { get; set; }
         public PlanningInstruction SelectedCarePlan { get; set; }
         public VisitInstruction SelectedVisitInstruction { get; set; }
@@ -193,6 +204,7 @@ namespace NORVOTRO.ViewModel
                         ProblemIEN = Problem.IEN,
                         Event = DateFunctions.FMDateStrToDateTime(row.Piece("^", 3)),
                         ProviderIEN = row.Piece("^", 4).ToLongDef(0),
+                        IsSigned = row.Piece("^", 6) == "1",
                         Texts = text
                     };
                     (type == "G" ? GoalNotes : CarePlans).Add(plan);
