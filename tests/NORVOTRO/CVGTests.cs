@@ -101,7 +101,6 @@ namespace Tests.NORVOTRO
                 Assert.True(menu.ExecuteSignCommand.CanExecute(null));
                 menu.ExecuteSignCommand.Execute(null);
                 Assert.Equal("Review / Sign: Sign these items?\r\n\r\nCVG Goal Note: Walk daily", Shown.Last());
-                Assert.True(_knee.ProviderInfo.InUnitGoalNotes[0].IsSigned);
                 _knee.SelectedGoalNote = _knee.GoalNotes[0];
             }
             Call(menu, "Replace", "Walk twice daily");

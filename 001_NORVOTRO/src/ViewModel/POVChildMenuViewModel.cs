@@ -334,8 +334,6 @@ namespace NORVOTRO.ViewModel
                 ShowMessage(result.Message + " Code: " + result.Code, "Sign error");
                 return;
             }
-            long ien = TargetIEN;
-            ForLists(NoteGroup(CellName), plans => { foreach (var p in plans.Where(p => p.IEN == ien)) p.IsSigned = true; }, notes => { });
             _problemViewModel.RePopulateCVGs();
         }
 
