@@ -20,6 +20,15 @@ namespace Example
             Application.EnableVisualStyles();
             switch (part)
             {
+                case "pick-list":
+                {
+                    // The shell's part: its session holds the data file's patient and visit; it creates
+                    // the component and hosts it on a form.
+                    var form = new Form { Text = "Prenatal Pick List", Size = new System.Drawing.Size(800, 360) };
+                    form.Controls.Add(new GARRALIN.PN.EHR.PrenatalPickList.PrenatalPickListComponent { Dock = DockStyle.Fill });
+                    Application.Run(form);
+                    return 0;
+                }
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;

@@ -28,8 +28,15 @@ namespace Tests
                 var top = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
                 if (top == null || top == last || queue.Count == 0) return;
                 last = top;
-                try { queue.Dequeue()(top); }
-                catch (Exception ex) { failure = ex; timer.Stop(); CloseAll(); }
+                var step = queue.Dequeue();
+                // Run from the message queue, not inside the tick: a step that opens a modal window
+                // then leaves the timer free to drive that window (Mono's timer does not tick again
+                // while its Tick handler runs).
+                top.BeginInvoke((Action)(() =>
+                {
+                    try { step(top); }
+                    catch (Exception ex) { failure = ex; timer.Stop(); CloseAll(); }
+                }));
             };
             timer.Start();
             DialogResult result;

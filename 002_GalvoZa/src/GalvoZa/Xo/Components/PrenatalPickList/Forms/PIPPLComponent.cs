@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using GalvoZa.BMXNet;
 using GalvoZa.BMXNet.Model;
 using GalvoZa.BMXNet.WinForm;
+using Infragistics.Win;
 using Infragistics.Win.UltraWinListView;
 
 namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
@@ -696,24 +697,21 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             //Add or Delete Problem from PIPPL
             Cursor.Current = Cursors.WaitCursor;
 
-            // When the visit is only a stub, Create() is tried. The handler then returns without
-            // sending any add or delete request.
+            // When the visit is only a stub, Create() is tried first. If it fails, the handler
+            // returns without sending any add or delete request.
             if (this.Context.Visit != null && this.Context.Visit.IsStub)
             {
                 if (!this.Context.Visit.Create())
                 {
                     MessageBox.Show(this, "Unable to establish visit.", "PIPPL - Add to PIP");
                     this.ulvPickList.ItemCheckStateChanging -= new ItemCheckStateChangingEventHandler(this.ulvPickList_ItemCheckStateChanging);
-                    // Setting NewValue back to Checked undoes the untick, so the item still shows
-                    // as on the PIP.
-                    e.NewValue = CheckState.Checked;
+                    // Setting NewValue back undoes the tick or the untick, so the item still shows
+                    // as it was.
+                    e.NewValue = e.NewValue == CheckState.Unchecked ? CheckState.Checked : CheckState.Unchecked;
                     this.ulvPickList.ItemCheckStateChanging += new ItemCheckStateChangingEventHandler(this.ulvPickList_ItemCheckStateChanging);
 
                     return;
                 }
-
-                Cursor.Current = Cursors.Default;
-                return;
             }
 
             if (e.NewValue == CheckState.Unchecked)

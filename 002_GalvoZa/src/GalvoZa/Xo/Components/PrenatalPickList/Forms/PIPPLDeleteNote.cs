@@ -158,8 +158,8 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
                 this.btnSave.Enabled = this.tbOther.TextLength > 0;
                 this.lblOtherLength.Visible = true;
                 this.tbOther.Visible = true;
-                // With MaxLength 160 and 40 characters typed, this shows "120 chararcters left".
-                this.lblOtherLength.Text = (this.tbOther.MaxLength - this.tbOther.TextLength).ToString() + " chararcters left";
+                // With MaxLength 160 and 40 characters typed, this shows "120 characters left".
+                this.lblOtherLength.Text = (this.tbOther.MaxLength - this.tbOther.TextLength).ToString() + " characters left";
             }
             else
             {
@@ -175,7 +175,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             else
                 this.btnSave.Enabled = false;
 
-            this.lblOtherLength.Text = (this.tbOther.MaxLength - this.tbOther.TextLength).ToString() +  " chararcters left";
+            this.lblOtherLength.Text = (this.tbOther.MaxLength - this.tbOther.TextLength).ToString() +  " characters left";
         }
 
         /// <summary>

@@ -1,0 +1,220 @@
+// Stand-in for the back-end server's prenatal pick-list RPCs (BJPN ...), which 002's
+// PrenatalPickListComponent sends through the broker's table requests. The data it answers from:
+//   [patient]    can edit (0-6, default 0), view only reason, definitive edd, prlist edd (yyyy-MM-dd)
+//   [visit]      locked = 1 when another user has the visit open
+//   [pick list]  ien, name, entry (one line per pick-list entry ien)
+//   [pick entry] ien, concept, term, full name, frequency, disabled = Y
+//   [problem]    ien, patient, concept, term: the patient's problem list; on the PIP, pip = A (active)
+//                or I (inactive), with the visit and pick list it was added from; care data = Y when
+//                care planning or visit data rest on it (it may not be deleted); a soft-deleted one
+//                keeps deleted = <reason D/E/O> and other reason.
+using System;
+using System.Data;
+using System.Globalization;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Stubs.Server
+{
+    public partial class RpcServer
+    {
+        [Rpc("BJPN CAN EDIT PIP")]
+        private DataTable BjpnCanEditPip(string p)
+        {
+            Record patient = PipPatient(p);
+            string canEdit = patient["can edit"] == "" ? "0" : patient["can edit"];
+            return MakeTable(new[] { "CAN_EDIT", "VIEW_ONLY_REASON" }, new[] { new object[] { canEdit, patient["view only reason"] } });
+        }
+
+        [Rpc("BJPN VISIT LOCK CHK")]
+        private DataTable BjpnVisitLockChk(string p)
+        {
+            Record visit = Data.Find("visit", "ien", p);
+            if (visit == null)
+                throw new Exception("Visit " + p + " not found.");
+            return MakeTable(new[] { "VISIT_LOCKED" }, new[] { new object[] { visit["locked"] == "1" ? "1" : "0" } });
+        }
+
+        /// <summary>The patient's definitive and pick-list EDDs, typed DateTime (DBNull when not set).</summary>
+        [Rpc("BJPN GET PRLIST HDR")]
+        private DataTable BjpnGetPrlistHdr(string p)
+        {
+            Record patient = PipPatient(p);
+            var t = new DataTable();
+            t.Columns.Add("DEFINITIVE_EDD", typeof(DateTime));
+            t.Columns.Add("PRLIST_EDD", typeof(DateTime));
+            t.Rows.Add(Edd(patient["definitive edd"]), Edd(patient["prlist edd"]));
+            return t;
+        }
+
+        [Rpc("BJPN GET PICK LISTS")]
+        private DataTable BjpnGetPickLists(string p)
+        {
+            return MakeTable(new[] { "PICK_LISTS", "HIDDEN_PLIEN" },
+                Data.Of("pick list").Select(l => new object[] { l["name"], l["ien"] }));
+        }
+
+        /// <summary>"plIen^patIen": the entries of the pick list (all entries when plIen is empty), each with PIP = Y when on the patient's PIP.</summary>
+        [Rpc("BJPN GET PICK LIST")]
+        private DataTable BjpnGetPickList(string p)
+        {
+            string[] a = p.Split('^');
+            var entries = a[0] == "" ? Data.Of("pick entry")
+                : PipList(a[0]).All("entry").Select(ien => Data.Find("pick entry", "ien", ien)).Where(e => e != null);
+            var t = MakeTable(new[] { "HIDDEN_PKIEN", "SNOMED_TERM", "PIP", "DISABLE", "FULL_NAME" }, new object[0][]);
+            t.Columns.Add("FREQ", typeof(int));
+            foreach (Record e in entries)
+            {
+                int freq;
+                int.TryParse(e["frequency"], out freq);
+                t.Rows.Add(e["ien"], e["term"], PipProblem(a[1], e) != null ? "Y" : "N", e["disabled"] == "Y" ? "Y" : "N", e["full name"], freq);
+            }
+            return t;
+        }
+
+        /// <summary>"patIen^^visitIen^pkIen": RESULT 2 when the entry's concept is on the patient's PIP, 1 when on the problem list, else 0.</summary>
+        [Rpc("BJPN CHECK FOR PROBLEM")]
+        private DataTable BjpnCheckForProblem(string p)
+        {
+            string[] a = p.Split('^');
+            Record entry = PipEntry(a[3]);
+            Record problem = PipProblem(a[0], entry) ?? Problems(a[0], entry).FirstOrDefault();
+            string result = problem == null ? "0" : problem["pip"] != "" ? "2" : "1";
+            return MakeTable(new[] { "RESULT", "PRBIEN", "DESC_TERM" },
+                new[] { new object[] { result, problem == null ? "" : problem["ien"], problem == null ? "" : problem["term"] } });
+        }
+
+        /// <summary>"visitIen^pkIen^prbIen^plIen": puts the problem (a new one when prbIen is empty) on the visit's patient's PIP.</summary>
+        [Rpc("BJPN SET PROB TO PIP")]
+        private DataTable BjpnSetProbToPip(string p)
+        {
+            string[] a = p.Split('^');
+            string error;
+            Record visit = EditableVisit(a[0], out error);
+            if (visit == null)
+                return PipResult(error);
+            Record entry = PipEntry(a[1]);
+            Record problem = a[2] == "" ? null : Problems(visit["patient"], entry).FirstOrDefault(r => r["ien"] == a[2]);
+            if (a[2] != "" && problem == null)
+                return PipResult("Problem " + a[2] + " is not on the patient's problem list.");
+            if (problem == null)
+            {
+                problem = Data.Add("problem");
+                problem["ien"] = Data.NextId("problem").ToString();
+                problem["patient"] = visit["patient"];
+                problem["concept"] = entry["concept"];
+                problem["term"] = entry["term"];
+            }
+            problem["pip"] = "A";
+            problem["visit"] = visit["ien"];
+            problem["pick list"] = a[3];
+            return PipResult("");
+        }
+
+        /// <summary>"pkIen^patIen": whether the entry's PIP problem may be deleted, and its PIP status; no row when it is not on the PIP.</summary>
+        [Rpc("BJPN CAN DELETE")]
+        private DataTable BjpnCanDelete(string p)
+        {
+            string[] a = p.Split('^');
+            Record problem = PipProblem(a[1], PipEntry(a[0]));
+            var rows = problem == null ? new object[0][]
+                : new[] { new object[] { problem["care data"] == "Y" ? "N" : "Y", problem["pip"] } };
+            return MakeTable(new[] { "CAN_DELETE", "PIP_STATUS" }, rows);
+        }
+
+        /// <summary>"visitIen^pkIen^reason^otherReason^soft": deletes the entry's problem from the problem list and the PIP, kept marked when soft ("1").</summary>
+        [Rpc("BJPN PICK LIST PRB DELETE")]
+        private DataTable BjpnPickListPrbDelete(string p)
+        {
+            string[] a = p.Split('^');
+            string error;
+            Record visit = EditableVisit(a[0], out error);
+            if (visit == null)
+                return PipResult(error);
+            Record problem = PipProblem(visit["patient"], PipEntry(a[1]));
+            if (problem == null)
+                return PipResult("The problem is not on the PIP.");
+            if (problem["care data"] == "Y")
+                return PipResult("The problem has care planning or visit data and may not be deleted.");
+            if (a[4] == "1")
+            {
+                problem["pip"] = null;
+                problem["deleted"] = a[2];
+                problem["other reason"] = a[3];
+            }
+            else
+                Data.Remove(problem);
+            return PipResult("");
+        }
+
+        /// <summary>"pkIen^patIen": makes the entry's PIP problem inactive, or active again.</summary>
+        [Rpc("BJPN PICK LIST TOGGLE STATUS")]
+        private DataTable BjpnPickListToggleStatus(string p)
+        {
+            string[] a = p.Split('^');
+            Record problem = PipProblem(a[1], PipEntry(a[0]));
+            if (problem == null)
+                return PipResult("The problem is not on the PIP.");
+            problem["pip"] = problem["pip"] == "A" ? "I" : "A";
+            return PipResult("");
+        }
+
+        private Record PipPatient(string ien)
+        {
+            Record patient = Data.Find("patient", "ien", ien);
+            if (patient == null)
+                throw new Exception("Patient " + ien + " not found.");
+            return patient;
+        }
+
+        private Record PipList(string ien)
+        {
+            Record list = Data.Find("pick list", "ien", ien);
+            if (list == null)
+                throw new Exception("Pick list " + ien + " not found.");
+            return list;
+        }
+
+        private Record PipEntry(string ien)
+        {
+            Record entry = Data.Find("pick entry", "ien", ien);
+            if (entry == null)
+                throw new Exception("Pick list entry " + ien + " not found.");
+            return entry;
+        }
+
+        /// <summary>The patient's problems (not deleted) with the entry's concept.</summary>
+        private IEnumerable<Record> Problems(string patient, Record entry)
+        {
+            return Data.Of("problem").Where(r => r["patient"] == patient && r["deleted"] == "" && r["concept"] == entry["concept"]);
+        }
+
+        /// <summary>The patient's problem on the PIP (active or inactive) for the entry's concept, or null.</summary>
+        private Record PipProblem(string patient, Record entry)
+        {
+            return Problems(patient, entry).FirstOrDefault(r => r["pip"] != "");
+        }
+
+        /// <summary>The visit, when it exists and no other user has it locked; else null and why.</summary>
+        private Record EditableVisit(string ien, out string error)
+        {
+            Record visit = Data.Find("visit", "ien", ien);
+            error = visit == null ? "Visit " + ien + " not found."
+                : visit["locked"] == "1" ? "The visit is locked by another user." : null;
+            return error == null ? visit : null;
+        }
+
+        /// <summary>The one-row RESULT reply: 1, or -1 with the error message.</summary>
+        private static DataTable PipResult(string error)
+        {
+            return MakeTable(new[] { "RESULT", "ERROR_MESSAGE" }, new[] { new object[] { error == "" ? "1" : "-1", error } });
+        }
+
+        private static object Edd(string date)
+        {
+            if (date == "")
+                return DBNull.Value;
+            return DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+        }
+    }
+}
