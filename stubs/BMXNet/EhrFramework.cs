@@ -1,6 +1,7 @@
 // Stand-in for the RPC broker client library's EHR framework (GalvoZa.BMXNet.EHR): it joins a
-// component that the shell hosts to the shell's session (the current context and events) and to the
-// server (a remote session on the server stand-in), and hands both sessions to the component's controls.
+// component that the shell hosts to the shell's session (the current context and its events) and to
+// the server (a remote session on the server stand-in), and hands both sessions to the component's
+// controls.
 using GalvoZa.BMXNet.Model;
 using GalvoZa.BMXNet.WinForm;
 
@@ -21,22 +22,23 @@ namespace GalvoZa.BMXNet.EHR
     {
         private IEhrEvents _events;
 
-        private EhrFramework(CIA_CSS.CSS_Session session, IEhrEvents events)
+        private EhrFramework(MSC.VC.Common.VueCentric.Session session, IEhrEvents events, CIA_CSS.ICSS_SessionEvents sessionEvents)
         {
             _events = events;
             RemoteSession = new RemoteSession();
-            LocalSession = new LocalSession(new Context(session), new BMX.EventServices());
+            LocalSession = new LocalSession(new Context(), new BMX.EventServices(session, sessionEvents));
             _events.ContextChanged += Component_ContextChanged;
         }
 
         /// <summary>
-        /// A framework for the shell's session and a component of it: the component's context
-        /// changes become the local session's Context.Changed. The shell delivers its session events
-        /// to the component itself (sessionEvents), which passes them to IncomingEventCallback.
+        /// A framework for the shell's session and a component of it: the context changes the
+        /// component passes on become the local session's Context.Changed, and the topics subscribed
+        /// through the local session reach the component's sessionEvents, which passes them to
+        /// IncomingEventCallback.
         /// </summary>
-        public static EhrFramework On(CIA_CSS.CSS_Session session, IEhrEvents events, CIA_CSS.ICSS_SessionEvents sessionEvents)
+        public static EhrFramework On(MSC.VC.Common.VueCentric.Session session, IEhrEvents events, CIA_CSS.ICSS_SessionEvents sessionEvents)
         {
-            return new EhrFramework(session, events);
+            return new EhrFramework(session, events, sessionEvents);
         }
 
         public LocalSession LocalSession { get; private set; }
@@ -58,12 +60,13 @@ namespace GalvoZa.BMXNet.EHR
             LocalSession.EventServices.Raise(anEvent);
         }
 
-        /// <summary>Leaves the component: its context changes no longer reach the session, and the remote session ends.</summary>
+        /// <summary>Leaves the component: no context change or shell event reaches it any more, and the remote session ends.</summary>
         public void Close()
         {
             if (_events != null)
                 _events.ContextChanged -= Component_ContextChanged;
             _events = null;
+            LocalSession.EventServices.UnsubscribeAll();
             RemoteSession.Close();
         }
 

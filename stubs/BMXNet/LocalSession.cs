@@ -3,6 +3,7 @@
 // its event services, and the interfaces by which a control takes the sessions it is handed.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using GalvoZa.BMXNet.Model;
 
 namespace GalvoZa.BMXNet
@@ -24,12 +25,21 @@ namespace GalvoZa.BMXNet
 namespace BMX
 {
     /// <summary>
-    /// The shell's events as a local session passes them on: an event whose name was subscribed to
-    /// (for example "PCC.101.PIP") raises ApplicationEvent, and the shell's "REFRESH" raises RefreshRequested.
+    /// The shell's events as a local session passes them on: a subscribed topic (for example
+    /// "PCC.101.PIP") is subscribed to at the shell's session for the component, and when the shell
+    /// sends it, raises ApplicationEvent; the shell's "REFRESH" raises RefreshRequested.
     /// </summary>
     public class EventServices
     {
-        private readonly HashSet<string> _topics = new HashSet<string>();
+        private readonly MSC.VC.Common.VueCentric.Session _session;
+        private readonly CIA_CSS.ICSS_SessionEvents _component;
+        private readonly List<string> _topics = new List<string>();
+
+        public EventServices(MSC.VC.Common.VueCentric.Session session, CIA_CSS.ICSS_SessionEvents component)
+        {
+            _session = session;
+            _component = component;
+        }
 
         public event EventHandler RefreshRequested;
         public event EventHandler<LocalEventArgs> ApplicationEvent;
@@ -37,19 +47,28 @@ namespace BMX
         public void Subscribe(string topic)
         {
             _topics.Add(topic);
+            _session.EventSubscribe(topic, _component);
         }
 
         public void Unsubscribe(string topic)
         {
             _topics.Remove(topic);
+            _session.EventUnsubscribe(topic, _component);
         }
 
-        /// <summary>Passes on one event of the shell.</summary>
-        public void Raise(string anEvent)
+        /// <summary>Drops every subscription (the component is leaving the shell).</summary>
+        internal void UnsubscribeAll()
+        {
+            foreach (string topic in _topics.ToArray())
+                Unsubscribe(topic);
+        }
+
+        /// <summary>Passes on one event that the shell sent to the component.</summary>
+        internal void Raise(string anEvent)
         {
             if (anEvent == "REFRESH" && RefreshRequested != null)
                 RefreshRequested(this, EventArgs.Empty);
-            else if (_topics.Contains(anEvent) && ApplicationEvent != null)
+            else if (_topics.Any(t => anEvent.StartsWith(t)) && ApplicationEvent != null)
                 ApplicationEvent(this, new LocalEventArgs());
         }
     }

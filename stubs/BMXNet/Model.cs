@@ -1,23 +1,16 @@
 // Stand-in for the RPC broker client library's model (GalvoZa.BMXNet.Model): the EHR context, that is
-// the shell session's current patient and visit as the server stand-in's data holds them, and the
-// arguments of the events that tell of its changes.
+// the shell's current patient and visit ([session] patient and visit) as the server stand-in's data
+// holds them, and the arguments of the events that tell of its changes.
 using System;
-using System.Globalization;
-using CIA_CSS;
+using MSC.VC.Common;
 using Stubs.Server;
+using Shell = MSC.VC.Common.VueCentric.Context;
 
 namespace GalvoZa.BMXNet.Model
 {
-    /// <summary>The current patient and visit of the shell's session, read anew on each access.</summary>
+    /// <summary>The shell's current patient and visit, read anew on each access.</summary>
     public class Context
     {
-        private readonly CSS_Session _session;
-
-        public Context(CSS_Session session)
-        {
-            _session = session;
-        }
-
         /// <summary>The patient or the visit has changed (raised by the framework when the shell commits a change).</summary>
         public event EventHandler<ContextChangedArgs> Changed;
 
@@ -42,7 +35,7 @@ namespace GalvoZa.BMXNet.Model
         {
             get
             {
-                Record record = _session.Data.Find("patient", "ien", _session.Record["patient"]);
+                Record record = RpcServer.Current.Data.Find("patient", "ien", Shell.Current("patient"));
                 return record == null ? null : new Patient(record);
             }
         }
@@ -52,8 +45,8 @@ namespace GalvoZa.BMXNet.Model
         {
             get
             {
-                string ien = _session.Record["visit"];
-                return ien == "" ? null : new Visit(_session, ien);
+                string ien = Shell.Current("visit");
+                return ien == "" ? null : new Visit(ien);
             }
         }
     }
@@ -80,11 +73,8 @@ namespace GalvoZa.BMXNet.Model
 
     public class Visit
     {
-        private readonly CSS_Session _session;
-
-        internal Visit(CSS_Session session, string ien)
+        internal Visit(string ien)
         {
-            _session = session;
             Ien = ien;
         }
 
@@ -93,27 +83,25 @@ namespace GalvoZa.BMXNet.Model
         /// <summary>A visit the shell holds but the server has no record of yet.</summary>
         public bool IsStub
         {
-            get { return _session.Data.Find("visit", "ien", Ien) == null; }
+            get { return RpcServer.Current.Data.Find("visit", "ien", Ien) == null; }
         }
 
         /// <summary>
-        /// Makes a stub visit real: adds its [visit] record for the session's patient, location and
-        /// user, dated now. Fails (false) when the session has no location to create it at.
+        /// Makes a stub visit real: adds its [visit] record for the shell's patient, location and
+        /// user, dated now. Fails (false) when the shell has no location to create it at.
         /// </summary>
         public bool Create()
         {
             if (!IsStub)
                 return true;
-            Record session = _session.Record;
-            if (session["location"] == "")
+            if (Shell.Current("location") == "")
                 return false;
-            DateTime now = DateTime.Now;
-            Record visit = _session.Data.Add("visit");
+            Record visit = RpcServer.Current.Data.Add("visit");
             visit["ien"] = Ien;
-            visit["patient"] = session["patient"];
-            visit["date"] = (now.Year - 1700).ToString(CultureInfo.InvariantCulture) + now.ToString("MMdd.HHmm", CultureInfo.InvariantCulture);
-            visit["location"] = session["location"];
-            visit["provider"] = session["user"];
+            visit["patient"] = Shell.Current("patient");
+            visit["date"] = DateFunctions.DateToFMDateStr(DateTime.Now);
+            visit["location"] = Shell.Current("location");
+            visit["provider"] = Shell.Current("user");
             return true;
         }
     }

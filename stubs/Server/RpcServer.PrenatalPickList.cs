@@ -3,11 +3,12 @@
 //   [patient]    can edit (0-6, default 0), view only reason, definitive edd, prlist edd (yyyy-MM-dd)
 //   [visit]      locked = 1 when another user has the visit open
 //   [pick list]  ien, name, entry (one line per pick-list entry ien)
-//   [pick entry] ien, concept, term, full name, frequency, disabled = Y
-//   [problem]    ien, patient, concept, term: the patient's problem list; on the PIP, pip = A (active)
-//                or I (inactive), with the visit and pick list it was added from; care data = Y when
-//                care planning or visit data rest on it (it may not be deleted); a soft-deleted one
-//                keeps deleted = <reason D/E/O> and other reason.
+//   [pick entry] ien, conceptid, term, full name, frequency, disabled = Y
+//   [problem]    the patient's problem list, as in RpcServer.ProblemList.cs (ien, patient, id, text,
+//                conceptid, status, visit); on the PIP: pip = A (active) or I (inactive), with the
+//                pick list it was added from; care data = Y when care planning or visit data rest on
+//                it (it may not be deleted). A soft delete leaves status = D, delete reason (D/E/O)
+//                and other reason.
 using System;
 using System.Data;
 using System.Globalization;
@@ -29,7 +30,7 @@ namespace Stubs.Server
         [Rpc("BJPN VISIT LOCK CHK")]
         private DataTable BjpnVisitLockChk(string p)
         {
-            Record visit = Data.Find("visit", "ien", p);
+            Record visit = Find("visit", p);
             if (visit == null)
                 throw new Exception("Visit " + p + " not found.");
             return MakeTable(new[] { "VISIT_LOCKED" }, new[] { new object[] { visit["locked"] == "1" ? "1" : "0" } });
@@ -60,7 +61,7 @@ namespace Stubs.Server
         {
             string[] a = p.Split('^');
             var entries = a[0] == "" ? Data.Of("pick entry")
-                : PipList(a[0]).All("entry").Select(ien => Data.Find("pick entry", "ien", ien)).Where(e => e != null);
+                : PipList(a[0]).All("entry").Select(ien => Find("pick entry", ien)).Where(e => e != null);
             var t = MakeTable(new[] { "HIDDEN_PKIEN", "SNOMED_TERM", "PIP", "DISABLE", "FULL_NAME" }, new object[0][]);
             t.Columns.Add("FREQ", typeof(int));
             foreach (Record e in entries)
@@ -81,7 +82,7 @@ namespace Stubs.Server
             Record problem = PipProblem(a[0], entry) ?? Problems(a[0], entry).FirstOrDefault();
             string result = problem == null ? "0" : problem["pip"] != "" ? "2" : "1";
             return MakeTable(new[] { "RESULT", "PRBIEN", "DESC_TERM" },
-                new[] { new object[] { result, problem == null ? "" : problem["ien"], problem == null ? "" : problem["term"] } });
+                new[] { new object[] { result, problem == null ? "" : problem["ien"], problem == null ? "" : problem["text"] } });
         }
 
         /// <summary>"visitIen^pkIen^prbIen^plIen": puts the problem (a new one when prbIen is empty) on the visit's patient's PIP.</summary>
@@ -99,11 +100,12 @@ namespace Stubs.Server
                 return PipResult("Problem " + a[2] + " is not on the patient's problem list.");
             if (problem == null)
             {
-                problem = Data.Add("problem");
-                problem["ien"] = Data.NextId("problem").ToString();
+                problem = New("problem");
                 problem["patient"] = visit["patient"];
-                problem["concept"] = entry["concept"];
-                problem["term"] = entry["term"];
+                problem["id"] = NextProblemId(new object[] { visit["patient"] })[0];
+                problem["text"] = entry["term"];
+                problem["conceptid"] = entry["conceptid"];
+                problem["status"] = "A";
             }
             problem["pip"] = "A";
             problem["visit"] = visit["ien"];
@@ -139,7 +141,8 @@ namespace Stubs.Server
             if (a[4] == "1")
             {
                 problem["pip"] = null;
-                problem["deleted"] = a[2];
+                problem["status"] = "D";
+                problem["delete reason"] = a[2];
                 problem["other reason"] = a[3];
             }
             else
@@ -161,7 +164,7 @@ namespace Stubs.Server
 
         private Record PipPatient(string ien)
         {
-            Record patient = Data.Find("patient", "ien", ien);
+            Record patient = Find("patient", ien);
             if (patient == null)
                 throw new Exception("Patient " + ien + " not found.");
             return patient;
@@ -169,7 +172,7 @@ namespace Stubs.Server
 
         private Record PipList(string ien)
         {
-            Record list = Data.Find("pick list", "ien", ien);
+            Record list = Find("pick list", ien);
             if (list == null)
                 throw new Exception("Pick list " + ien + " not found.");
             return list;
@@ -177,7 +180,7 @@ namespace Stubs.Server
 
         private Record PipEntry(string ien)
         {
-            Record entry = Data.Find("pick entry", "ien", ien);
+            Record entry = Find("pick entry", ien);
             if (entry == null)
                 throw new Exception("Pick list entry " + ien + " not found.");
             return entry;
@@ -186,7 +189,7 @@ namespace Stubs.Server
         /// <summary>The patient's problems (not deleted) with the entry's concept.</summary>
         private IEnumerable<Record> Problems(string patient, Record entry)
         {
-            return Data.Of("problem").Where(r => r["patient"] == patient && r["deleted"] == "" && r["concept"] == entry["concept"]);
+            return Data.Of("problem").Where(r => r["patient"] == patient && r["status"] != "D" && r["conceptid"] == entry["conceptid"]);
         }
 
         /// <summary>The patient's problem on the PIP (active or inactive) for the entry's concept, or null.</summary>
@@ -198,7 +201,7 @@ namespace Stubs.Server
         /// <summary>The visit, when it exists and no other user has it locked; else null and why.</summary>
         private Record EditableVisit(string ien, out string error)
         {
-            Record visit = Data.Find("visit", "ien", ien);
+            Record visit = Find("visit", ien);
             error = visit == null ? "Visit " + ien + " not found."
                 : visit["locked"] == "1" ? "The visit is locked by another user." : null;
             return error == null ? visit : null;

@@ -1,35 +1,15 @@
 // Stand-in for the EHR desktop shell's COM server (CIA_CSS.CSS_Server) and the patient and encounter
 // events it sends to the components it hosts (CSS_Patient, CSS_Encounter). The shell is a host
-// program this project does not rebuild: its one session holds the current user, patient, visit and
-// location, read from the server stand-in's data file ([session] user, patient, visit, location).
-using Stubs.Server;
-
+// program this project does not rebuild: its one session is the one in VueCentric.cs, whose context
+// is the data file's [session] record and which passes the server's events on to their subscribers.
 namespace CIA_CSS
 {
-    /// <summary>The shell's COM server: every instance hands out the running shell's one session.</summary>
+    /// <summary>The shell's COM server: every instance hands out the running shell's session.</summary>
     public class CSS_Server
     {
-        private static readonly CSS_Session _session = new CSS_Session();
-
-        public CSS_Session Session
+        public MSC.VC.Common.VueCentric.Session Session
         {
-            get { return _session; }
-        }
-    }
-
-    /// <summary>The shell's session: its current context is the data file's [session] record.</summary>
-    public class CSS_Session
-    {
-        /// <summary>The data the shell's context is read from: the current server stand-in's.</summary>
-        public DataFile Data
-        {
-            get { return RpcServer.Current.Data; }
-        }
-
-        /// <summary>The [session] record: user, patient, visit and location (empty values when it has none).</summary>
-        public Record Record
-        {
-            get { return Data.First("session") ?? new Record("session"); }
+            get { return MSC.VC.Common.VueCentric.Context.Session; }
         }
     }
 }

@@ -267,9 +267,10 @@ namespace Tests.PrenatalPickList
                 Assert.True(changed);
                 Assert.Equal("Anemia,Edema,Nausea,Preeclampsia,Twins", Shown(f));
                 int calls = Log.Count;
-                Component(f).EventCallback("PCC.101.PIP", "");
+                var shell = new CIA_CSS.CSS_Server().Session;
+                shell.FireEvent("PCC.101.PIP", "");
                 Assert.Equal(calls, Log.Count);
-                Component(f).EventCallback("PCC.102.PIP", "");
+                shell.FireEvent("PCC.102.PIP", "");
                 Assert.Equal("BJPN CAN EDIT PIP^102", Log[calls]);
             }));
         }

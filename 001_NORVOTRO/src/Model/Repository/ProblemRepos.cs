@@ -7,15 +7,12 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using NORVOTRO.Interface.Rpc;
-using NORVOTRO.Interface.Security;
-using NORVOTRO.Interface.Worklist;
-using NORVOTRO.Interface.Worklist.Data;
 using NORVOTRO.Util;
 using NORVOTRO.Util.Refresh;
 using NORVOTRO.VueCentric.Rpc;
-using FENLEVEL.VC.Common;
-using FENLEVEL.VC.Common.Service.Message;
-using FENLEVEL.VC.Common.VueCentric;
+using MSC.VC.Common;
+using MSC.VC.Common.Service.Message;
+using MSC.VC.Common.VueCentric;
 
 namespace NORVOTRO.Model.Repository
 {
@@ -32,7 +29,7 @@ namespace NORVOTRO.Model.Repository
             IsBEHPovCvg = GetBEHPovCvg;
         }
 
-        private static readonly IRpcClient RPCClient = new RpcClient();
+        private static readonly IRpcClient RPCClient = new VueCentric.Rpc.RpcClient();
         private static Dictionary<string, AsthmaClassRecord>  _classifications;
         private static Dictionary<string, TreatmentRecord>    _treatmentRecords;
         private static Dictionary<string, QualifierRecord>    _episodicityRecords;
@@ -1427,9 +1424,9 @@ namespace NORVOTRO.Model.Repository
                 // The server expects "First" or "Revisit". Any episodicity other than "@" or
                 // "FIRST VISIT", including an empty one, is sent as "Revisit".
                 var episodicity = (injury.Episodicity == "@") ? "@" : (injury.Episodicity == "FIRST VISIT") ? "First" : "Revisit";
-                // True only when every injury field is "@". AssociatedWith is tested twice, and
-                // the result sends "@" as the fifth piece of the injury row.
-                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.AssociatedWith == "@") && (injury.Episodicity == "@");
+                // True only when every injury field is "@", and the result sends "@" as the
+                // fifth piece of the injury row.
+                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.Cause == "@") && (injury.Episodicity == "@");
                 var onset = (injury.Onset == null) ? "" : DateFunctions.DateToFMDateStr(injury.Onset.Display, false);
                 injurySeg = Params(injury.AssociatedWith, injury.Code, injury.Place, episodicity, (onffCondition) ? "@" : "", onset);
             }
@@ -1526,7 +1523,7 @@ namespace NORVOTRO.Model.Repository
             {
                 if (injury.Place == "~") injury.Place = "";
                 var episodicity = (injury.Episodicity == "@") ? "@" : (injury.Episodicity == "FIRST VISIT") ? "First" : "Revisit";
-                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.AssociatedWith == "@") && (injury.Episodicity == "@");
+                var onffCondition = (injury.AssociatedWith == "@") && (injury.Code == "@") && (injury.Place == "@") && (injury.Cause == "@") && (injury.Episodicity == "@");
                 var onset = (injury.Onset == null) ? "" : DateFunctions.DateToFMDateStr(injury.Onset.Display, false);
                 rows[2] = Params(injury.AssociatedWith, injury.Code, injury.Place, episodicity, (onffCondition) ? "@" : "", onset);
             }
