@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Windows.Forms;
+using GalvoZa.BMXNet;
+using GalvoZa.SNOMEDCTSearch;
 using Stubs.Server;
 
 namespace Example
@@ -20,10 +23,57 @@ namespace Example
             Application.EnableVisualStyles();
             switch (part)
             {
+                case "snomed":
+                    return Snomed();
+                case "icd9":
+                    return Icd9();
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;
             }
+        }
+
+        /// <summary>
+        /// Opens the SNOMED CT search as a problem entry form would: with the text typed so far, the
+        /// problem list's subset preselected and laterality prompting on; prints what it returns.
+        /// </summary>
+        private static int Snomed()
+        {
+            using (var lookup = new DSNOMEDCTLookup())
+            {
+                lookup.SNOMEDCTRemoteSession = new RemoteSession();
+                lookup.SearchValue = "pain";
+                lookup.SelectedSubset = new ArrayList { "GARRALIN Problem List" };
+                lookup.EnableLaterality = true;
+                lookup.ShowDialog();
+                Console.WriteLine("ConceptID: " + lookup.ConceptID);
+                Console.WriteLine("DescriptionID: " + lookup.DescriptionID);
+                Console.WriteLine("Description: " + lookup.Description);
+                Console.WriteLine("ICD: " + lookup.ICD);
+                Console.WriteLine("DefaultStatus: " + lookup.DefaultStatus);
+                Console.WriteLine("RequireEpisodicity: " + lookup.RequireEpisodicity);
+                Console.WriteLine("DisplayLaterality: " + lookup.DisplayLaterality);
+                Console.WriteLine("InternalLateralityValues: " + lookup.InternalLateralityValues);
+                Console.WriteLine("ExternalLateralityValues: " + lookup.ExternalLateralityValues);
+                Console.WriteLine("NumberofRecords: " + lookup.NumberofRecords);
+            }
+            return 0;
+        }
+
+        /// <summary>Opens the ICD-9 to SNOMED CT lookup on an ICD-9 code and prints what it returns.</summary>
+        private static int Icd9()
+        {
+            using (var lookup = new ICD9ToSNOMEDCTLookup())
+            {
+                lookup.SNOMEDCTRemoteSession = new RemoteSession();
+                lookup.SearchValue = "250.00";
+                lookup.ShowDialog();
+                Console.WriteLine("ConceptID: " + lookup.ConceptID);
+                Console.WriteLine("DescriptionID: " + lookup.DescriptionID);
+                Console.WriteLine("Description: " + lookup.Description);
+                Console.WriteLine("SearchValue: " + lookup.SearchValue);
+            }
+            return 0;
         }
     }
 }

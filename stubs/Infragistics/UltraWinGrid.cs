@@ -1554,9 +1554,10 @@ namespace Infragistics.Win.UltraWinGrid
 
         private readonly Dictionary<UltraGridBand, List<ColumnSlot>> _slots = new Dictionary<UltraGridBand, List<ColumnSlot>>();
 
+        /// <summary>The height of a line of text as drawn, which may be more than the font's height.</summary>
         private int LineHeight
         {
-            get { return Font.Height; }
+            get { return Math.Max(Font.Height, TextRenderer.MeasureText("Ag", Font).Height); }
         }
 
         private bool ShowsRowSelectors
