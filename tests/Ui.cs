@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -28,8 +29,14 @@ namespace Tests
                 var top = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
                 if (top == null || top == last || queue.Count == 0) return;
                 last = top;
-                try { queue.Dequeue()(top); }
-                catch (Exception ex) { failure = ex; timer.Stop(); CloseAll(); }
+                var step = queue.Dequeue();
+                // Run from the message loop, not inside this tick: Mono fires no tick while one is
+                // running, so a window the step opens would otherwise never get its own step.
+                top.BeginInvoke((Action)(() =>
+                {
+                    try { step(top); }
+                    catch (Exception ex) { failure = ex; timer.Stop(); CloseAll(); }
+                }));
             };
             timer.Start();
             DialogResult result;
@@ -42,6 +49,28 @@ namespace Tests
         private static void CloseAll()
         {
             foreach (var f in Application.OpenForms.Cast<Form>().Reverse().ToList()) f.Close();
+        }
+
+        /// <summary>The text of a message box (Mono's MessageBox form keeps it in a field).</summary>
+        public static string MessageText(Form box)
+        {
+            return (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box);
+        }
+
+        /// <summary>Clicks the form's button (of a message box too) that has the given text.</summary>
+        public static void Press(Form form, string text)
+        {
+            form.Controls.Cast<Control>().OfType<Button>().First(b => b.Text == text).PerformClick();
+        }
+
+        /// <summary>Calls a method or reads a property that the target does not make public, such as a control's OnKeyDown.</summary>
+        public static object Call(object target, string name, params object[] args)
+        {
+            const BindingFlags any = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+            var property = target.GetType().GetProperty(name, any);
+            if (property != null && args.Length == 0)
+                return property.GetValue(target);
+            return target.GetType().GetMethods(any).First(m => m.Name == name && m.GetParameters().Length == args.Length).Invoke(target, args);
         }
 
         /// <summary>The control of the given name anywhere under the parent.</summary>
