@@ -108,6 +108,11 @@ namespace Stubs.Server
             return MakeTable(new[] { "CONCID", "DESC_ID", "PREF_TRM", "ICD9", "RELATIONS", "SUBSETS" }, rows);
         }
 
+        /// <summary>
+        /// A search row showing the text (PRB_TRM, with its description id PRB_DSC: none for a fully
+        /// specified name). ISA holds the parents as id, description id, term; SYNONYMS the terms as
+        /// description id, text, place (1 = the preferred term); ISA_SYN_HDR is S for a synonym's row.
+        /// </summary>
         private object[] SearchRow(Record c, List<string[]> terms, string descId, string text, string header)
         {
             var synonyms = terms.Select((t, i) => Join(Fields, t[0], t[1], (i + 1).ToString()));
