@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Windows.Forms;
+using GalvoZa.BMXNet;
+using GalvoZa.SNOMEDCTSearch;
 using Stubs.Server;
 
 namespace Example
@@ -20,19 +23,97 @@ namespace Example
             Application.EnableVisualStyles();
             switch (part)
             {
+                case "snomed":
+                    return Snomed();
+                case "icd9":
+                    return Icd9();
+                case "pov":
+                    return Pov();
                 case "pick-list":
-                {
-                    // The shell's part: its session holds the data file's patient and visit; it creates
-                    // the component and hosts it on a form.
-                    var form = new Form { Text = "Prenatal Pick List", Size = new System.Drawing.Size(800, 360) };
-                    form.Controls.Add(new GARRALIN.PN.EHR.PrenatalPickList.PrenatalPickListComponent { Dock = DockStyle.Fill });
-                    Application.Run(form);
-                    return 0;
-                }
+                    return PickList();
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;
             }
+        }
+
+        /// <summary>
+        /// Opens the SNOMED CT search as a problem entry form would: with the text typed so far, the
+        /// problem list's subset preselected and laterality prompting on; prints what it returns.
+        /// </summary>
+        private static int Snomed()
+        {
+            using (var lookup = new DSNOMEDCTLookup())
+            {
+                lookup.SNOMEDCTRemoteSession = new RemoteSession();
+                lookup.SearchValue = "pain";
+                lookup.SelectedSubset = new ArrayList { "GARRALIN Problem List" };
+                lookup.EnableLaterality = true;
+                lookup.ShowDialog();
+                Console.WriteLine("ConceptID: " + lookup.ConceptID);
+                Console.WriteLine("DescriptionID: " + lookup.DescriptionID);
+                Console.WriteLine("Description: " + lookup.Description);
+                Console.WriteLine("ICD: " + lookup.ICD);
+                Console.WriteLine("DefaultStatus: " + lookup.DefaultStatus);
+                Console.WriteLine("RequireEpisodicity: " + lookup.RequireEpisodicity);
+                Console.WriteLine("DisplayLaterality: " + lookup.DisplayLaterality);
+                Console.WriteLine("InternalLateralityValues: " + lookup.InternalLateralityValues);
+                Console.WriteLine("ExternalLateralityValues: " + lookup.ExternalLateralityValues);
+                Console.WriteLine("NumberofRecords: " + lookup.NumberofRecords);
+            }
+            return 0;
+        }
+
+        /// <summary>Opens the ICD-9 to SNOMED CT lookup on an ICD-9 code and prints what it returns.</summary>
+        private static int Icd9()
+        {
+            using (var lookup = new ICD9ToSNOMEDCTLookup())
+            {
+                lookup.SNOMEDCTRemoteSession = new RemoteSession();
+                lookup.SearchValue = "250.00";
+                lookup.ShowDialog();
+                Console.WriteLine("ConceptID: " + lookup.ConceptID);
+                Console.WriteLine("DescriptionID: " + lookup.DescriptionID);
+                Console.WriteLine("Description: " + lookup.Description);
+                Console.WriteLine("SearchValue: " + lookup.SearchValue);
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// The shell's part for 002's prenatal pick list: the shell's session holds the data file's
+        /// patient and visit; the component is created and hosted on a form.
+        /// </summary>
+        private static int PickList()
+        {
+            var form = new Form { Text = "Prenatal Pick List", Size = new System.Drawing.Size(800, 360) };
+            form.Controls.Add(new GARRALIN.PN.EHR.PrenatalPickList.PrenatalPickListComponent { Dock = DockStyle.Fill });
+            Application.Run(form);
+            return 0;
+        }
+
+        /// <summary>
+        /// The host's part for 001's purpose-of-visit dialog: the problem list of the data file's
+        /// patient at its visit (MainViewModel), every problem selected, and POVView on a
+        /// POVViewModel of them. WPF does not run on Mono: this is compiled, not run, here.
+        /// </summary>
+        private static int Pov()
+        {
+            var mvm = new NORVOTRO.ViewModel.MainViewModel();
+            mvm.SelectedProblemViewModels = new System.Collections.Generic.List<NORVOTRO.ViewModel.ProblemViewModel>(mvm.AllProblems);
+            var visit = new NORVOTRO.Model.VisitContext { Visit = new NORVOTRO.Model.Visit { IEN = MSC.VC.Common.VueCentric.Context.Encounter.Handle } };
+            var vm = new NORVOTRO.ViewModel.POVViewModel(mvm, visit)
+            {
+                ProblemViewModels = new System.Collections.ObjectModel.ObservableCollection<NORVOTRO.ViewModel.ProblemViewModel>(mvm.SelectedProblemViewModels)
+            };
+            var view = new NORVOTRO.View.POVView { Context = vm };
+            vm.CloseCallback = saved =>
+            {
+                Console.WriteLine(saved ? "saved" : "cancelled");
+                view.Close();
+            };
+            view.ShowDialog();
+            return 0;
         }
     }
 }
