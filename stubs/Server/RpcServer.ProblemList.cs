@@ -153,7 +153,7 @@ namespace Stubs.Server
             return p["personal"] == "1" ? "P" : p["status"];
         }
 
-        /// <summary>The problem's row, its qualifiers' rows and the rows of the treatments given for it.</summary>
+        /// <summary>The problem's row, its qualifiers' rows, the rows of the treatments given for it and its comments' rows.</summary>
         private IEnumerable<string> ProblemRows(Record p)
         {
             yield return Row("P", p["ien"], p["id"], p["text"], p["conceptid"], p["descid"], p["icd"], p["icd2"], StatusOf(p),
@@ -165,6 +165,8 @@ namespace Stubs.Server
                 var treatment = Data.Find("treatment", "conceptid", t["conceptid"]) ?? new Record("treatment");
                 yield return Row("T", t["ien"], treatment["desc"], treatment["descid"], t["conceptid"], t["visit"]);
             }
+            foreach (var c in Data.Of("comment").Where(c => c["problem"] == p["ien"]))
+                yield return Row("N", c["problem"], c["facility"], c["ien"], c["text"]);
         }
 
         [Rpc("BGOPROB GET")]

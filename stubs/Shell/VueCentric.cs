@@ -40,6 +40,16 @@ namespace MSC.VC.Common.VueCentric
     public class PatientContext
     {
         public int Handle { get { return Context.Number(Context.Current("patient")); } }
+
+        /// <summary>The patient's sex, M or F (the [patient] record's sex).</summary>
+        public string Sex
+        {
+            get
+            {
+                var patient = RpcServer.Current.Data.Find("patient", "ien", Context.Current("patient"));
+                return patient == null ? "" : patient["sex"];
+            }
+        }
     }
 
     public class UserContext

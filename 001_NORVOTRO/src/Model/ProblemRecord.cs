@@ -10,7 +10,8 @@ namespace NORVOTRO.Model
     /// code^personal history (1)^laterality^asthma control^finding concept ID^visit IEN^SNOMED description" (the
     /// description is only read) followed
     /// by a row "Q^type^term^concept ID^entered by^entered date^delete" for each qualifier and a
-    /// row "T^IEN^description^description ID^concept ID^visit IEN" for each treatment given for it.
+    /// row "T^IEN^description^description ID^concept ID^visit IEN" for each treatment given for it
+    /// and a row "N^problem IEN^facility IEN^comment IEN^narrative" for each comment (read only).
     /// The rest is the dialogs' state of the problem at the current visit.
     /// </summary>
     public class ProblemRecord
@@ -37,7 +38,9 @@ namespace NORVOTRO.Model
         public ObservableCollection<EducationRecord> Educations { get; set; } = new ObservableCollection<EducationRecord>();
         public ObservableCollection<HealingRecord> FractureHealings { get; set; } = new ObservableCollection<HealingRecord>();
         public List<TreatmentRecord> Treatments { get; set; } = new List<TreatmentRecord>();
+        public ObservableCollection<CommentRecord> Comments { get; set; } = new ObservableCollection<CommentRecord>();
         public bool HasFractureHealings { get { return FractureHealings.Count > 0; } }
+        public bool HasSNOMEDConceptID { get { return !string.IsNullOrEmpty(SNOMEDConceptID); } }
         public bool IsAsthmaRelated { get; set; }
         /// <summary>The problem needs an abnormal, normal or unspecified finding when it is a POV.</summary>
         public bool RequireAbNorm { get; set; }
@@ -99,6 +102,10 @@ namespace NORVOTRO.Model
                         VisitIEN = row.Piece("^", 6).ToLongDef(0),
                         IsSelected = true
                     });
+                }
+                else if (row.Piece("^", 1) == "N" && problems.Count > 0)
+                {
+                    problems[problems.Count - 1].Comments.Add(CommentRecord.FromRecord(row));
                 }
             }
             return problems;

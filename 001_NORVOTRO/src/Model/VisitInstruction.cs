@@ -29,6 +29,8 @@ namespace NORVOTRO.Model
         /// <summary>The author's name.</summary>
         public string ProviderName { get; set; }
         public bool IsSelected { get; set; }
+        /// <summary>The signed-in user may delete it (the server's answer, read for the problem entry dialog).</summary>
+        public bool UserCanDelete { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
 
         /// <summary>A copy with a text of its own.</summary>

@@ -18,7 +18,8 @@ namespace NORVOTRO.ViewModel
     /// edit. Add opens the treatment dialog, the provider text dialog or the care plan dialog
     /// (CVGView); Replace, Sign, Inactivate and Delete act on the instruction of the cell (the row's
     /// Selected* one) or on the problem's provider text. Every write is registered with the POV
-    /// dialog's change manager, so that its Cancel can undo it.
+    /// dialog's change manager, so that its Cancel can undo it. The problem entry dialog's grids
+    /// (ProblemView) use the same menu, CellName Goal, CarePlan or Visit.
     /// </summary>
     public class POVChildMenuViewModel : BaseViewModel
     {
@@ -42,6 +43,12 @@ namespace NORVOTRO.ViewModel
             _problemViewModel.ChangeManager = povViewModel.ChangeManager;
         }
 
+        /// <summary>The menu of a grid of the problem entry dialog, whose writes go to the problem's change manager.</summary>
+        public POVChildMenuViewModel(ProblemViewModel problemViewModel)
+        {
+            _problemViewModel = problemViewModel;
+        }
+
         public string CellName { get; set; }
         public double Left { get; set; }
         public double Top { get; set; }
@@ -51,6 +58,12 @@ namespace NORVOTRO.ViewModel
         {
             (InstructionType Type, string Group, int SignatureType) cell;
             return Cells.TryGetValue(cellName ?? "", out cell) ? cell.Group : "";
+        }
+
+        /// <summary>The column of a note group (GN, CP, VI or OB).</summary>
+        internal static string CellOf(string group)
+        {
+            return Cells.First(cell => cell.Value.Group == group).Key;
         }
 
         /// <summary>The text of the care plan dialog's note of the group.</summary>
@@ -134,7 +147,7 @@ namespace NORVOTRO.ViewModel
                         };
                         var dlg = new CVGView { Context = cvg };
                         cvg.CloseCallback = problem => dlg.Close();
-                        int written = _povViewModel.ChangeManager.RescindableActions.Count;
+                        int written = _problemViewModel.ChangeManager.RescindableActions.Count;
                         dlg.ShowDialog();
                         Added(cvg, written);
                     }
@@ -280,7 +293,7 @@ namespace NORVOTRO.ViewModel
         /// <summary>After the care plan dialog: when it wrote anything (written is the count of writes before), the row shows the notes it saved.</summary>
         private void Added(CVGViewModel cvg, int written)
         {
-            if (_povViewModel.ChangeManager.RescindableActions.Count == written) return;
+            if (_problemViewModel.ChangeManager.RescindableActions.Count == written) return;
             foreach (var cell in Cells.Values)
                 Show(cvg, cell.Group, 0);
             _problemViewModel.RePopulateCVGs();
@@ -409,7 +422,7 @@ namespace NORVOTRO.ViewModel
         {
             snapshot.IsSelected = true;
             MainViewModel.AppendToUpdateDictionary(_problemViewModel.Problem.IEN);
-            _povViewModel.ChangeManager.RegisterRPCAction(snapshot);
+            _problemViewModel.ChangeManager.RegisterRPCAction(snapshot);
             _problemViewModel.RePopulateCVGs();
         }
     }
