@@ -29,6 +29,8 @@ namespace Example
                     return Icd9();
                 case "pov":
                     return Pov();
+                case "problem":
+                    return Problem();
                 case "pick-list":
                     return PickList();
                 default:
@@ -110,6 +112,28 @@ namespace Example
             vm.CloseCallback = saved =>
             {
                 Console.WriteLine(saved ? "saved" : "cancelled");
+                view.Close();
+            };
+            view.ShowDialog();
+            return 0;
+        }
+
+        /// <summary>
+        /// The host's part for 001's problem entry dialog: ProblemView on a new problem of the data
+        /// file's patient at its visit; prints what was saved. WPF does not run on Mono: this is
+        /// compiled, not run, here.
+        /// </summary>
+        private static int Problem()
+        {
+            var vm = new NORVOTRO.ViewModel.ProblemViewModel
+            {
+                Title = "Add a Problem",
+                Problem = new NORVOTRO.Model.ProblemRecord { Visit = new NORVOTRO.Model.Visit { IEN = MSC.VC.Common.VueCentric.Context.Encounter.Handle } }
+            };
+            var view = new NORVOTRO.View.ProblemView { Context = vm };
+            vm.CloseCallback = problem =>
+            {
+                Console.WriteLine(problem == null ? "cancelled" : "saved problem " + problem.IEN + ": " + problem.SNOMEDDesc);
                 view.Close();
             };
             view.ShowDialog();

@@ -25,7 +25,7 @@ namespace NORVOTRO.Model
         public DateTime SignedDate { get; set; }
         /// <summary>A signed instruction is replaced, not changed.</summary>
         public bool IsSigned { get; set; }
-        /// <summary>The signed-in user may delete it (the server's answer, read for the problem entry dialog).</summary>
+        /// <summary>The signed-in user wrote it and the server lets the user delete it (read with the problem's instructions).</summary>
         public bool UserCanDelete { get; set; }
 
         /// <summary>A copy with a text of its own.</summary>

@@ -29,7 +29,7 @@ namespace NORVOTRO.Model
         /// <summary>The author's name.</summary>
         public string ProviderName { get; set; }
         public bool IsSelected { get; set; }
-        /// <summary>The signed-in user may delete it (the server's answer, read for the problem entry dialog).</summary>
+        /// <summary>The signed-in user wrote it and the server lets the user delete it (read with the problem's instructions).</summary>
         public bool UserCanDelete { get; set; }
         public WordProcessingField Texts { get; set; } = new WordProcessingField();
 

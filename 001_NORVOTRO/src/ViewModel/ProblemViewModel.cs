@@ -563,7 +563,7 @@ namespace NORVOTRO.ViewModel
             List<LatDupRecord> found = adding ? ProblemRepos.CheckForDuplication(Problem)
                                        : string.IsNullOrEmpty(Problem.Laterality) ? new List<LatDupRecord>() : ProblemRepos.GetLateralityEquivalents(Problem);
             // An "Add" row names the problem as it would be added; the others are the patient's problems.
-            var others = (found ?? new List<LatDupRecord>()).Where(d => d.Action != "Add").Select(d => d.Action + ": " + d.Desc).ToList();
+            var others = found.Where(d => d.Action != "Add").Select(d => d.Action + ": " + d.Desc).ToList();
             if (others.Count > 0 && MessageService.Ask("The patient already has:\r\n" + string.Join("\r\n", others) + "\r\n\r\nSave " + Problem.SNOMEDDesc + " anyway?",
                                                        adding ? "Possible duplicate" : "Other laterality", QuestionType.YesNo) != InteractionResult.Yes)
                 return;
