@@ -31,6 +31,8 @@ namespace Example
                     return Pov();
                 case "pick-list":
                     return PickList();
+                case "picklist":
+                    return ProblemPickList();
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;
@@ -110,6 +112,27 @@ namespace Example
             vm.CloseCallback = saved =>
             {
                 Console.WriteLine(saved ? "saved" : "cancelled");
+                view.Close();
+            };
+            view.ShowDialog();
+            return 0;
+        }
+
+        /// <summary>
+        /// A caller's part for 001's pick list dialog: PickListViewModel.Init for the data file's user
+        /// and location over the patient's problems, then PickListView; prints the items picked. WPF
+        /// does not run on Mono: this is compiled, not run, here.
+        /// </summary>
+        private static int ProblemPickList()
+        {
+            var vm = NORVOTRO.ViewModel.PickList.PickListViewModel.Get();
+            vm.Init("Pick List", false, new System.Collections.ObjectModel.ObservableCollection<NORVOTRO.Model.ProblemRecord>(NORVOTRO.Model.Repository.ProblemRepos.GetProblemRecords(false)));
+            var view = new NORVOTRO.View.PickList.PickListView { Context = vm };
+            vm.CloseCallback = items =>
+            {
+                if (items == null) Console.WriteLine("cancelled");
+                else foreach (var item in items)
+                    Console.WriteLine(item.SNOMEDConceptID + " " + item.SNOMEDDesc + " " + item.LateralityInfo.SNOMEDConceptID + (item.SetToPOV ? " POV" : ""));
                 view.Close();
             };
             view.ShowDialog();

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Windows.Input;
 using MSC.VC.Common;
 using NORVOTRO.Interface.ViewModel;
+using NORVOTRO.View;
+using NORVOTRO.ViewModel;
 
 namespace NORVOTRO.Base
 {
@@ -43,6 +45,25 @@ namespace NORVOTRO.Base
         public static void ShowMessage(string message, string caption)
         {
             Utility.ShowInfo(message, caption);
+        }
+
+        /// <summary>
+        /// Asks the question about the item in the confirm dialog (ConfirmDialogView), with a comment
+        /// box when getComment; true when it is answered OK. The comment typed comes back in comment.
+        /// </summary>
+        protected bool ConfirmMessage(string caption, string itemDesc, string question, out string comment, bool getComment)
+        {
+            var context = new ConfirmDialogViewModel { Title = caption, ItemDesc = itemDesc, Message = question, GetComment = getComment };
+            var dlg = new ConfirmDialogView { Context = context };
+            bool answer = false;
+            context.CloseCallback = ok =>
+                {
+                    answer = ok;
+                    dlg.Close();
+                };
+            dlg.ShowDialog();
+            comment = context.Comment;
+            return answer;
         }
     }
 }

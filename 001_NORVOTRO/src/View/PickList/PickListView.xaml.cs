@@ -61,6 +61,9 @@ namespace NORVOTRO.View.PickList
         {
             if (sender is CheckBox cb)
             {
+                // Checked comes before the binding writes the tick back, and the rules of
+                // SelectedItem count the row as ticked.
+                ((Model.ItemRecord)cb.DataContext).IsSelected = true;
                 // A tick makes its row the current item, so the last box ticked wins.
                 VM.SelectedItem = (Model.ItemRecord)cb.DataContext;
             }

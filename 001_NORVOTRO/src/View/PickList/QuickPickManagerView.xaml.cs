@@ -48,12 +48,12 @@ namespace NORVOTRO.View.PickList
             foreach (var rec in ItemsGrid.SelectedItems)
                 records.Add((NORVOTRO.Model.ItemRecord)rec);
 
-            NORVOTRO.ViewModel.PickList.QuickPickManagerViewModel.Get().SelectedItems = records;
+            ((QuickPickManagerViewModel)DataContext).SelectedItems = records;
             // Only with at least one row selected; SelectedItem is read from the view model and
             // assumed set once SelectedItems is not empty.
             if(records.Count > 0)
             {
-                NORVOTRO.ViewModel.PickList.QuickPickManagerViewModel.Get().SelectedItem.IsSelected = true;
+                ((QuickPickManagerViewModel)DataContext).SelectedItem.IsSelected = true;
             }
             ItemsGrid.Focus();
 

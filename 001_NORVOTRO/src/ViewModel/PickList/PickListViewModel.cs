@@ -12,8 +12,8 @@ using NORVOTRO.Model.Repository;
 using NORVOTRO.Util;
 using NORVOTRO.View.PickList;
 using NORVOTRO.Interface.ViewModel;
-using FENLEVEL.VC.Common.Service.Message;
-using FENLEVEL.VC.Common.VueCentric;
+using MSC.VC.Common.Service.Message;
+using MSC.VC.Common.VueCentric;
 
 namespace NORVOTRO.ViewModel.PickList
 {
