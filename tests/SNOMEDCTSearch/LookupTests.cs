@@ -353,14 +353,24 @@ namespace Tests.SNOMEDCTSearch
                     System.Windows.Forms.Form lookup = args[0] == ""icd9""
                         ? (System.Windows.Forms.Form)new GalvoZa.SNOMEDCTSearch.ICD9ToSNOMEDCTLookup { SNOMEDCTRemoteSession = session }
                         : new GalvoZa.SNOMEDCTSearch.DSNOMEDCTLookup { SNOMEDCTRemoteSession = session };
-                    Tests.Ui.ShowDialog(lookup, box =>
+                    // Answers the message box, the one window besides the lookup, whenever it comes up.
+                    var timer = new System.Windows.Forms.Timer { Interval = 50 };
+                    timer.Tick += (s, e) =>
                     {
-                        System.Console.WriteLine(Tests.Ui.MessageText(box));
-                        // Mono finalizes the forms at exit, and an owned form would lay its owner out
-                        // again after the display is gone.
-                        box.Owner = null;
-                        Tests.Ui.Press(box, ""OK"");
-                    });
+                        foreach (System.Windows.Forms.Form box in System.Windows.Forms.Application.OpenForms)
+                        {
+                            if (box == lookup || !box.Visible) continue;
+                            timer.Stop();
+                            System.Console.WriteLine(Tests.Ui.MessageText(box));
+                            // Mono finalizes the forms at exit, and an owned form would lay its owner out
+                            // again after the display is gone.
+                            box.Owner = null;
+                            Tests.Ui.Press(box, ""OK"");
+                            return;
+                        }
+                    };
+                    timer.Start();
+                    lookup.ShowDialog();
                 }
             }";
 
