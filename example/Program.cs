@@ -33,6 +33,8 @@ namespace Example
                     return Problem();
                 case "pick-list":
                     return PickList();
+                case "picklist":
+                    return ProblemPickList();
                 default:
                     Console.Error.WriteLine("usage: Example.exe <part> [data file]");
                     return 2;
@@ -134,6 +136,27 @@ namespace Example
             vm.CloseCallback = problem =>
             {
                 Console.WriteLine(problem == null ? "cancelled" : "saved problem " + problem.IEN + ": " + problem.SNOMEDDesc);
+                view.Close();
+            };
+            view.ShowDialog();
+            return 0;
+        }
+
+        /// <summary>
+        /// A caller's part for 001's pick list dialog: PickListViewModel.Init for the data file's user
+        /// and location over the patient's problems, then PickListView; prints the items picked. WPF
+        /// does not run on Mono: this is compiled, not run, here.
+        /// </summary>
+        private static int ProblemPickList()
+        {
+            var vm = NORVOTRO.ViewModel.PickList.PickListViewModel.Get();
+            vm.Init("Pick List", false, new System.Collections.ObjectModel.ObservableCollection<NORVOTRO.Model.ProblemRecord>(NORVOTRO.Model.Repository.ProblemRepos.GetProblemRecords(false)));
+            var view = new NORVOTRO.View.PickList.PickListView { Context = vm };
+            vm.CloseCallback = items =>
+            {
+                if (items == null) Console.WriteLine("cancelled");
+                else foreach (var item in items)
+                    Console.WriteLine(item.SNOMEDConceptID + " " + item.SNOMEDDesc + " " + item.LateralityInfo.SNOMEDConceptID + (item.SetToPOV ? " POV" : ""));
                 view.Close();
             };
             view.ShowDialog();
