@@ -257,7 +257,10 @@ namespace Infragistics.Win.Misc
             Invalidate();
         }
 
-        /// <summary>Collapsed: only the header's thickness; expanded: ExpandedSize along the free sides.</summary>
+        /// <summary>
+        /// Collapsed: only the header's thickness wide; expanded: ExpandedSize's width. (The box that
+        /// collapses is docked to a side, its header down a side while collapsed.)
+        /// </summary>
         private void ApplySize()
         {
             if (_initializing || _sizing)
@@ -265,27 +268,15 @@ namespace Infragistics.Win.Misc
             _sizing = true;
             try
             {
-                bool sideways = Dock == DockStyle.Left || Dock == DockStyle.Right;
-                bool upright = Dock == DockStyle.Top || Dock == DockStyle.Bottom;
                 if (_expanded)
                 {
                     if (_expandedSize.IsEmpty)
                         return;
-                    if (sideways)
-                        Width = _expandedSize.Width;
-                    else if (upright)
-                        Height = _expandedSize.Height;
-                    else if (Dock != DockStyle.Fill)
-                        Size = _expandedSize;
+                    Width = _expandedSize.Width;
                 }
                 else if (HasHeader)
                 {
-                    int thickness = HeaderThickness + 2 * BorderWidth;
-                    bool verticalHeader = EffectiveHeaderSide != DockStyle.Top;
-                    if (sideways || (!upright && verticalHeader && Dock != DockStyle.Fill))
-                        Width = thickness;
-                    else if (Dock != DockStyle.Fill)
-                        Height = HeaderThickness + BorderWidth;
+                    Width = HeaderThickness + 2 * BorderWidth;
                 }
             }
             finally

@@ -28,7 +28,7 @@ namespace Infragistics.Win.UltraWinGrid
         RowSelect
     }
 
-    /// <summary>What a click on a column header does: SortMulti sorts by the column (Ctrl adds it to the sort).</summary>
+    /// <summary>What a click on a column header does: here it sorts by the column (Ctrl adds it to the sort).</summary>
     public enum HeaderClickAction
     {
         Default,
@@ -48,13 +48,12 @@ namespace Infragistics.Win.UltraWinGrid
         AutoFree
     }
 
-    /// <summary>How many items the user can select: None, one (Single), or several with Ctrl (Extended).</summary>
+    /// <summary>How many items the user can select: None or one (Single).</summary>
     public enum SelectType
     {
         Default,
         None,
-        Single,
-        Extended
+        Single
     }
 
     public enum ScrollBounds
@@ -164,9 +163,10 @@ namespace Infragistics.Win.UltraWinGrid
     }
 
     /// <summary>
-    /// Settings for every band. The grid draws with the row, alternate row, selected row and header
-    /// appearances, the cell multi-line flag, the row selectors, the header click action and the row
-    /// select type; the rest are kept only.
+    /// Settings for every band. The grid draws with the row, cell, alternate row, selected row and
+    /// header appearances and the header wrap flag; the rest are kept only (the grid always shows
+    /// row selectors and every line of a cell, draws dotted cell borders, sorts on a header click
+    /// and selects one row at a time, as both dialogs set it).
     /// </summary>
     public class UltraGridOverride
     {
@@ -259,7 +259,8 @@ namespace Infragistics.Win.UltraWinGrid
 
     /// <summary>
     /// The grid's layout: its bands and the settings for drawing them. Bands are made when the grid
-    /// is bound, keyed by table name (the root) and by relation name (child bands).
+    /// is bound, keyed by table name (the root) and by relation name (child bands). The grid draws
+    /// a solid border and no caption, as both dialogs set BorderStyle and CaptionVisible.
     /// </summary>
     public class UltraGridLayout
     {
@@ -350,7 +351,7 @@ namespace Infragistics.Win.UltraWinGrid
                 return;
             if (_bands.Exists(band.Key))
                 return;
-            band.Attach(this, null, null, null, _bands.Count, band.Key);
+            band.Attach(this, null, null, null, band.Key);
             _bands.Add(band);
         }
 
@@ -429,18 +430,15 @@ namespace Infragistics.Win.UltraWinGrid
         private bool _colHeadersVisible = true;
         private int _colHeaderLines = 1;
 
+        /// <summary>The parent band's place (-1 for the root) is not kept: binding sets the parent from the data's relations.</summary>
         public UltraGridBand(string key, int parentIndex)
         {
             Key = key;
-            ParentIndex = parentIndex;
             _columns = new ColumnsCollection(this);
             ChildBands = new List<UltraGridBand>();
         }
 
         public string Key { get; private set; }
-
-        /// <summary>The band's place in the layout's Bands.</summary>
-        public int Index { get; private set; }
 
         public UltraGridBand ParentBand { get; private set; }
 
@@ -469,8 +467,6 @@ namespace Infragistics.Win.UltraWinGrid
                 InvalidateLayout();
             }
         }
-
-        internal int ParentIndex { get; private set; }
 
         internal UltraGridLayout Layout { get; private set; }
 
@@ -512,14 +508,12 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        internal void Attach(UltraGridLayout layout, DataTable table, DataRelation relation, UltraGridBand parent, int index, string key)
+        internal void Attach(UltraGridLayout layout, DataTable table, DataRelation relation, UltraGridBand parent, string key)
         {
             Layout = layout;
             Table = table;
             Relation = relation;
             ParentBand = parent;
-            ParentIndex = parent == null ? -1 : parent.Index;
-            Index = index;
             Key = key;
             ChildBands.Clear();
             if (table != null)
@@ -551,16 +545,6 @@ namespace Infragistics.Win.UltraWinGrid
         internal ColumnsCollection(UltraGridBand band)
         {
             _band = band;
-        }
-
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public UltraGridColumn this[int index]
-        {
-            get { return _items[index]; }
         }
 
         public UltraGridColumn this[string key]
@@ -676,7 +660,6 @@ namespace Infragistics.Win.UltraWinGrid
         private bool _hidden;
         private int _width = 100;
         private int _minWidth;
-        private DefaultableBoolean _cellMultiLine;
         private SortIndicator _sortIndicator;
 
         public UltraGridColumn(string key, int index)
@@ -727,16 +710,8 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        /// <summary>True shows every line of a cell's text; False joins the lines; Default follows the Override.</summary>
-        public DefaultableBoolean CellMultiLine
-        {
-            get { return _cellMultiLine; }
-            set
-            {
-                _cellMultiLine = value;
-                Changed();
-            }
-        }
+        /// <summary>Kept only: the grid shows every line of a cell's text, as the Override's CellMultiLine that both dialogs set.</summary>
+        public DefaultableBoolean CellMultiLine { get; set; }
 
         /// <summary>How many column widths the cell spans in a card layout; kept only.</summary>
         public int ColSpan { get; set; }
@@ -768,25 +743,12 @@ namespace Infragistics.Win.UltraWinGrid
     /// <summary>A cell: one column of one row.</summary>
     public class UltraGridCell
     {
-        internal UltraGridCell(UltraGridRow row, UltraGridColumn column)
+        internal UltraGridCell(UltraGridRow row)
         {
             Row = row;
-            Column = column;
         }
 
         public UltraGridRow Row { get; private set; }
-
-        public UltraGridColumn Column { get; private set; }
-
-        public object Value
-        {
-            get { return Row.GetCellValue(Column); }
-        }
-
-        public string Text
-        {
-            get { return UltraGrid.FormatValue(Value); }
-        }
     }
 
     /// <summary>A row of a band: one data row, with the rows related to it in the child bands.</summary>
@@ -990,11 +952,6 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        public bool Contains(UltraGridRow row)
-        {
-            return _items.Contains(row);
-        }
-
         /// <summary>Unselects every row.</summary>
         public void Clear()
         {
@@ -1037,12 +994,12 @@ namespace Infragistics.Win.UltraWinGrid
     #endregion
 
     /// <summary>
-    /// The grid. DataSource takes a DataSet (its first table is the root band, and each relation
-    /// from a shown table is a child band keyed by the relation's name), a DataTable or a DataView.
+    /// The grid. DataSource takes a DataSet: its first table is the root band, and each relation
+    /// from a shown table is a child band keyed by the relation's name.
     /// Root rows show a box to expand them when they have child rows. A click or the arrow keys
     /// select a row (raising BeforeCellActivate for a click and then AfterSelectChange), a double
-    /// click raises DoubleClickRow, Enter reaches KeyPress, and a click on a header sorts when the
-    /// header click action is SortMulti. The grid follows changes to the bound tables.
+    /// click raises DoubleClickRow, Enter reaches KeyPress, and a click on a header sorts by its
+    /// column. The grid follows changes to the bound tables.
     /// </summary>
     public class UltraGrid : Control, ISupportInitialize, ISelectionManager
     {
@@ -1050,6 +1007,7 @@ namespace Infragistics.Win.UltraWinGrid
         private const int ExpanderWidth = 16;
         private const int SelectorWidth = 12;
         private const int CellPaddingX = 3;
+        private const int BorderWidth = 1;
         private const int AutoSizeRowLimit = 1000;
 
         private readonly UltraGridLayout _layout;
@@ -1074,7 +1032,6 @@ namespace Infragistics.Win.UltraWinGrid
         private int _generation;
         private int _contentHeight;
         private int _contentWidth;
-        private int _captionHeight;
         private int _headerHeight;
 
         public UltraGrid()
@@ -1162,7 +1119,7 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        internal static string FormatValue(object value)
+        private static string FormatValue(object value)
         {
             if (value == null || value is DBNull)
                 return string.Empty;
@@ -1175,41 +1132,16 @@ namespace Infragistics.Win.UltraWinGrid
         private void Bind()
         {
             Unwatch();
-            _dataSet = null;
             _rootView = null;
 
             DataTable rootTable = null;
-            if (_dataSource is DataSet)
-            {
-                _dataSet = (DataSet)_dataSource;
-                if (_dataSet.Tables.Count > 0)
-                    rootTable = _dataSet.Tables[0];
-            }
-            else if (_dataSource is DataTable)
-            {
-                rootTable = (DataTable)_dataSource;
-            }
-            else if (_dataSource is DataView)
-            {
-                _rootView = (DataView)_dataSource;
-                rootTable = _rootView.Table;
-            }
-            else if (_dataSource is IListSource)
-            {
-                DataView view = ((IListSource)_dataSource).GetList() as DataView;
-                if (view != null)
-                {
-                    _rootView = view;
-                    rootTable = view.Table;
-                }
-            }
+            _dataSet = _dataSource as DataSet;
+            if (_dataSet != null && _dataSet.Tables.Count > 0)
+                rootTable = _dataSet.Tables[0];
 
             if (rootTable != null)
             {
-                if (_rootView == null)
-                    _rootView = rootTable.DefaultView;
-                if (_dataSet == null)
-                    _dataSet = rootTable.DataSet;
+                _rootView = rootTable.DefaultView;
                 List<UltraGridBand> bands = new List<UltraGridBand>();
                 AddBand(bands, rootTable.TableName, rootTable, null, null);
                 _layout.SetBands(bands);
@@ -1230,10 +1162,10 @@ namespace Infragistics.Win.UltraWinGrid
             UltraGridBand band;
             if (!_bandCache.TryGetValue(key, out band))
             {
-                band = new UltraGridBand(key, parent == null ? -1 : parent.Index);
+                band = new UltraGridBand(key, bands.IndexOf(parent));
                 _bandCache[key] = band;
             }
-            band.Attach(_layout, table, relation, parent, bands.Count, key);
+            band.Attach(_layout, table, relation, parent, key);
             bands.Add(band);
             if (parent != null)
                 parent.ChildBands.Add(band);
@@ -1261,8 +1193,7 @@ namespace Infragistics.Win.UltraWinGrid
                 band.Table.RowDeleted += Data_RowChanged;
                 band.Table.TableCleared += Data_TableCleared;
             }
-            if (_dataSet != null)
-                _dataSet.Relations.CollectionChanged += Data_RelationsChanged;
+            _dataSet.Relations.CollectionChanged += Data_RelationsChanged;
         }
 
         private void Unwatch()
@@ -1324,24 +1255,13 @@ namespace Infragistics.Win.UltraWinGrid
             _rowsDirty = false;
             _generation++;
 
-            UltraGridBand rootBand = _layout.Bands.Count > 0 ? _layout.Bands[0] : null;
-            RowsCollection rows = new RowsCollection(this, rootBand);
-            if (_rootView != null && rootBand != null && rootBand.Table == _rootView.Table)
+            RowsCollection rows = new RowsCollection(this, _layout.Bands.Count > 0 ? _layout.Bands[0] : null);
+            if (_rootView != null)
             {
-                Dictionary<DataRow, UltraGridRow> old = MapRows(_rows);
+                List<DataRow> dataRows = new List<DataRow>();
                 foreach (DataRowView view in _rootView)
-                {
-                    DataRow dataRow = view.Row;
-                    if (dataRow.RowState == DataRowState.Deleted || dataRow.RowState == DataRowState.Detached)
-                        continue;
-                    UltraGridRow row;
-                    if (!old.TryGetValue(dataRow, out row))
-                        row = new UltraGridRow(this, rootBand, dataRow, null);
-                    row._generation = _generation;
-                    BuildChildren(row);
-                    rows.Add(row);
-                }
-                SortRows(rows);
+                    dataRows.Add(view.Row);
+                FillRows(rows, dataRows, _rows, null);
             }
             _rows = rows;
 
@@ -1359,6 +1279,24 @@ namespace Infragistics.Win.UltraWinGrid
             _layoutDirty = true;
         }
 
+        /// <summary>Adds a row for each data row still in its table, reusing the old row of the same data row, and sorts them.</summary>
+        private void FillRows(RowsCollection rows, IEnumerable<DataRow> dataRows, RowsCollection oldRows, UltraGridRow parent)
+        {
+            Dictionary<DataRow, UltraGridRow> old = MapRows(oldRows);
+            foreach (DataRow dataRow in dataRows)
+            {
+                if (dataRow.RowState == DataRowState.Deleted || dataRow.RowState == DataRowState.Detached)
+                    continue;
+                UltraGridRow row;
+                if (!old.TryGetValue(dataRow, out row))
+                    row = new UltraGridRow(this, rows.Band, dataRow, parent);
+                row._generation = _generation;
+                BuildChildren(row);
+                rows.Add(row);
+            }
+            SortRows(rows);
+        }
+
         private void BuildChildren(UltraGridRow row)
         {
             List<RowsCollection> oldSets = row._childSets;
@@ -1366,37 +1304,11 @@ namespace Infragistics.Win.UltraWinGrid
             foreach (UltraGridBand band in row.Band.ChildBands)
             {
                 RowsCollection set = new RowsCollection(this, band);
-                Dictionary<DataRow, UltraGridRow> old = new Dictionary<DataRow, UltraGridRow>();
-                foreach (RowsCollection oldSet in oldSets)
-                {
-                    if (oldSet.Band == band)
-                        old = MapRows(oldSet);
-                }
-                if (RelationIsLive(band.Relation))
-                {
-                    foreach (DataRow dataRow in row.DataRow.GetChildRows(band.Relation))
-                    {
-                        if (dataRow.RowState == DataRowState.Deleted || dataRow.RowState == DataRowState.Detached)
-                            continue;
-                        UltraGridRow child;
-                        if (!old.TryGetValue(dataRow, out child))
-                            child = new UltraGridRow(this, band, dataRow, row);
-                        child._generation = _generation;
-                        BuildChildren(child);
-                        set.Add(child);
-                    }
-                    SortRows(set);
-                }
+                // A relation the data set no longer holds (removed before the tables are refilled) has no rows.
+                if (_dataSet.Relations.IndexOf(band.Relation) >= 0)
+                    FillRows(set, row.DataRow.GetChildRows(band.Relation), oldSets.Find(delegate (RowsCollection s) { return s.Band == band; }), row);
                 row._childSets.Add(set);
             }
-        }
-
-        private bool RelationIsLive(DataRelation relation)
-        {
-            if (relation == null || _dataSet == null)
-                return false;
-            int index = _dataSet.Relations.IndexOf(relation);
-            return index >= 0 && relation.ParentTable.DataSet == _dataSet && relation.ChildTable.DataSet == _dataSet;
         }
 
         private static Dictionary<DataRow, UltraGridRow> MapRows(RowsCollection rows)
@@ -1469,30 +1381,11 @@ namespace Infragistics.Win.UltraWinGrid
             Invalidate();
         }
 
-        private SelectType RowSelectType
+        /// <summary>Selects the row alone, as a click or key does (the row select type is Single).</summary>
+        private void SelectByUser(UltraGridRow row)
         {
-            get
-            {
-                SelectType type = _layout.Override.SelectTypeRow;
-                return type == SelectType.Default ? SelectType.Extended : type;
-            }
-        }
-
-        /// <summary>Selects the row as a click or key does: alone, or (Extended with Ctrl) added or removed.</summary>
-        private void SelectByUser(UltraGridRow row, bool toggle)
-        {
-            SelectType type = RowSelectType;
-            if (type == SelectType.None)
-                return;
-            if (type == SelectType.Extended && toggle)
-            {
-                SetRowSelected(row, !row._selected);
-            }
-            else
-            {
-                _selected.Rows.Clear();
-                SetRowSelected(row, true);
-            }
+            _selected.Rows.Clear();
+            SetRowSelected(row, true);
             _pivot = row;
         }
 
@@ -1550,6 +1443,11 @@ namespace Infragistics.Win.UltraWinGrid
             public UltraGridColumn Column;
             public int Left;
             public int Width;
+
+            public int Right
+            {
+                get { return Left + Width; }
+            }
         }
 
         private readonly Dictionary<UltraGridBand, List<ColumnSlot>> _slots = new Dictionary<UltraGridBand, List<ColumnSlot>>();
@@ -1560,16 +1458,6 @@ namespace Infragistics.Win.UltraWinGrid
             get { return Math.Max(Font.Height, TextRenderer.MeasureText("Ag", Font).Height); }
         }
 
-        private bool ShowsRowSelectors
-        {
-            get { return _layout.Override.RowSelectors != DefaultableBoolean.False; }
-        }
-
-        private int BorderWidth
-        {
-            get { return _layout.BorderStyle == UIElementBorderStyle.None ? 0 : 1; }
-        }
-
         private static int BandLeft(UltraGridBand band)
         {
             return band.Level * Indent;
@@ -1577,7 +1465,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         private int CellsLeft(UltraGridBand band)
         {
-            return BandLeft(band) + (band.ChildBands.Count > 0 ? ExpanderWidth : 0) + (ShowsRowSelectors ? SelectorWidth : 0);
+            return BandLeft(band) + (band.ChildBands.Count > 0 ? ExpanderWidth : 0) + SelectorWidth;
         }
 
         private int HeaderHeightOf(UltraGridBand band)
@@ -1586,15 +1474,15 @@ namespace Infragistics.Win.UltraWinGrid
             return lines * LineHeight + 6;
         }
 
-        /// <summary>The area rows are drawn in, below the caption and the header, beside the scroll bars.</summary>
+        /// <summary>The area rows are drawn in, below the header, beside the scroll bars.</summary>
         private Rectangle BodyRectangle
         {
             get
             {
                 Rectangle r = ClientRectangle;
                 r.Inflate(-BorderWidth, -BorderWidth);
-                r.Y += _captionHeight + _headerHeight;
-                r.Height -= _captionHeight + _headerHeight;
+                r.Y += _headerHeight;
+                r.Height -= _headerHeight;
                 if (_showV)
                     r.Width -= _vScroll.Width;
                 if (_showH)
@@ -1607,21 +1495,11 @@ namespace Infragistics.Win.UltraWinGrid
             }
         }
 
-        private bool MultiLine(UltraGridColumn column)
-        {
-            if (column.CellMultiLine != DefaultableBoolean.Default)
-                return column.CellMultiLine == DefaultableBoolean.True;
-            return _layout.Override.CellMultiLine == DefaultableBoolean.True;
-        }
-
-        /// <summary>The cell's text as lines: every line when the column is multi-line, else one line.</summary>
+        /// <summary>The cell's text as lines.</summary>
         private string[] CellLines(UltraGridRow row, UltraGridColumn column)
         {
             string text = FormatValue(row.GetCellValue(column)).Replace("\r\n", "\n").Replace('\r', '\n');
-            if (!MultiLine(column))
-                return new[] { text.Replace('\n', ' ').Trim() };
-            text = text.TrimEnd('\n');
-            return text.Split('\n');
+            return text.TrimEnd('\n').Split('\n');
         }
 
         private int RowHeight(UltraGridRow row)
@@ -1659,8 +1537,6 @@ namespace Infragistics.Win.UltraWinGrid
         private void LayOutOnce()
         {
             UltraGridBand rootBand = _layout.Bands.Count > 0 ? _layout.Bands[0] : null;
-            bool caption = _layout.CaptionVisible == DefaultableBoolean.True || (_layout.CaptionVisible == DefaultableBoolean.Default && !string.IsNullOrEmpty(Text));
-            _captionHeight = caption ? LineHeight + 6 : 0;
             _headerHeight = rootBand != null && rootBand.ColHeadersVisible ? HeaderHeightOf(rootBand) : 0;
 
             _items.Clear();
@@ -1677,7 +1553,7 @@ namespace Infragistics.Win.UltraWinGrid
                 List<ColumnSlot> slots = LayOutColumns(band, available);
                 _slots[band] = slots;
                 if (slots.Count > 0)
-                    _contentWidth = Math.Max(_contentWidth, slots[slots.Count - 1].Left + slots[slots.Count - 1].Width);
+                    _contentWidth = Math.Max(_contentWidth, slots[slots.Count - 1].Right);
                 else
                     _contentWidth = Math.Max(_contentWidth, CellsLeft(band));
             }
@@ -1758,7 +1634,7 @@ namespace Infragistics.Win.UltraWinGrid
         {
             Rectangle client = ClientRectangle;
             client.Inflate(-BorderWidth, -BorderWidth);
-            int bodyHeight = client.Height - _captionHeight - _headerHeight;
+            int bodyHeight = client.Height - _headerHeight;
             bool needV = _contentHeight > bodyHeight - (_showH ? _hScroll.Height : 0);
             bool needH = _contentWidth > client.Width - (needV ? _vScroll.Width : 0);
             bool changed = needV != _showV || needH != _showH;
@@ -1814,7 +1690,7 @@ namespace Infragistics.Win.UltraWinGrid
                         foreach (string line in CellLines(row, column))
                         {
                             if (line.Length > 0)
-                                width = Math.Max(width, TextRenderer.MeasureText(line, Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width);
+                                width = Math.Max(width, TextWidth(line));
                         }
                     }
                     column.Width = Math.Max(column.MinWidth, Math.Max(width + 2 * CellPaddingX + 2, 20));
@@ -1828,13 +1704,18 @@ namespace Infragistics.Win.UltraWinGrid
         {
             if (string.IsNullOrEmpty(caption))
                 return 0;
-            int full = TextRenderer.MeasureText(caption, Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width;
+            int full = TextWidth(caption);
             if (_layout.Override.WrapHeaderText != DefaultableBoolean.True || band.ColHeaderLines < 2)
                 return full;
             int longestWord = 0;
             foreach (string word in caption.Split(' '))
-                longestWord = Math.Max(longestWord, TextRenderer.MeasureText(word, Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width);
+                longestWord = Math.Max(longestWord, TextWidth(word));
             return Math.Max(longestWord, full / band.ColHeaderLines + 8);
+        }
+
+        private int TextWidth(string text)
+        {
+            return TextRenderer.MeasureText(text, Font, Size.Empty, TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine).Width;
         }
 
         private static void CollectRows(RowsCollection rows, UltraGridBand band, List<UltraGridRow> found)
@@ -1875,14 +1756,6 @@ namespace Infragistics.Win.UltraWinGrid
             if (_showV)
                 inner.Width -= _vScroll.Width;
 
-            if (_captionHeight > 0)
-            {
-                Rectangle caption = new Rectangle(inner.X, inner.Y, inner.Width, _captionHeight);
-                using (SolidBrush brush = new SolidBrush(_layout.CaptionAppearance.BackColorOr(SystemColors.ControlDark)))
-                    g.FillRectangle(brush, caption);
-                TextRenderer.DrawText(g, Text, Font, caption, _layout.CaptionAppearance.ForeColorOr(SystemColors.ControlText), TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix);
-            }
-
             Rectangle body = BodyRectangle;
             GraphicsState state = g.Save();
             g.SetClip(body);
@@ -1902,7 +1775,7 @@ namespace Infragistics.Win.UltraWinGrid
 
             if (_headerHeight > 0 && _layout.Bands.Count > 0)
             {
-                Rectangle header = new Rectangle(inner.X, inner.Y + _captionHeight, inner.Width, _headerHeight);
+                Rectangle header = new Rectangle(inner.X, inner.Y, inner.Width, _headerHeight);
                 state = g.Save();
                 g.SetClip(header);
                 DrawHeader(g, _layout.Bands[0], new Rectangle(inner.X - scrollX, header.Y, Math.Max(_contentWidth, inner.Width + scrollX), _headerHeight));
@@ -1915,11 +1788,8 @@ namespace Infragistics.Win.UltraWinGrid
                 g.FillRectangle(SystemBrushes.Control, corner);
             }
 
-            if (BorderWidth > 0)
-            {
-                using (Pen pen = new Pen(_layout.Appearance.BorderColorOr(SystemColors.ControlDark)))
-                    g.DrawRectangle(pen, 0, 0, client.Width - 1, client.Height - 1);
-            }
+            using (Pen pen = new Pen(_layout.Appearance.BorderColorOr(SystemColors.ControlDark)))
+                g.DrawRectangle(pen, 0, 0, client.Width - 1, client.Height - 1);
             base.OnPaint(e);
         }
 
@@ -1944,11 +1814,6 @@ namespace Infragistics.Win.UltraWinGrid
                     flags |= TextFormatFlags.WordBreak;
                 else
                     flags |= TextFormatFlags.SingleLine;
-                string align = appearance.TextHAlignAsString;
-                if (string.Equals(align, "Center", StringComparison.OrdinalIgnoreCase))
-                    flags |= TextFormatFlags.HorizontalCenter;
-                else if (string.Equals(align, "Right", StringComparison.OrdinalIgnoreCase))
-                    flags |= TextFormatFlags.Right;
 
                 foreach (ColumnSlot slot in slots)
                 {
@@ -1998,30 +1863,27 @@ namespace Infragistics.Win.UltraWinGrid
             using (SolidBrush brush = new SolidBrush(back))
                 g.FillRectangle(brush, cellsLeft, y, Math.Max(originX + width - cellsLeft, 0), item.Height);
 
-            if (band.ChildBands.Count > 0 && row.HasChildRows)
+            if (row.HasChildRows)
                 DrawExpander(g, ExpanderBox(bandLeft, y), row.Expanded);
 
-            if (ShowsRowSelectors)
+            Rectangle selector = new Rectangle(cellsLeft - SelectorWidth, y, SelectorWidth, item.Height);
+            g.FillRectangle(SystemBrushes.Control, selector);
+            using (Pen pen = new Pen(SystemColors.ControlDark))
+                g.DrawRectangle(pen, selector.X, selector.Y, selector.Width - 1, selector.Height - 1);
+            if (row == _pivot)
             {
-                Rectangle selector = new Rectangle(cellsLeft - SelectorWidth, y, SelectorWidth, item.Height);
-                g.FillRectangle(SystemBrushes.Control, selector);
-                using (Pen pen = new Pen(SystemColors.ControlDark))
-                    g.DrawRectangle(pen, selector.X, selector.Y, selector.Width - 1, selector.Height - 1);
-                if (row == _pivot)
-                {
-                    int my = y + Math.Min(item.Height, LineHeight + 4) / 2;
-                    Point[] arrow = { new Point(selector.X + 3, my - 4), new Point(selector.X + 3, my + 4), new Point(selector.X + 8, my) };
-                    g.FillPolygon(SystemBrushes.ControlText, arrow);
-                }
+                int my = y + Math.Min(item.Height, LineHeight + 4) / 2;
+                Point[] arrow = { new Point(selector.X + 3, my - 4), new Point(selector.X + 3, my + 4), new Point(selector.X + 8, my) };
+                g.FillPolygon(SystemBrushes.ControlText, arrow);
             }
 
             List<ColumnSlot> slots;
             if (!_slots.TryGetValue(band, out slots))
                 return;
+            int right = slots.Count > 0 ? originX + slots[slots.Count - 1].Right : cellsLeft;
             using (Pen pen = new Pen(border))
             {
-                if (settings.BorderStyleRow == UIElementBorderStyle.Dotted || settings.BorderStyleCell == UIElementBorderStyle.Dotted)
-                    pen.DashStyle = DashStyle.Dot;
+                pen.DashStyle = DashStyle.Dot;
                 foreach (ColumnSlot slot in slots)
                 {
                     Rectangle cell = new Rectangle(originX + slot.Left, y, slot.Width, item.Height);
@@ -2033,15 +1895,11 @@ namespace Infragistics.Win.UltraWinGrid
                     }
                     g.DrawLine(pen, cell.Right - 1, cell.Y, cell.Right - 1, cell.Bottom - 1);
                 }
-                int right = slots.Count > 0 ? originX + slots[slots.Count - 1].Left + slots[slots.Count - 1].Width : cellsLeft;
                 g.DrawLine(pen, cellsLeft, y + item.Height - 1, right, y + item.Height - 1);
             }
 
             if (row == _pivot && Focused && slots.Count > 0)
-            {
-                int right = originX + slots[slots.Count - 1].Left + slots[slots.Count - 1].Width;
                 ControlPaint.DrawFocusRectangle(g, new Rectangle(cellsLeft, y, Math.Max(right - cellsLeft, 1), item.Height), fore, back);
-            }
         }
 
         private Rectangle ExpanderBox(int bandLeft, int y)
@@ -2087,7 +1945,7 @@ namespace Infragistics.Win.UltraWinGrid
             int contentX = x - BodyRectangle.X + (_showH ? _hScroll.Value : 0);
             foreach (ColumnSlot slot in slots)
             {
-                if (contentX >= slot.Left && contentX < slot.Left + slot.Width)
+                if (contentX >= slot.Left && contentX < slot.Right)
                     return slot.Column;
             }
             return null;
@@ -2096,6 +1954,16 @@ namespace Infragistics.Win.UltraWinGrid
         private int ItemTop(DisplayItem item)
         {
             return BodyRectangle.Y + item.Top - (_showV ? _vScroll.Value : 0);
+        }
+
+        /// <summary>Whether the point is on the row's expand box (or just around it).</summary>
+        private bool OnExpander(DisplayItem item, Point location)
+        {
+            if (!item.Row.HasChildRows)
+                return false;
+            Rectangle box = ExpanderBox(BodyRectangle.X - (_showH ? _hScroll.Value : 0) + BandLeft(item.Band), ItemTop(item));
+            box.Inflate(3, 3);
+            return box.Contains(location);
         }
 
         protected override void OnMouseDown(MouseEventArgs e)
@@ -2124,17 +1992,11 @@ namespace Infragistics.Win.UltraWinGrid
             }
 
             UltraGridRow row = item.Row;
-            int bandLeft = body.X - (_showH ? _hScroll.Value : 0) + BandLeft(item.Band);
-            if (e.Button == MouseButtons.Left && item.Band.ChildBands.Count > 0 && row.HasChildRows)
+            if (e.Button == MouseButtons.Left && OnExpander(item, e.Location))
             {
-                Rectangle box = ExpanderBox(bandLeft, ItemTop(item));
-                box.Inflate(3, 3);
-                if (box.Contains(e.Location))
-                {
-                    if (e.Clicks == 1)
-                        row.Expanded = !row.Expanded;
-                    return;
-                }
+                if (e.Clicks == 1)
+                    row.Expanded = !row.Expanded;
+                return;
             }
             if (e.Button != MouseButtons.Left && e.Button != MouseButtons.Right)
                 return;
@@ -2142,16 +2004,15 @@ namespace Infragistics.Win.UltraWinGrid
                 return;
 
             List<UltraGridRow> before = SelectionSnapshot();
-            UltraGridColumn column = ColumnAt(item.Band, e.X);
             bool cancelled = false;
-            if (column != null)
+            if (ColumnAt(item.Band, e.X) != null)
             {
-                CancelableCellEventArgs args = new CancelableCellEventArgs(new UltraGridCell(row, column));
+                CancelableCellEventArgs args = new CancelableCellEventArgs(new UltraGridCell(row));
                 OnBeforeCellActivate(args);
                 cancelled = args.Cancel;
             }
             if (!cancelled)
-                SelectByUser(row, (ModifierKeys & Keys.Control) == Keys.Control);
+                SelectByUser(row);
             Invalidate();
             RaiseIfSelectionChanged(before);
         }
@@ -2162,15 +2023,8 @@ namespace Infragistics.Win.UltraWinGrid
             if (e.Button != MouseButtons.Left)
                 return;
             DisplayItem item = ItemAt(e.Y);
-            if (item == null || item.Row == null)
+            if (item == null || item.Row == null || OnExpander(item, e.Location))
                 return;
-            if (item.Band.ChildBands.Count > 0 && item.Row.HasChildRows)
-            {
-                Rectangle box = ExpanderBox(BodyRectangle.X - (_showH ? _hScroll.Value : 0) + BandLeft(item.Band), ItemTop(item));
-                box.Inflate(3, 3);
-                if (box.Contains(e.Location))
-                    return;
-            }
             OnDoubleClickRow(new DoubleClickRowEventArgs(item.Row));
         }
 
@@ -2192,8 +2046,6 @@ namespace Infragistics.Win.UltraWinGrid
         /// <summary>Sorts the band by the header's column: a second click reverses, Ctrl adds the column to the sort.</summary>
         private void HeaderClicked(UltraGridBand band, int x)
         {
-            if (_layout.Override.HeaderClickAction != HeaderClickAction.SortMulti)
-                return;
             UltraGridColumn column = ColumnAt(band, x);
             if (column == null)
                 return;
@@ -2286,7 +2138,7 @@ namespace Infragistics.Win.UltraWinGrid
             if (target == index && current != null && current._selected)
                 return;
             List<UltraGridRow> before = SelectionSnapshot();
-            SelectByUser(rows[target].Row, false);
+            SelectByUser(rows[target].Row);
             EnsureVisible(rows[target]);
             Invalidate();
             RaiseIfSelectionChanged(before);
@@ -2315,18 +2167,6 @@ namespace Infragistics.Win.UltraWinGrid
             Invalidate();
         }
 
-        protected override void OnEnter(EventArgs e)
-        {
-            base.OnEnter(e);
-            Invalidate();
-        }
-
-        protected override void OnLeave(EventArgs e)
-        {
-            base.OnLeave(e);
-            Invalidate();
-        }
-
         protected override void OnResize(EventArgs e)
         {
             base.OnResize(e);
@@ -2336,12 +2176,6 @@ namespace Infragistics.Win.UltraWinGrid
         protected override void OnFontChanged(EventArgs e)
         {
             base.OnFontChanged(e);
-            InvalidateLayout();
-        }
-
-        protected override void OnTextChanged(EventArgs e)
-        {
-            base.OnTextChanged(e);
             InvalidateLayout();
         }
 

@@ -150,16 +150,6 @@ namespace Infragistics.Win.UltraWinToolbars
         {
         }
 
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public ToolBase this[int index]
-        {
-            get { return _items[index]; }
-        }
-
         public ToolBase this[string key]
         {
             get
@@ -230,28 +220,13 @@ namespace Infragistics.Win.UltraWinToolbars
     }
 
     /// <summary>The manager's toolbars, in order.</summary>
-    public class UltraToolbarsCollection : IEnumerable
+    public class UltraToolbarsCollection
     {
         private readonly List<UltraToolbar> _items = new List<UltraToolbar>();
-
-        public int Count
-        {
-            get { return _items.Count; }
-        }
-
-        public UltraToolbar this[int index]
-        {
-            get { return _items[index]; }
-        }
 
         public void AddRange(UltraToolbar[] toolbars)
         {
             _items.AddRange(toolbars);
-        }
-
-        public IEnumerator GetEnumerator()
-        {
-            return _items.GetEnumerator();
         }
     }
 
@@ -282,15 +257,11 @@ namespace Infragistics.Win.UltraWinToolbars
         private readonly Dictionary<Control, string> _contextMenus = new Dictionary<Control, string>();
         private ContextMenuStrip _menu;
 
-        public UltraToolbarsManager()
+        public UltraToolbarsManager(IContainer container)
         {
             _tools = new ToolsCollection(this);
             Enabled = true;
             Visible = true;
-        }
-
-        public UltraToolbarsManager(IContainer container) : this()
-        {
             if (container != null)
                 container.Add(this);
         }
@@ -377,14 +348,14 @@ namespace Infragistics.Win.UltraWinToolbars
         }
 
         /// <summary>Builds the menu for the control's popup tool and shows it at the point, if it may open.</summary>
-        internal bool ShowContextMenu(Control control, Point location)
+        private void ShowContextMenu(Control control, Point location)
         {
             string key;
             if (!_contextMenus.TryGetValue(control, out key) || !Enabled || !_tools.Exists(key))
-                return false;
+                return;
             PopupMenuTool popup = _tools[key] as PopupMenuTool;
             if (popup == null || !popup.SharedProps.Visible || !popup.SharedProps.Enabled)
-                return false;
+                return;
 
             if (_menu == null)
                 _menu = new ContextMenuStrip();
@@ -400,10 +371,8 @@ namespace Infragistics.Win.UltraWinToolbars
                 item.Click += MenuItem_Click;
                 _menu.Items.Add(item);
             }
-            if (_menu.Items.Count == 0)
-                return false;
-            _menu.Show(control, location);
-            return true;
+            if (_menu.Items.Count > 0)
+                _menu.Show(control, location);
         }
 
         /// <summary>The menu as last built: its items' captions and enabled states, for callers that inspect it.</summary>

@@ -17,7 +17,6 @@ namespace Infragistics.Win
     public enum UIElementBorderStyle
     {
         Default,
-        None,
         Solid,
         Dotted
     }
@@ -50,7 +49,6 @@ namespace Infragistics.Win
     public enum TextTrimming
     {
         Default,
-        None,
         EllipsisCharacter
     }
 
@@ -74,7 +72,7 @@ namespace Infragistics.Win
 
         public TextTrimming TextTrimming { get; set; }
 
-        /// <summary>"Left", "Center" or "Right"; empty means the control's default.</summary>
+        /// <summary>The text's alignment across; the dialogs set "Left", the controls' own alignment.</summary>
         public string TextHAlignAsString { get; set; }
 
         /// <summary>Forgets the back colour, so the control's default is used again.</summary>
