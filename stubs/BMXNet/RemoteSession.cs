@@ -11,9 +11,7 @@ namespace GalvoZa.BMXNet
         private RpcServer _server;
 
         /// <summary>A session on the current server stand-in.</summary>
-        public RemoteSession() : this(RpcServer.Current) { }
-
-        public RemoteSession(RpcServer server) { _server = server; }
+        public RemoteSession() { _server = RpcServer.Current; }
 
         /// <summary>Ends the session: later requests fail as on a broken connection.</summary>
         public void Close() { _server = null; }

@@ -36,8 +36,6 @@ namespace Stubs.Server
         }
 
         public void Add(string key, string value) { _values.Add(new KeyValuePair<string, string>(key, value)); }
-
-        public void Remove(string key, string value) { _values.RemoveAll(kv => kv.Key == key && kv.Value == value); }
     }
 
     public class DataFile

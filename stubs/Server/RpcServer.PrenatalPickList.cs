@@ -11,7 +11,6 @@
 //                and other reason.
 using System;
 using System.Data;
-using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -22,7 +21,7 @@ namespace Stubs.Server
         [Rpc("BJPN CAN EDIT PIP")]
         private DataTable BjpnCanEditPip(string p)
         {
-            Record patient = PipPatient(p);
+            Record patient = Existing("patient", p, "Patient");
             string canEdit = patient["can edit"] == "" ? "0" : patient["can edit"];
             return MakeTable(new[] { "CAN_EDIT", "VIEW_ONLY_REASON" }, new[] { new object[] { canEdit, patient["view only reason"] } });
         }
@@ -30,9 +29,7 @@ namespace Stubs.Server
         [Rpc("BJPN VISIT LOCK CHK")]
         private DataTable BjpnVisitLockChk(string p)
         {
-            Record visit = Find("visit", p);
-            if (visit == null)
-                throw new Exception("Visit " + p + " not found.");
+            Record visit = Existing("visit", p, "Visit");
             return MakeTable(new[] { "VISIT_LOCKED" }, new[] { new object[] { visit["locked"] == "1" ? "1" : "0" } });
         }
 
@@ -40,7 +37,7 @@ namespace Stubs.Server
         [Rpc("BJPN GET PRLIST HDR")]
         private DataTable BjpnGetPrlistHdr(string p)
         {
-            Record patient = PipPatient(p);
+            Record patient = Existing("patient", p, "Patient");
             var t = new DataTable();
             t.Columns.Add("DEFINITIVE_EDD", typeof(DateTime));
             t.Columns.Add("PRLIST_EDD", typeof(DateTime));
@@ -61,7 +58,7 @@ namespace Stubs.Server
         {
             string[] a = p.Split('^');
             var entries = a[0] == "" ? Data.Of("pick entry")
-                : PipList(a[0]).All("entry").Select(ien => Find("pick entry", ien)).Where(e => e != null);
+                : Existing("pick list", a[0], "Pick list").All("entry").Select(ien => Find("pick entry", ien)).Where(e => e != null);
             var t = MakeTable(new[] { "HIDDEN_PKIEN", "SNOMED_TERM", "PIP", "DISABLE", "FULL_NAME" }, new object[0][]);
             t.Columns.Add("FREQ", typeof(int));
             foreach (Record e in entries)
@@ -78,7 +75,7 @@ namespace Stubs.Server
         private DataTable BjpnCheckForProblem(string p)
         {
             string[] a = p.Split('^');
-            Record entry = PipEntry(a[3]);
+            Record entry = Existing("pick entry", a[3], "Pick list entry");
             Record problem = PipProblem(a[0], entry) ?? Problems(a[0], entry).FirstOrDefault();
             string result = problem == null ? "0" : problem["pip"] != "" ? "2" : "1";
             return MakeTable(new[] { "RESULT", "PRBIEN", "DESC_TERM" },
@@ -94,7 +91,7 @@ namespace Stubs.Server
             Record visit = EditableVisit(a[0], out error);
             if (visit == null)
                 return PipResult(error);
-            Record entry = PipEntry(a[1]);
+            Record entry = Existing("pick entry", a[1], "Pick list entry");
             Record problem = a[2] == "" ? null : Problems(visit["patient"], entry).FirstOrDefault(r => r["ien"] == a[2]);
             if (a[2] != "" && problem == null)
                 return PipResult("Problem " + a[2] + " is not on the patient's problem list.");
@@ -118,7 +115,7 @@ namespace Stubs.Server
         private DataTable BjpnCanDelete(string p)
         {
             string[] a = p.Split('^');
-            Record problem = PipProblem(a[1], PipEntry(a[0]));
+            Record problem = PipProblem(a[1], Existing("pick entry", a[0], "Pick list entry"));
             var rows = problem == null ? new object[0][]
                 : new[] { new object[] { problem["care data"] == "Y" ? "N" : "Y", problem["pip"] } };
             return MakeTable(new[] { "CAN_DELETE", "PIP_STATUS" }, rows);
@@ -133,7 +130,7 @@ namespace Stubs.Server
             Record visit = EditableVisit(a[0], out error);
             if (visit == null)
                 return PipResult(error);
-            Record problem = PipProblem(visit["patient"], PipEntry(a[1]));
+            Record problem = PipProblem(visit["patient"], Existing("pick entry", a[1], "Pick list entry"));
             if (problem == null)
                 return PipResult("The problem is not on the PIP.");
             if (problem["care data"] == "Y")
@@ -155,35 +152,20 @@ namespace Stubs.Server
         private DataTable BjpnPickListToggleStatus(string p)
         {
             string[] a = p.Split('^');
-            Record problem = PipProblem(a[1], PipEntry(a[0]));
+            Record problem = PipProblem(a[1], Existing("pick entry", a[0], "Pick list entry"));
             if (problem == null)
                 return PipResult("The problem is not on the PIP.");
             problem["pip"] = problem["pip"] == "A" ? "I" : "A";
             return PipResult("");
         }
 
-        private Record PipPatient(string ien)
+        /// <summary>The record of the kind and IEN; the call fails ("&lt;what&gt; &lt;IEN&gt; not found.") when there is none.</summary>
+        private Record Existing(string kind, string ien, string what)
         {
-            Record patient = Find("patient", ien);
-            if (patient == null)
-                throw new Exception("Patient " + ien + " not found.");
-            return patient;
-        }
-
-        private Record PipList(string ien)
-        {
-            Record list = Find("pick list", ien);
-            if (list == null)
-                throw new Exception("Pick list " + ien + " not found.");
-            return list;
-        }
-
-        private Record PipEntry(string ien)
-        {
-            Record entry = Find("pick entry", ien);
-            if (entry == null)
-                throw new Exception("Pick list entry " + ien + " not found.");
-            return entry;
+            Record record = Find(kind, ien);
+            if (record == null)
+                throw new Exception(what + " " + ien + " not found.");
+            return record;
         }
 
         /// <summary>The patient's problems (not deleted) with the entry's concept.</summary>
@@ -217,7 +199,7 @@ namespace Stubs.Server
         {
             if (date == "")
                 return DBNull.Value;
-            return DateTime.ParseExact(date, "yyyy-MM-dd", CultureInfo.InvariantCulture);
+            return Day(date);
         }
     }
 }

@@ -453,7 +453,7 @@ namespace Stubs.Server
         }
 
         /// <summary>A value of the session: the caller's user, patient, visit or location.</summary>
-        private string Context(string key)
+        internal string Context(string key)
         {
             var session = Data.First("session");
             return session == null ? "" : session[key];

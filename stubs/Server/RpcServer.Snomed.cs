@@ -99,11 +99,11 @@ namespace Stubs.Server
             foreach (var c in ids.Select(id => active.FirstOrDefault(a => a["id"] == id)).Where(c => c != null))
             {
                 var relations = c.All("parent").Select(parent => parent.Split('|'))
-                    .Select(f => Join(Fields, "P", f[0], f[1], f[2], Icd9Codes(f[0], "\x1A")))
+                    .Select(f => string.Join(Fields, "P", f[0], f[1], f[2], Icd9Codes(f[0], "\x1A")))
                     .Concat(active.Where(child => child.All("parent").Any(parent => parent.Split('|')[0] == c["id"]))
-                        .Select(child => Join(Fields, "C", child["id"], Terms(child)[0][0], Terms(child)[0][1], Icd9Codes(child["id"], "\x1A"))));
+                        .Select(child => string.Join(Fields, "C", child["id"], Terms(child)[0][0], Terms(child)[0][1], Icd9Codes(child["id"], "\x1A"))));
                 rows.Add(new object[] { c["id"], Terms(c)[0][0], Terms(c)[0][1], Icd9Codes(c["id"], Entries),
-                    Join(Entries, relations.ToArray()), Join(Entries, c.All("subset").ToArray()) });
+                    string.Join(Entries, relations), string.Join(Entries, c.All("subset")) });
             }
             return MakeTable(new[] { "CONCID", "DESC_ID", "PREF_TRM", "ICD9", "RELATIONS", "SUBSETS" }, rows);
         }
@@ -115,14 +115,14 @@ namespace Stubs.Server
         /// </summary>
         private object[] SearchRow(Record c, List<string[]> terms, string descId, string text, string header)
         {
-            var synonyms = terms.Select((t, i) => Join(Fields, t[0], t[1], (i + 1).ToString()));
+            var synonyms = terms.Select((t, i) => string.Join(Fields, t[0], t[1], (i + 1).ToString()));
             return new object[]
             {
                 c["id"], descId, text,
-                Join(Entries, c.All("parent").Select(parent => parent.Replace("|", Fields)).ToArray()),
-                Join(Entries, c.All("icd").ToArray()),
-                terms[0][0], terms[0][1], c["fsn"], header, Join(Entries, synonyms.ToArray()),
-                Join(Entries, c.All("subset").ToArray()), c["laterality"], c["status"], c["episodicity"]
+                string.Join(Entries, c.All("parent").Select(parent => parent.Replace("|", Fields))),
+                string.Join(Entries, c.All("icd")),
+                terms[0][0], terms[0][1], c["fsn"], header, string.Join(Entries, synonyms),
+                string.Join(Entries, c.All("subset")), c["laterality"], c["status"], c["episodicity"]
             };
         }
 
@@ -141,7 +141,7 @@ namespace Stubs.Server
 
         private string Icd9Codes(string conceptId, string separator)
         {
-            return Join(separator, Data.Of("icd9").Where(r => r.All("concept").Contains(conceptId)).Select(r => r["code"]).ToArray());
+            return string.Join(separator, Data.Of("icd9").Where(r => r.All("concept").Contains(conceptId)).Select(r => r["code"]));
         }
 
         private static DateTime Day(string value)
@@ -159,11 +159,6 @@ namespace Stubs.Server
         {
             string[] termWords = Words(term);
             return words.All(w => termWords.Any(t => t.StartsWith(w, StringComparison.Ordinal)));
-        }
-
-        private static string Join(string separator, params string[] values)
-        {
-            return string.Join(separator, values);
         }
     }
 }

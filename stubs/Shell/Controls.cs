@@ -125,8 +125,7 @@ namespace MSC.VC.Controls
     }
 
     /// <summary>
-    /// A date (and time) typed as text, e.g. "Dec 14, 2026@09:30"; DateOnly shows no time and
-    /// RequireTime takes a date without a time as no date.
+    /// A date (and time) typed as text, e.g. "Dec 14, 2026@09:30"; DateOnly shows no time.
     /// </summary>
     public class TvcDateBox : TextBox
     {
@@ -134,15 +133,9 @@ namespace MSC.VC.Controls
         public bool RequireTime { get; set; }
         public bool TemplateField { get; set; }
 
-        /// <summary>The FileMan date and time of the text; 0 when it holds none.</summary>
+        /// <summary>Shows the FileMan date and time as the text; "" for 0.</summary>
         public double FMDateTime
         {
-            get
-            {
-                double fm = DateFunctions.FMDateStrToFMDate(Text);
-                if (DateOnly) fm = Math.Floor(fm);
-                return RequireTime && fm == Math.Floor(fm) ? 0 : fm;
-            }
             set
             {
                 if (value <= 0) { Text = ""; return; }

@@ -26,8 +26,14 @@ namespace MSC.VC.Common.VueCentric
         /// <summary>A value of the data file's [session] record ("" when there is none).</summary>
         internal static string Current(string key)
         {
-            var session = RpcServer.Current == null ? null : RpcServer.Current.Data.First("session");
-            return session == null ? "" : session[key];
+            return RpcServer.Current == null ? "" : RpcServer.Current.Context(key);
+        }
+
+        /// <summary>A value of the data file's record of the kind and IEN ("" when there is none).</summary>
+        internal static string Field(string kind, string ien, string key)
+        {
+            var record = RpcServer.Current.Data.Find(kind, "ien", ien);
+            return record == null ? "" : record[key];
         }
 
         internal static int Number(string text)
@@ -42,14 +48,7 @@ namespace MSC.VC.Common.VueCentric
         public int Handle { get { return Context.Number(Context.Current("patient")); } }
 
         /// <summary>The patient's sex, M or F (the [patient] record's sex).</summary>
-        public string Sex
-        {
-            get
-            {
-                var patient = RpcServer.Current.Data.Find("patient", "ien", Context.Current("patient"));
-                return patient == null ? "" : patient["sex"];
-            }
-        }
+        public string Sex { get { return Context.Field("patient", Context.Current("patient"), "sex"); } }
     }
 
     public class UserContext
@@ -57,14 +56,7 @@ namespace MSC.VC.Common.VueCentric
         public int Handle { get { return Context.Number(Context.Current("user")); } }
 
         /// <summary>The user's name (the [user] record's name).</summary>
-        public string Name
-        {
-            get
-            {
-                var user = RpcServer.Current.Data.Find("user", "ien", Context.Current("user"));
-                return user == null ? "" : user["name"];
-            }
-        }
+        public string Name { get { return Context.Field("user", Context.Current("user"), "name"); } }
     }
 
     public class SiteContext
@@ -79,14 +71,7 @@ namespace MSC.VC.Common.VueCentric
         public int Location { get { return Context.Number(Context.Current("location")); } }
 
         /// <summary>The name of the location (its [location] record's name).</summary>
-        public string LocationName
-        {
-            get
-            {
-                var location = RpcServer.Current.Data.Find("location", "ien", Context.Current("location"));
-                return location == null ? "" : location["name"];
-            }
-        }
+        public string LocationName { get { return Context.Field("location", Context.Current("location"), "name"); } }
 
         /// <summary>The visit's identity for the server: "location;FM date;service category".</summary>
         public string VisitStr
@@ -103,22 +88,14 @@ namespace MSC.VC.Common.VueCentric
         /// <summary>The visit's provider (its [visit] record's provider).</summary>
         public int Provider { get { return Context.Number(Visit("provider")); } }
 
-        public string ProviderName
-        {
-            get
-            {
-                var user = RpcServer.Current.Data.Find("user", "ien", Visit("provider"));
-                return user == null ? "" : user["name"];
-            }
-        }
+        public string ProviderName { get { return Context.Field("user", Visit("provider"), "name"); } }
 
         /// <summary>The visit is an inpatient stay ([visit] inpatient = 1).</summary>
         public bool Inpatient { get { return Visit("inpatient") == "1"; } }
 
         private static string Visit(string key)
         {
-            var visit = RpcServer.Current.Data.Find("visit", "ien", Context.Current("visit"));
-            return visit == null ? "" : visit[key];
+            return Context.Field("visit", Context.Current("visit"), key);
         }
     }
 
