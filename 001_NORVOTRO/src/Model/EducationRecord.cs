@@ -1,4 +1,5 @@
 using System;
+using NORVOTRO.Util;
 
 namespace NORVOTRO.Model
 {
@@ -16,7 +17,7 @@ namespace NORVOTRO.Model
         public string EducationType { get; set; }
         public string Topic { get; set; }
         /// <summary>The topic as a reader writes it: "DISEASE PROCESS" is "Disease Process".</summary>
-        public string NormalizedTopic { get { return System.Globalization.CultureInfo.InvariantCulture.TextInfo.ToTitleCase(Topic.ToLower()); } }
+        public string NormalizedTopic { get { return Topic.ToTitleCase(); } }
         public string EdMneumonic { get; set; }
         public string ComprehensionLevel { get; set; }
         public string ReadinessToLearn { get; set; }

@@ -208,14 +208,9 @@ namespace NORVOTRO.ViewModel
                 return GetCommand("ExecuteInactivateCommand", commitEdit =>
                 {
                     CommitEdit(commitEdit);
-                    var vm = new ConfirmDialogViewModel { Title = "Inactivate", Message = "Inactivate this " + Name + "?", ItemDesc = TargetTexts.Value, GetComment = true };
-                    var dlg = new ConfirmDialogView { Context = vm };
-                    vm.CloseCallback = ok =>
-                    {
-                        dlg.Close();
-                        if (ok) Inactivate(vm.Comment ?? "");
-                    };
-                    dlg.ShowDialog();
+                    string comment;
+                    if (ConfirmMessage("Inactivate", TargetTexts.Value, "Inactivate this " + Name + "?", out comment, true))
+                        Inactivate(comment ?? "");
                 }, _ => Target is PlanningInstruction);
             }
         }

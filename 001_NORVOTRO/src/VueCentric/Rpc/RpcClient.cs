@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using NORVOTRO.Interface.Rpc;
+using NORVOTRO.Util;
 using Shell = MSC.VC.Common.VueCentric;
 
 namespace NORVOTRO.VueCentric.Rpc
@@ -44,7 +44,7 @@ namespace NORVOTRO.VueCentric.Rpc
         /// <summary>The reply's lines.</summary>
         private static IList<string> ToList(string data)
         {
-            return data.Length == 0 ? new List<string>() : data.Split(new[] { "\r\n" }, StringSplitOptions.None).ToList();
+            return data.Length == 0 ? new List<string>() : StringExtensions.ToList(data);
         }
     }
 }
