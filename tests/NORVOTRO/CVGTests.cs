@@ -1,6 +1,4 @@
-using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using BEHESigService;
 using MSC.VC.Common.Service.Message;
 using MSC.VC.Common.VueCentric;
@@ -28,28 +26,11 @@ namespace Tests.NORVOTRO
         /// <summary>The POV dialog on every problem, and the menu of the knee's cell, the cell's instruction selected (POVView does this).</summary>
         private POVChildMenuViewModel Menu(string cellName, string cellText = null)
         {
-            var mvm = new MainViewModel();
-            mvm.SelectedProblemViewModels = mvm.AllProblems.ToList();
-            _pov = new POVViewModel(mvm, new VisitContext { Visit = new Visit { IEN = Context.Encounter.Handle } })
-            {
-                ProblemViewModels = new ObservableCollection<ProblemViewModel>(mvm.SelectedProblemViewModels)
-            };
+            _pov = OpenPOV();
             _knee = _pov.ProblemViewModels[1];
             _knee.SelectedGoalNote = _knee.GoalNotes.FirstOrDefault(g => g.Texts.Value == cellText);
             _knee.SelectedVisitInstruction = _knee.VisitInstructions.FirstOrDefault(v => v.Texts.Value == cellText);
             return new POVChildMenuViewModel(_pov, _knee) { CellName = cellName };
-        }
-
-        private static void Call(object target, string method, params object[] args)
-        {
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
-        }
-
-        /// <summary>Cancel's undo: every write ticked, then rolled back.</summary>
-        private void Rollback()
-        {
-            foreach (var action in _pov.ChangeManager.RescindableActions) action.IsSelected = true;
-            _pov.RollbackCommand.Execute("True");
         }
 
         /// <summary>The knee's instructions on the server: "type status signed: text".</summary>
@@ -80,11 +61,11 @@ namespace Tests.NORVOTRO
             Assert.Equal("Review / Sign: Sign these items?\r\n\r\nCVG Visit Instruction: Elevate the leg\r\nCVG OB Note: Fundal height 30 cm\r\nCVG Goal Note: Walk without pain\r\nCVG Care Plan: Physiotherapy\r\nReview in 6 weeks", Shown.Last());
             var esig = (ESigService)Context.Session.FindServiceByProgID("BEHESigService.ESigService");
             Assert.Equal((closes, false), (closed, esig.Exist(838, cvg.OB.SignatureUID)));
-            Call(menu, "Added", cvg, written);
+            Ui.Call(menu, "Added", cvg, written);
             Assert.Equal(new[] { "Walk without pain", "Physiotherapy\r\nReview in 6 weeks", "Elevate the leg", "Fundal height 30 cm" },
                          new[] { _knee.ProviderInfo.InUnitGoalNotes[0].Texts, _knee.ProviderInfo.InUnitCarePlans[0].Texts, _knee.ProviderInfo.InUnitVisitInstructions[0].Texts, _knee.ProviderInfo.InUnitOBNotes[0].Texts }.Select(t => t.Value));
 
-            Rollback();
+            Rollback(_pov);
             Assert.Equal(new[] { "G A : Walk daily", "V A : Ice the knee" }, Instructions());
             Assert.Equal("Walk daily", _knee.ProviderInfo.InUnitGoalNotes[0].Texts.Value);
         }
@@ -103,11 +84,11 @@ namespace Tests.NORVOTRO
                 Assert.Equal("Review / Sign: Sign these items?\r\n\r\nCVG Goal Note: Walk daily", Shown.Last());
                 _knee.SelectedGoalNote = _knee.GoalNotes[0];
             }
-            Call(menu, "Replace", "Walk twice daily");
+            Ui.Call(menu, "Replace", "Walk twice daily");
             Assert.Equal(replaced, string.Join(",", Instructions().Where(i => i.StartsWith("G"))));
             Assert.Equal("Walk twice daily", _knee.ProviderInfo.InUnitGoalNotes[0].Texts.Value);
 
-            Rollback();
+            Rollback(_pov);
             Assert.Equal("G A " + (signed ? "1" : "") + ": Walk daily", Instructions()[0]);
             Assert.Equal(new[] { "G", "V" }, Instructions().Select(i => i.Substring(0, 1)));
         }
@@ -122,13 +103,13 @@ namespace Tests.NORVOTRO
         public void AnInstructionIsInactivatedOrDeletedAndTheUndoRestoresIt(string cell, string text, string action, string after, string undone)
         {
             var menu = Menu(cell, text);
-            if (action == "Inactivate") Call(menu, "Inactivate", "Resolved");
-            else Call(menu, "Delete", action == "MarkInError", "E", "");
+            if (action == "Inactivate") Ui.Call(menu, "Inactivate", "Resolved");
+            else Ui.Call(menu, "Delete", action == "MarkInError", "E", "");
             Assert.Equal(after, string.Join(",", Instructions().Where(i => i[0] == cell[0])));
             if (action == "Inactivate") Assert.Equal("Resolved", Data.Find("instruction", "ien", "1")["comment"]);
             else Assert.Empty(cell == "Goal" ? _knee.ProviderInfo.InUnitGoalNotes : (System.Collections.IList)_knee.ProviderInfo.InUnitVisitInstructions);
 
-            Rollback();
+            Rollback(_pov);
             Assert.Equal(undone, string.Join(",", Instructions().Where(i => i[0] == cell[0])));
         }
 
@@ -142,10 +123,10 @@ namespace Tests.NORVOTRO
             var menu = Menu("ProviderText");
             if (action == "Add") _knee.ProviderText = "";
             if (action == "Delete") menu.DeleteProviderTextCommand.Execute(null);
-            else Call(menu, "SetProviderText", text, action == "Add" ? RPCAction.Add : RPCAction.Replace);
+            else Ui.Call(menu, "SetProviderText", text, action == "Add" ? RPCAction.Add : RPCAction.Replace);
             Assert.Equal((text, text), (Data.Find("problem", "ien", "2")["text"], _knee.POVProviderText));
 
-            Rollback();
+            Rollback(_pov);
             Assert.Equal(action == "Add" ? "" : "Sore knee", Data.Find("problem", "ien", "2")["text"]);
         }
     }

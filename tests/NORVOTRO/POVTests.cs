@@ -1,9 +1,6 @@
 using System.Collections.Generic;
-using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using MSC.VC.Common.Service.Message;
-using MSC.VC.Common.VueCentric;
 using NORVOTRO.Model;
 using NORVOTRO.ViewModel;
 using Xunit;
@@ -21,28 +18,12 @@ namespace Tests.NORVOTRO
     {
         public POVTests() : base("pov.txt") { }
 
-        /// <summary>What the host does: the main view model, all problems selected, the POV dialog's view model.</summary>
-        private static POVViewModel Open()
-        {
-            var mvm = new MainViewModel();
-            mvm.SelectedProblemViewModels = mvm.AllProblems.ToList();
-            return new POVViewModel(mvm, new VisitContext { Visit = new Visit { IEN = Context.Encounter.Handle } })
-            {
-                ProblemViewModels = new ObservableCollection<ProblemViewModel>(mvm.SelectedProblemViewModels)
-            };
-        }
-
-        private static void Call(POVViewModel vm, string method, params object[] args)
-        {
-            typeof(POVViewModel).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(vm, args);
-        }
-
         /// <summary>Save's writes when every problem stays ticked (the dialog's Save runs SaveCommand's loop, then these).</summary>
         private static void Save(POVViewModel vm)
         {
             foreach (var p in vm.ProblemViewModels) p.IsPOV = p.LocalIsPOV;
-            Call(vm, "EMSaveCPTCode");
-            Call(vm, "SavePOVs");
+            Ui.Call(vm, "EMSaveCPTCode");
+            Ui.Call(vm, "SavePOVs");
         }
 
         private static Stubs.Server.Record Pov(string problem)
@@ -53,7 +34,7 @@ namespace Tests.NORVOTRO
         [Fact]
         public void TheVisitsEAndMLevelIsShownItsLongNameToldAndAnotherLevelReplacesIt()
         {
-            var vm = Open();
+            var vm = OpenPOV();
             Assert.Equal(("99213", EMPatientType.EstablishedPatient, true), (vm.SelectedEMLevel.CPTCode, vm.SelectedPatientType, vm.EMEnabled));
 
             vm.SelectedPatientType = EMPatientType.NewPatient;
@@ -68,7 +49,7 @@ namespace Tests.NORVOTRO
         [Fact]
         public void TickedProblemsAreSavedAsPOVsWithPrimaryEpisodicityInjuryFindingAndHealing()
         {
-            var vm = Open();
+            var vm = OpenPOV();
             var asthma = vm.ProblemViewModels[0];
             var knee = vm.ProblemViewModels[1];
             var wrist = vm.ProblemViewModels[2];
@@ -99,7 +80,7 @@ namespace Tests.NORVOTRO
         [InlineData(InteractionResult.No, "DP|GOOD|10|EAGER TO LEARN")]
         public void TickedEducationIsSavedForEveryProblemOnceTheUserAgrees(InteractionResult answer, string saved)
         {
-            var vm = Open();
+            var vm = OpenPOV();
             Assert.Equal((true, true, 10), (vm.ApplyToAllEducations, vm.HasAnyEducation, vm.SelectedProblemViewModel.EducationDuration));
             vm.ProblemViewModels[1].UpdateEducationsByMnemonic("M", true);
             vm.SelectedProblemViewModel.ComprehensionLevel = "FAIR";
@@ -117,19 +98,19 @@ namespace Tests.NORVOTRO
         public void UntickedProblemsLoseTheirPOVOrTheirInpatientUse(bool inpatient, string usedWhileTicked, string usedUnticked)
         {
             Data.Find("visit", "ien", "5001")["inpatient"] = inpatient ? "1" : null;
-            var vm = Open();
+            var vm = OpenPOV();
             Save(vm);
             Assert.Equal(usedWhileTicked, Pov("1")["inpatient"]);
             var asthma = vm.ProblemViewModels[0];
             asthma.LocalIsPOV = false;
-            Call(vm, "TryToDeletePOVs", (object)new[] { asthma });
+            Ui.Call(vm, "TryToDeletePOVs", (object)new[] { asthma });
             Assert.Equal(usedUnticked, Pov("1")?["inpatient"]);
         }
 
         [Fact]
         public void TickedTreatmentsAreAddedAndUntickedOnesRemoved()
         {
-            var vm = Open();
+            var vm = OpenPOV();
             var dialog = new TreatmentSelectViewModel { Problem = vm.ProblemViewModels[1].Problem };
             Assert.Equal(new[] { "Inhaled steroid False", "Physical therapy True" }, dialog.Treatments.Select(t => t.SNOMEDDesc + " " + t.IsSelected));
             dialog.Treatments[0].IsSelected = true;
@@ -141,14 +122,14 @@ namespace Tests.NORVOTRO
             // as the POV dialog's callback does: ticked ones to add, unticked stored ones to delete
             var post = chosen.Where(t => t.IsSelected || t.IEN != 0).ToList();
             foreach (var t in post) { t.ProblemIEN = 2; t.VisitIEN = 5001; t.Delete = !t.IsSelected; }
-            Call(vm, "ProcessTreatments", post);
+            Ui.Call(vm, "ProcessTreatments", post);
             Assert.Equal(new[] { "304566005" }, Data.Of("visittreatment").Select(t => t["conceptid"]));
         }
 
         [Fact]
         public void EditedInstructionsAreWrittenAndRolledBackWithTheirSpaces()
         {
-            var vm = Open();
+            var vm = OpenPOV();
             var knee = vm.ProblemViewModels[1];
             int committed = 0;
             knee.ProviderInfo.InUnitGoalNotes[0].Texts.Value = "Walk twice daily";
@@ -157,8 +138,7 @@ namespace Tests.NORVOTRO
             Assert.Equal((2, 2, false), (committed, vm.ChangeManager.RescindableActions.Count, vm.RollbackHasBeenCompleted));
             Assert.Equal(new[] { "Walk twice daily", "Ice the knee and rest it" }, Data.Of("instruction").Select(i => string.Join("/", i.All("text"))));
 
-            foreach (var action in vm.ChangeManager.RescindableActions) action.IsSelected = true;
-            vm.RollbackCommand.Execute("True");
+            Rollback(vm);
             Assert.Equal(new[] { "Walk daily", "Ice the knee" }, Data.Of("instruction").Select(i => string.Join("/", i.All("text"))));
             Assert.Equal((0, true, "Walk daily"), (vm.ChangeManager.RescindableActions.Count, vm.RollbackHasBeenCompleted, knee.ProviderInfo.InUnitGoalNotes[0].Texts.Value));
         }

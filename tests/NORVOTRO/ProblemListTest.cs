@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.IO;
 using System.Linq;
 using MSC.VC.Common.Service.Message;
+using MSC.VC.Common.VueCentric;
+using NORVOTRO.Model;
+using NORVOTRO.ViewModel;
 using Stubs.Server;
 
 namespace Tests.NORVOTRO
@@ -25,10 +29,30 @@ namespace Tests.NORVOTRO
 
         protected static DataFile Data { get { return RpcServer.Current.Data; } }
 
+        protected static List<string> Log { get { return RpcServer.Current.Log; } }
+
         /// <summary>The parameters of the last call of the RPC, as the server logged them.</summary>
         protected static string LastCall(string rpc)
         {
-            return RpcServer.Current.Log.Last(l => l.StartsWith(rpc + "^")).Substring(rpc.Length + 1);
+            return Log.Last(l => l.StartsWith(rpc + "^")).Substring(rpc.Length + 1);
+        }
+
+        /// <summary>What the host does: the main view model, all problems selected, the POV dialog's view model.</summary>
+        protected static POVViewModel OpenPOV()
+        {
+            var mvm = new MainViewModel();
+            mvm.SelectedProblemViewModels = mvm.AllProblems.ToList();
+            return new POVViewModel(mvm, new VisitContext { Visit = new Visit { IEN = Context.Encounter.Handle } })
+            {
+                ProblemViewModels = new ObservableCollection<ProblemViewModel>(mvm.SelectedProblemViewModels)
+            };
+        }
+
+        /// <summary>The POV dialog's Cancel: every write ticked, then rolled back.</summary>
+        protected static void Rollback(POVViewModel pov)
+        {
+            foreach (var action in pov.ChangeManager.RescindableActions) action.IsSelected = true;
+            pov.RollbackCommand.Execute("True");
         }
     }
 }

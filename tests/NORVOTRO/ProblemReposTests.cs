@@ -198,12 +198,7 @@ namespace Tests.NORVOTRO
             Assert.True(ProblemRepos.DeleteUncheckedEducations(asthma, all).StatusOk.Value);
             Assert.Equal(new[] { "M" }, ProblemRepos.GetVisitEducations(5001).Select(e => e.EdMneumonic));
             Assert.True(ProblemRepos.DeleteVisitEducation(new EducationRecord()).StatusOk.Value);
-            Assert.DoesNotContain(RpcLog(), l => l.StartsWith("BGOVPED DEL^0"));
-        }
-
-        private static List<string> RpcLog()
-        {
-            return Stubs.Server.RpcServer.Current.Log;
+            Assert.DoesNotContain(Log, l => l.StartsWith("BGOVPED DEL^0"));
         }
 
         [Fact]

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Infragistics.Win.UltraWinGrid;
 using MSC.VC.Common;
@@ -27,11 +26,6 @@ namespace Tests.NORVOTRO
         private ProblemViewModel Dialog(ProblemRecord problem)
         {
             return new ProblemViewModel { Problem = problem, CloseCallback = p => _closed = p };
-        }
-
-        private static void Call(object target, string method, params object[] args)
-        {
-            target.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, args);
         }
 
         /// <summary>Enter in the hint box: the SNOMED CT search opens on the hint; the first term is chosen (its side too, if asked).</summary>
@@ -73,7 +67,7 @@ namespace Tests.NORVOTRO
             Assert.Equal(ProblemStatus.Active, vm.Statuses.Single(s => s.IsChecked).ProblemStatus);
             vm.NewComment = "Since Monday ";
             vm.AddCommentCommand.Execute(null);
-            Assert.DoesNotContain(RpcServerLog(), c => c.StartsWith("BGOPRBN SET"));
+            Assert.DoesNotContain(Log, c => c.StartsWith("BGOPRBN SET"));
 
             vm.SaveCommand.Execute(null);
             string today = DateFunctions.DateToFMDateStr(DateTime.Today);
@@ -156,7 +150,7 @@ namespace Tests.NORVOTRO
             search.SelectedCause = search.Causes[0];
             search.SaveCommand.Execute(null);
             var vm = Dialog(ProblemRepos.GetProblemRecord(2));
-            Call(vm, "SetInjuryCause", chosen);
+            Ui.Call(vm, "SetInjuryCause", chosen);
             Assert.Equal(("Fall on same level from slipping", "W01.0XXA", 5001), (vm.Problem.Injury.Cause, vm.Problem.Injury.Code, vm.Problem.Injury.VisitIEN));
         }
 
@@ -178,7 +172,7 @@ namespace Tests.NORVOTRO
             delete.SaveCommand.Execute(null);
             Assert.Same(vm.Problem, confirmed);
 
-            Call(vm, "DeleteProblem", delete.DeleteType, delete.OtherReason);
+            Ui.Call(vm, "DeleteProblem", delete.DeleteType, delete.OtherReason);
             Assert.Equal("3^^E^Merged^3", LastCall("BGOPROB DEL"));
             Assert.Null(Data.Find("problem", "ien", "3"));
             Assert.Equal((null, true), (_closed, vm.IsClosing));
@@ -199,11 +193,6 @@ namespace Tests.NORVOTRO
             Assert.Equal("Review / Sign: Sign these items?\r\n\r\nCVG Goal Note: Walk daily", Shown.Last());
             Assert.Equal("1", Data.Find("instruction", "ien", "2")["signed"]);
             Assert.False(vm.GoalNotes.Single().UserCanDelete);
-        }
-
-        private static List<string> RpcServerLog()
-        {
-            return Stubs.Server.RpcServer.Current.Log;
         }
     }
 }

@@ -1,15 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
-using MSC.VC.Common.Service.Message;
 using MSC.VC.Controls;
 using NORVOTRO.Model;
 using NORVOTRO.Model.Repository;
 using NORVOTRO.Templates;
 using NORVOTRO.Util;
-using Stubs.Server;
 using Xunit;
 
 namespace Tests.NORVOTRO
@@ -19,14 +16,10 @@ namespace Tests.NORVOTRO
     /// at visit 5001, user 1). TemplateView (a WPF window) is left out: a dialog entry is built on a
     /// Windows Forms panel as the view builds it, and its text resolved as the view's GetText does.
     /// </summary>
-    public class TemplatesTests
+    public class TemplatesTests : ProblemListTest
     {
-        private readonly List<string> _shown = new List<string>();
-
-        public TemplatesTests()
+        public TemplatesTests() : base("templates.txt")
         {
-            RpcServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "templates.txt"));
-            MessageService.Responder = (text, caption) => { _shown.Add(caption + ": " + text); return InteractionResult.OK; };
             TemplateField.UDlgEntries.Clear();
         }
 
@@ -51,7 +44,7 @@ namespace Tests.NORVOTRO
             var lines = TemplateRepo.GetTemplateText(new[] { "Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" });
             Assert.Equal(new[] { "Asthma review for DOE,JANE on 3261214.093.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" }, lines);
             Assert.Equal("101^11;3261214.093;A;5001^(Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^,<@>^@=0010;0;11;10;1^@@^)",
-                         RpcServer.Current.Log.Last().Substring("TIU TEMPLATE GETTEXT^".Length));
+                         Log.Last().Substring("TIU TEMPLATE GETTEXT^".Length));
         }
 
         [Theory]

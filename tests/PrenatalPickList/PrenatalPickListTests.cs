@@ -177,7 +177,25 @@ namespace Tests.PrenatalPickList
         /// Changes the data after loading, ticks or unticks the item, answers each window that opens
         /// with the presses ("," between windows), then checks the item and the last request.
         /// </summary>
-        private static void Tick(string term, string changes, string presses, string shown, string lastCall)
+        [Theory]
+        // Ticking adds the problem unless it is on the lists already
+        [InlineData("Anemia", "", "", "[x]Anemia", "BJPN SET PROB TO PIP^5001^1^^1")]
+        [InlineData("Twins", "", "OK", "[x]Twins", "BJPN SET PROB TO PIP^5001^3^1^1")]
+        [InlineData("Twins", "", "Cancel", "Twins", "BJPN CHECK FOR PROBLEM^101^^5001^3")]
+        [InlineData("Twins", "problem.pip=A", "OK", "Twins", "BJPN CHECK FOR PROBLEM^101^^5001^3")]
+        // Unticking deletes the problem or inactivates it
+        [InlineData("Nausea", "", "Yes,Yes,Duplicate+OK", "Nausea", "BJPN PICK LIST PRB DELETE^5001^2^D^^1")]
+        [InlineData("Nausea", "", "Yes,No,Entered in Error+OK", "Nausea", "BJPN PICK LIST PRB DELETE^5001^2^E^^")]
+        [InlineData("Nausea", "", "No", "[x]Nausea", "BJPN GET PICK LIST^1^101")]
+        [InlineData("Nausea", "", "Yes,Yes,Cancel", "[x]Nausea", "BJPN CAN DELETE^2^101")]
+        [InlineData("Preeclampsia", "", "Yes,Yes", "Preeclampsia", "BJPN PICK LIST TOGGLE STATUS^4^101")]
+        [InlineData("Edema", "", "Yes,OK", "[x]Edema", "BJPN CAN DELETE^5^101")]
+        // Refused changes and a stub visit leave the item as the server has it
+        [InlineData("Anemia", "visit.locked=1", "OK", "Anemia", "BJPN SET PROB TO PIP^5001^1^^1")]
+        [InlineData("Nausea", "visit.locked=1", "Yes,Yes,Duplicate+OK,OK", "[x]Nausea", "BJPN PICK LIST PRB DELETE^5001^2^D^^1")]
+        [InlineData("Anemia", "session.visit=5002", "", "[x]Anemia", "BJPN SET PROB TO PIP^5002^1^^1")]
+        [InlineData("Anemia", "session.visit=5002;session.location=", "OK", "Anemia", "BJPN GET PICK LIST^1^101")]
+        public void TickingOrUntickingAnItemChangesItsProblemAsTheServerAllows(string term, string changes, string presses, string shown, string lastCall)
         {
             Action<Form> tick = f =>
             {
@@ -192,38 +210,6 @@ namespace Tests.PrenatalPickList
             });
             var windows = presses.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(Press);
             Host("", presses == "" ? new[] { tick + check } : new[] { tick }.Concat(windows).Concat(new[] { check }).ToArray());
-        }
-
-        [Theory]
-        [InlineData("Anemia", "", "", "[x]Anemia", "BJPN SET PROB TO PIP^5001^1^^1")]
-        [InlineData("Twins", "", "OK", "[x]Twins", "BJPN SET PROB TO PIP^5001^3^1^1")]
-        [InlineData("Twins", "", "Cancel", "Twins", "BJPN CHECK FOR PROBLEM^101^^5001^3")]
-        [InlineData("Twins", "problem.pip=A", "OK", "Twins", "BJPN CHECK FOR PROBLEM^101^^5001^3")]
-        public void TickingAddsTheProblemUnlessItIsOnTheListsAlready(string term, string changes, string presses, string shown, string lastCall)
-        {
-            Tick(term, changes, presses, shown, lastCall);
-        }
-
-        [Theory]
-        [InlineData("Nausea", "Yes,Yes,Duplicate+OK", "Nausea", "BJPN PICK LIST PRB DELETE^5001^2^D^^1")]
-        [InlineData("Nausea", "Yes,No,Entered in Error+OK", "Nausea", "BJPN PICK LIST PRB DELETE^5001^2^E^^")]
-        [InlineData("Nausea", "No", "[x]Nausea", "BJPN GET PICK LIST^1^101")]
-        [InlineData("Nausea", "Yes,Yes,Cancel", "[x]Nausea", "BJPN CAN DELETE^2^101")]
-        [InlineData("Preeclampsia", "Yes,Yes", "Preeclampsia", "BJPN PICK LIST TOGGLE STATUS^4^101")]
-        [InlineData("Edema", "Yes,OK", "[x]Edema", "BJPN CAN DELETE^5^101")]
-        public void UntickingDeletesTheProblemOrInactivatesIt(string term, string presses, string shown, string lastCall)
-        {
-            Tick(term, "", presses, shown, lastCall);
-        }
-
-        [Theory]
-        [InlineData("Anemia", "visit.locked=1", "OK", "Anemia", "BJPN SET PROB TO PIP^5001^1^^1")]
-        [InlineData("Nausea", "visit.locked=1", "Yes,Yes,Duplicate+OK,OK", "[x]Nausea", "BJPN PICK LIST PRB DELETE^5001^2^D^^1")]
-        [InlineData("Anemia", "session.visit=5002", "", "[x]Anemia", "BJPN SET PROB TO PIP^5002^1^^1")]
-        [InlineData("Anemia", "session.visit=5002;session.location=", "OK", "Anemia", "BJPN GET PICK LIST^1^101")]
-        public void RefusedChangesAndAStubVisitLeaveTheItemAsTheServerHasIt(string term, string changes, string presses, string shown, string lastCall)
-        {
-            Tick(term, changes, presses, shown, lastCall);
         }
 
         [Fact]
