@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using BEHESigService;
 using MSC.VC.Common.Service.Message;
@@ -93,6 +94,17 @@ namespace Tests.NORVOTRO
             Assert.Equal(new[] { "G", "V" }, Instructions().Select(i => i.Substring(0, 1)));
         }
 
+        /// <summary>Replace on a signed visit instruction: the server refuses it and the cell keeps its text.</summary>
+        [Fact]
+        public void ASignedVisitInstructionIsNotReplaced()
+        {
+            var menu = Menu("Visit", "Ice the knee");
+            menu.ExecuteSignCommand.Execute(null);
+            _knee.SelectedVisitInstruction = _knee.VisitInstructions[0];
+            Ui.Call(menu, "Replace", "Ice twice daily");
+            Assert.Equal(("V A 1: Ice the knee", "Ice the knee"), (Instructions()[1], _knee.ProviderInfo.InUnitVisitInstructions[0].Texts.Value));
+        }
+
         /// <summary>Inactivate and delete (by the author when not signed, else marked in error for a reason), and their undo.</summary>
         [Theory]
         [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily")]
@@ -111,6 +123,19 @@ namespace Tests.NORVOTRO
 
             Rollback(_pov);
             Assert.Equal(undone, string.Join(",", Instructions().Where(i => i[0] == cell[0])));
+        }
+
+        /// <summary>Treatment/Regimen on the knee, which has no education: the treatments ticked are written, the problem read again and the details rebuilt.</summary>
+        [Fact]
+        public void TheCarePlanDialogAddsATreatmentToAProblemWithNoEducation()
+        {
+            Menu("Treatment");
+            var cvg = new CVGViewModel(_knee) { Problem = _knee.Problem };
+            var ticked = new TreatmentSelectViewModel { Problem = cvg.Problem }.Treatments.Where(t => t.SNOMEDDesc == "Inhaled steroid").Take(1).ToList();
+            foreach (var t in ticked) { t.IsSelected = true; t.ProblemIEN = 2; t.VisitIEN = 5001; }
+            Ui.Call(cvg, "ProcessTreatments", ticked);
+            cvg.Problem = _pov.MVM.LoadProblem(cvg.Problem);
+            Assert.Equal(("Physical therapy\r\nInhaled steroid", ""), (cvg.TreatmentDetail.Value, cvg.EducationDetail.Value));
         }
 
         /// <summary>The problem's provider text is added, replaced or deleted, and the undo writes the old one back.</summary>

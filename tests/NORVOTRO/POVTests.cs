@@ -61,7 +61,7 @@ namespace Tests.NORVOTRO
             knee.EpisodicityResolution.ResolvedEpisodicity = knee.EpisodicityResolution.EREpisodicities.Single(e => e.Term == "Follow-up");
             knee.POVProviderText = "Sore left knee";
             knee.Problem.Injury = new InjuryRecord { AssociatedWith = "SPORTS", Code = "W01", Place = "HOME", Episodicity = "FIRST VISIT", Onset = IPDate.ToIPDate("3261213") };
-            wrist.Problem.FractureHealings[1].IsSelected = true;
+            wrist.SelectedFractureHealing = wrist.Problem.FractureHealings[1];
             vm.PrimaryPOVProblemViewModel = knee;
             Assert.True(vm.SaveCommand.CanExecute(null));
             Save(vm);
@@ -72,6 +72,11 @@ namespace Tests.NORVOTRO
             Assert.Equal(("SPORTS", "W01", "HOME", "First", "3261213"), (saved["injassoc"], saved["injcode"], saved["injplace"], saved["injepisodicity"], saved["injdate"]));
             Assert.Equal(("371086003", "Fracture of wrist"), (Pov("3")["healing"], wrist.SNOMEDDesc));
             Assert.Equal(new long[] { 1, 2, 3 }, vm.MVM.ExistingPOVs.Select(p => p.ProblemIEN));
+
+            // the visit opened again reads the knee's POV back with its finding and provider text
+            var again = OpenPOV();
+            Assert.Equal(3, again.ExistingPOVs.Count);
+            Assert.Equal((true, "Sore left knee"), (again.ProblemViewModels[1].FindingAbnormal, again.ProblemViewModels[1].POVProviderText));
         }
 
         /// <summary>With apply-to-all the selected problem's comprehension, readiness and minutes go to every ticked education, once the user agrees.</summary>

@@ -25,9 +25,11 @@ namespace NORVOTRO.Model
             var row = _row;
             POVIEN = row.Piece("^", 1).ToLongDef(0);
             ICD = row.Piece("^", 2);
+            ProviderText = row.Piece("^", 3);
             IsPrimaryPOV = row.Piece("^", 6) == "1";
             AsthmaControl = row.Piece("^", 7);
             EpisodicityTerm = row.Piece("^", 10);
+            FindingSNOMEDConceptID = row.Piece("^", 16);
             ProblemIEN = row.Piece("^", 24).ToLongDef(0);
             SelectedHealing = new HealingRecord(row.Piece("^", 30));
         }
@@ -35,9 +37,11 @@ namespace NORVOTRO.Model
         public long POVIEN { get; set; }
         public long ProblemIEN { get; set; }
         public string ICD { get; set; }
+        public string ProviderText { get; set; }
         public bool IsPrimaryPOV { get; set; }
         public string AsthmaControl { get; set; }
         public string EpisodicityTerm { get; set; }
+        public string FindingSNOMEDConceptID { get; set; }
         public HealingRecord SelectedHealing { get; set; }
     }
 }

@@ -111,6 +111,7 @@ namespace NORVOTRO.ViewModel
             {
                 problem.POVIEN = pov.POVIEN;
                 problem.AsthmaControl = pov.AsthmaControl;
+                problem.FindingSNOMEDConceptID = pov.FindingSNOMEDConceptID;
             }
             problem.IsInpatient = Context.Encounter.Inpatient;
             problem.IsAsthmaRelated = ProblemRepos.IsAsthmaCode(problem.ICD, problem.SNOMEDDescID);
@@ -131,7 +132,7 @@ namespace NORVOTRO.ViewModel
             problem.Educations = new ObservableCollection<EducationRecord>(educations.Where(e => e.ProblemIEN == problem.IEN));
             var first = problem.Educations.FirstOrDefault();
             problem.ComprehensionLevel = first == null ? null : first.ComprehensionLevel;
-            problem.ReadinessToLearn = first == null ? null : ProblemRepos.ReadinessRecords.FirstOrDefault(r => r.Term == first.ReadinessToLearn);
+            problem.ReadinessToLearn = new ReadinessRecord { Term = first == null ? null : first.ReadinessToLearn };
             problem.EducationDuration = problem.Educations.Sum(e => e.PortionOfDuration);
         }
     }

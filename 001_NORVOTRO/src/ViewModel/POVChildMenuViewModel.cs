@@ -269,6 +269,7 @@ namespace NORVOTRO.ViewModel
             var cvg = new CVGViewModel(_problemViewModel) { Problem = _problemViewModel.Problem };
             string group = NoteGroup(CellName);
             long ien = TargetIEN;
+            int written = _problemViewModel.ChangeManager.RescindableActions.Count;
             // Set first with the old text, which the undo restores.
             var plan = Target as PlanningInstruction;
             var note = Target as VisitInstruction;
@@ -281,7 +282,8 @@ namespace NORVOTRO.ViewModel
             else if (group == "CP") cvg.SaveCP();
             else if (group == "VI") cvg.SaveVI();
             else cvg.SaveOB();
-            Show(cvg, group, ien);
+            // The cell shows the new text only when the server took it.
+            if (_problemViewModel.ChangeManager.RescindableActions.Count > written) Show(cvg, group, ien);
             _problemViewModel.RePopulateCVGs();
         }
 

@@ -285,14 +285,15 @@ namespace NORVOTRO.ViewModel
                     if (_visitContext.Visit == null) return _existingPOVs;
                     _existingPOVs = MVM.ExistingPOVs;
                     // For each existing POV that matches a problem in this dialog, the problem's
-                    // previously saved episodicity and fracture healing are restored onto its view
-                    // model.
+                    // previously saved provider text, episodicity and fracture healing are restored
+                    // onto its view model.
                     foreach (POVRecord pov in _existingPOVs)
                     {
                         ProblemViewModel pvm = ProblemViewModels.FirstOrDefault(s => s.Problem.IEN == pov.ProblemIEN);
                         if (pvm != null)
                         {
                             pvm.ResetActivePOV();
+                            pvm.POVProviderText = pov.ProviderText;
                             pvm.EpisodicityResolution.ResolvedEpisodicity = pvm.EpisodicityResolution.EREpisodicities.FirstOrDefault(e => e.Term == pov.EpisodicityTerm);
                             if (pvm.EpisodicityResolution.ResolvedEpisodicity != null)
                                 pvm.EpisodicityResolution.ResolvedEpisodicity.IsSelected = true;

@@ -29,12 +29,23 @@ namespace NORVOTRO.ViewModel
         private bool _localIsPOV;
         private string _povProviderText;
         private EpisodicityResolution _episodicityResolution;
+        private HealingRecord _selectedFractureHealing;
 
         public MainViewModel MVM { get; set; }
         public ProblemRecord Problem { get; set; }
         /// <summary>The POV of this problem that the dialog works on: a new one until ResetActivePOV.</summary>
         public POVRecord ActivePOV { get; set; } = new POVRecord("");
-        public HealingRecord SelectedFractureHealing { get; set; }
+        /// <summary>The fracture healing chosen for the POV: the problem's healing of its concept is the one marked selected.</summary>
+        public HealingRecord SelectedFractureHealing
+        {
+            get { return _selectedFractureHealing; }
+            set
+            {
+                _selectedFractureHealing = value;
+                foreach (var healing in Problem.FractureHealings)
+                    healing.IsSelected = value != null && healing.SNOMEDConceptID == value.SNOMEDConceptID;
+            }
+        }
         public string POVProviderText
         {
             get { return _povProviderText; }
