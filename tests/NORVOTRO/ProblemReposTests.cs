@@ -264,7 +264,7 @@ namespace Tests.NORVOTRO
             ProblemRepos.SetAppSettings("ZOOM", "POVCVG", "120");
             Assert.Equal("120", ProblemRepos.GetAppSettings("ZOOM", "POVCVG"));
             Assert.Equal(new[] { "1^260385009^Normal", "2^263654008^Abnormal" }, ProblemRepos.GetFindingHeaders());
-            Assert.Equal(new[] { "1^17^ASTHMA CARE PLAN" }, ProblemRepos.GetTemplates("CARE"));
+            Assert.Equal(new[] { "17^ASTHMA CARE PLAN" }, ProblemRepos.GetTemplates("CARE"));
 
             Assert.Equal("0", ProblemRepos.GetParam("BGO IPL EYE DX", "SYS"));
             Data.Find("parameter", "name", "BGO IPL EYE DX")["value"] = "1";

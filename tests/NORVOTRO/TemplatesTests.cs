@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using MSC.VC.Controls;
 using NORVOTRO.Model;
 using NORVOTRO.Model.Repository;
 using NORVOTRO.Templates;
 using NORVOTRO.Util;
+using Stubs.Server;
 using Xunit;
 
 namespace Tests.NORVOTRO
@@ -150,6 +153,37 @@ namespace Tests.NORVOTRO
                              "See Asthma guide. Review inhaler technique. Plan: Continue inhaled steroid.\r\n" +
                              "Review in 3 months.Seen.\r\n\r\n",
                              TemplateField.ResolveTemplateFields(text, false, false, true));
+            }
+            finally { main.FindForm().Close(); }
+        }
+    
+        /// <summary>
+        /// The care plan dialog's template menu on the example's data, as TemplateSelectionCommand runs
+        /// it: the menu item's parameter is a "template id^name" line and the note group, the id finds
+        /// the template, and the callback adds its text, fields filled in, to the note of the group.
+        /// </summary>
+        [Fact]
+        public void ATemplateFromTheCarePlanMenuAddsItsTextWithTheFieldValuesToTheNote()
+        {
+            RpcServer.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "example.txt"));
+            var parameter = ProblemRepos.GetTemplates("CARE").Single() + "^CP";
+            Assert.Equal(("Asthma care plan", "CP"), (parameter.Piece("^", 2), parameter.Piece("^", 3)));
+            var template = TemplateRepo.TemplateIDInfo(parameter.Piece("^", 1));
+            Assert.Equal("20^T^A^Asthma care plan", template.Piece("^", 1, 4));
+
+            // the dialog's row: the template's text with its objects filled in and its fields given IDs
+            var text = Regex.Replace(TemplateRepo.GetTemplateText(TemplateRepo.GetTemplateBoilerplate("20")).ToStr(), "{FLD:",
+                                     m => m.Value + TemplateField.UDlgEntries.GetNewFieldID());
+            var main = MainPanel();
+            try
+            {
+                var controls = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", text).FControls.Select(c => c.Control).Where(c => c != null).ToList();
+                foreach (var c in controls) c.Enabled = true;
+                controls[0].Controls.OfType<NumericUpDown>().Single().Value = 4;
+                ((ComboBox)controls[1]).SelectedIndex = 2;
+                var note = new PlanningInstruction();
+                note.Texts.AddRow(TemplateField.ResolveTemplateFields(text, false, false, true).Trim());
+                Assert.Equal("Asthma care plan for DOE,JANE:\r\nReliever 4 puffs when needed; review in 6 weeks.", note.Texts.Value);
             }
             finally { main.FindForm().Close(); }
         }
