@@ -9,8 +9,9 @@ using Stubs.Server;
 namespace Example
 {
     /// <summary>
-    /// Example.exe &lt;part&gt; [data file]: starts the server stand-in on the data file (by default
-    /// data.txt beside the program) and does a caller's or a host's part for one of the parts.
+    /// Example.exe &lt;part&gt; [data file] [problem IEN]: starts the server stand-in on the data file
+    /// (by default data.txt beside the program) and does a caller's or a host's part for one of the
+    /// parts; the problem IEN is for the problem entry dialog.
     /// </summary>
     internal static class Program
     {
@@ -30,13 +31,13 @@ namespace Example
                 case "pov":
                     return Pov();
                 case "problem":
-                    return Problem();
+                    return Problem(args.Length > 2 ? args[2] : null);
                 case "pick-list":
                     return PickList();
                 case "picklist":
                     return ProblemPickList();
                 default:
-                    Console.Error.WriteLine("usage: Example.exe <part> [data file]");
+                    Console.Error.WriteLine("usage: Example.exe <part> [data file] [problem IEN]");
                     return 2;
             }
         }
@@ -122,16 +123,29 @@ namespace Example
 
         /// <summary>
         /// The host's part for 001's problem entry dialog: ProblemView on a new problem of the data
-        /// file's patient at its visit; prints what was saved. WPF does not run on Mono: this is
-        /// compiled, not run, here.
+        /// file's patient at its visit or, given its IEN, on one of the patient's problems as the
+        /// problem list opens it (from MainViewModel, with its instructions); prints what was saved.
+        /// WPF does not run on Mono: this is compiled, not run, here.
         /// </summary>
-        private static int Problem()
+        private static int Problem(string ien)
         {
-            var vm = new NORVOTRO.ViewModel.ProblemViewModel
+            NORVOTRO.ViewModel.ProblemViewModel vm;
+            if (ien == null)
+                vm = new NORVOTRO.ViewModel.ProblemViewModel
+                {
+                    Title = "Add a Problem",
+                    Problem = new NORVOTRO.Model.ProblemRecord { Visit = new NORVOTRO.Model.Visit { IEN = MSC.VC.Common.VueCentric.Context.Encounter.Handle } }
+                };
+            else
             {
-                Title = "Add a Problem",
-                Problem = new NORVOTRO.Model.ProblemRecord { Visit = new NORVOTRO.Model.Visit { IEN = MSC.VC.Common.VueCentric.Context.Encounter.Handle } }
-            };
+                vm = new NORVOTRO.ViewModel.MainViewModel().AllProblems.Find(p => p.Problem.IEN.ToString() == ien);
+                if (vm == null)
+                {
+                    Console.Error.WriteLine("no problem " + ien + " of the patient");
+                    return 2;
+                }
+                vm.Title = "Edit a Problem";
+            }
             var view = new NORVOTRO.View.ProblemView { Context = vm };
             vm.CloseCallback = problem =>
             {

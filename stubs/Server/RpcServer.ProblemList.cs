@@ -193,7 +193,10 @@ namespace Stubs.Server
             return Reply((ids.DefaultIfEmpty(0).Max() + 1).ToString());
         }
 
-        /// <summary>Stores a problem's row and its qualifier rows; a blank ICD is mapped from the concept.</summary>
+        /// <summary>
+        /// Stores a problem's row and its qualifier rows; a blank ICD is mapped from the concept, and
+        /// the description is the concept's term or synonym of the description ID.
+        /// </summary>
         private void SaveProblem(Record p, List<string> rows, string visit)
         {
             var row = rows.FirstOrDefault(r => P(r, 1) == "P") ?? "";
@@ -202,6 +205,9 @@ namespace Stubs.Server
             if (visit.Length > 0) p["visit"] = visit;
             var mapping = Data.Find("mapping", "conceptid", p["conceptid"]);
             if (p["icd"].Length == 0) p["icd"] = mapping == null ? ".9999" : mapping["icd"];
+            var concept = Data.Find("concept", "id", p["conceptid"]);
+            var term = concept == null ? null : concept.All("term").Concat(concept.All("synonym")).FirstOrDefault(t => t.Split('|')[0] == p["descid"]);
+            if (term != null) p["desc"] = term.Split('|')[1];
             p["qualifier"] = null;
             foreach (var q in rows.Where(r => P(r, 1) == "Q" && P(r, 7) != "1"))
                 p.Add("qualifier", string.Join("|", P(q, 2), P(q, 3), P(q, 4), P(q, 5), P(q, 6)));
@@ -249,7 +255,7 @@ namespace Stubs.Server
         {
             var p = Find("problem", Arg(a, 0));
             if (p == null || p["patient"] != Arg(a, 1)) return new List<string>();
-            var lines = Reply("Problem: " + p["text"], "Status: " + StatusOf(p), "ICD: " + p["icd"]);
+            var lines = Reply("Problem: " + p["desc"], "Provider text: " + p["text"], "Status: " + StatusOf(p), "ICD: " + p["icd"]);
             lines.AddRange(Data.Of("comment").Where(c => c["problem"] == p["ien"]).Select(c => "Comment: " + c["text"]));
             return lines;
         }

@@ -246,7 +246,7 @@ namespace Tests.NORVOTRO
             Assert.Equal(new[] { "Select/Edit Knee pain, left True" },
                          ProblemRepos.GetLateralityEquivalents(ProblemRepos.GetProblemRecord(2)).Select(d => d.Action + " " + d.Desc + " " + d.Lateralized));
             Assert.Equal(new[] { "Add: Knee pain, right", "Select/Replace: Knee pain with Knee pain, right" },
-                         ProblemRepos.CheckForDuplication(new ProblemRecord { SNOMEDConceptID = "30989003", Laterality = "RIGHT" }).Select(d => d.Action + ": " + d.Desc));
+                         ProblemRepos.CheckForDuplication(new ProblemRecord { SNOMEDConceptID = "30989003", Laterality = "Right" }).Select(d => d.Action + ": " + d.Desc));
             Assert.Equal(new[] { "Add: Knee pain", "Select/Edit: Knee pain" },
                          ProblemRepos.CheckForDuplication(new ProblemRecord { SNOMEDConceptID = "30989003", Laterality = "" }).Select(d => d.Action + ": " + d.Desc));
             Assert.Empty(ProblemRepos.CheckForDuplication(new ProblemRecord { SNOMEDConceptID = "54150009" }));

@@ -75,7 +75,7 @@ namespace Tests.NORVOTRO
                          LastCall("BGOPROB SET"));
             Assert.Same(vm.Problem, _closed);
             var saved = ProblemRepos.GetProblemRecord(vm.Problem.IEN);
-            Assert.Equal(("J06.9", "Acute,Mild", "Since Monday"), (saved.ICD, string.Join(",", saved.Qualifiers.Select(q => q.Term)), saved.Comments.Single().Narrative));
+            Assert.Equal(("Common cold", "J06.9", "Acute,Mild", "Since Monday"), (saved.SNOMEDDesc, saved.ICD, string.Join(",", saved.Qualifiers.Select(q => q.Term)), saved.Comments.Single().Narrative));
             Assert.Equal(saved.Comments.Single().CommentIEN, vm.Comments.Single().CommentIEN);
         }
 

@@ -260,8 +260,9 @@ namespace NORVOTRO.ViewModel
 
         private string _hintText;
         private string _newComment = "";
-        private string _selectedFindingSites;
-        private string _selectedClinicalCourses;
+        // Empty, not null: WPF opens no tooltip (and raises no ToolTipOpening, which fills them) for a null one.
+        private string _selectedFindingSites = "";
+        private string _selectedClinicalCourses = "";
         private bool _providerCanDelete;
         private List<QualifierRecord> _findingSites;
         private List<QualifierRecord> _clinicalCourses;
