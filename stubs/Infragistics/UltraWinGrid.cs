@@ -440,7 +440,7 @@ namespace Infragistics.Win.UltraWinGrid
 
         public string Key { get; private set; }
 
-        public UltraGridBand ParentBand { get; private set; }
+        internal UltraGridBand ParentBand { get; private set; }
 
         public ColumnsCollection Columns
         {
@@ -772,7 +772,7 @@ namespace Infragistics.Win.UltraWinGrid
         public UltraGridBand Band { get; private set; }
 
         /// <summary>The row this one is a child of; null for a root row.</summary>
-        public UltraGridRow ParentRow { get; private set; }
+        internal UltraGridRow ParentRow { get; private set; }
 
         /// <summary>The data row shown.</summary>
         internal DataRow DataRow { get; private set; }
@@ -806,23 +806,6 @@ namespace Infragistics.Win.UltraWinGrid
         {
             get { return _selected; }
             set { _grid.SetRowSelected(this, value); }
-        }
-
-        /// <summary>The rows under this one, of each child band in turn.</summary>
-        public RowsCollection ChildRows
-        {
-            get
-            {
-                if (_childSets.Count == 1)
-                    return _childSets[0];
-                RowsCollection all = new RowsCollection(_grid, _childSets.Count > 0 ? _childSets[0].Band : null);
-                foreach (RowsCollection set in _childSets)
-                {
-                    foreach (UltraGridRow row in set)
-                        all.Add(row);
-                }
-                return all;
-            }
         }
 
         public bool HasChildRows

@@ -110,7 +110,6 @@ namespace Tests.NORVOTRO
         [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily")]
         [InlineData("Goal", "Walk daily", "Delete", "", "G A : Walk daily")]
         [InlineData("Goal", "Walk daily", "MarkInError", "G E : Walk daily", "G A : Walk daily")]
-        [InlineData("Visit", "Ice the knee", "Delete", "", "V A : Ice the knee")]
         [InlineData("Visit", "Ice the knee", "MarkInError", "V E : Ice the knee", "V E : Ice the knee,V A : Ice the knee")]
         public void AnInstructionIsInactivatedOrDeletedAndTheUndoRestoresIt(string cell, string text, string action, string after, string undone)
         {

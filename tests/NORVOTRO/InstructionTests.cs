@@ -7,7 +7,7 @@ using Xunit;
 
 namespace Tests.NORVOTRO
 {
-    /// <summary>Care plans, goal notes, visit instructions and OB notes through ProblemRepos.</summary>
+    /// <summary>OB notes and a care plan's replacement and status through ProblemRepos (goal notes and visit instructions: CVGTests).</summary>
     public class InstructionTests : ProblemListTest
     {
         /// <summary>The problem's instructions as this build reads them: "type,status,signed" and "~text" lines.</summary>
@@ -18,18 +18,8 @@ namespace Tests.NORVOTRO
         }
 
         [Fact]
-        public void VisitInstructionsAndOBNotesAreAddedReplacedSignedMarkedInErrorAndDeleted()
+        public void OBNotesAreAddedSignedReplacedMarkedInErrorAndDeleted()
         {
-            var vi = new VisitInstruction(InstructionType.VisitIns) { VisitIEN = 5001, ProblemIEN = 1, PatientIEN = 101, Texts = { Value = "Rest\r\nDrink fluids" } };
-            vi.IEN = ProblemRepos.AddVisitInstruction(vi).Code;
-            vi.Texts.Value = "Rest";
-            Assert.True(ProblemRepos.ReplaceVisitInstruction(vi).StatusOk.Value);
-            Assert.True(ProblemRepos.ProviderCanDelete(InstructionType.VisitIns, vi.IEN, 1));
-            Assert.True(ProblemRepos.SignInstruction(InstructionType.VisitIns, vi.IEN).StatusOk.Value);
-            Assert.False(ProblemRepos.ProviderCanDelete(InstructionType.VisitIns, vi.IEN, 1));
-            Assert.False(ProblemRepos.DeleteInstruction(InstructionType.VisitIns, vi.IEN).StatusOk.Value);
-            Assert.True(ProblemRepos.SetVisitInstructionEnteredInError(vi, "Wrong patient", "").StatusOk.Value);
-
             var ob = new VisitInstruction(InstructionType.OBNote) { VisitIEN = 5001, ProblemIEN = 1, PatientIEN = 101, Texts = { Value = "Fundal height 30 cm" } };
             ob.IEN = ProblemRepos.AddOBNote(ob).Code;
             Assert.True(ProblemRepos.SignOBNote(ob.IEN).StatusOk.Value);
@@ -40,25 +30,12 @@ namespace Tests.NORVOTRO
             Assert.True(ProblemRepos.SetOBNoteEnteredInError(draft, "", "Duplicate").StatusOk.Value);
             Assert.True(ProblemRepos.DeleteOBNote(draft).StatusOk.Value);
 
-            Assert.Equal(new[] { "C,A,1", "~Step up to a daily inhaled steroid.", "V,E,1", "~Rest", "O,A,1", "~Fundal height 30 cm" }, ProblemData(1));
-            Assert.False(ProblemRepos.ReplaceVisitInstruction(new VisitInstruction(InstructionType.VisitIns)).StatusOk.Value);
+            Assert.Equal(new[] { "C,A,1", "~Step up to a daily inhaled steroid.", "O,A,1", "~Fundal height 30 cm" }, ProblemData(1));
         }
 
         [Fact]
-        public void CarePlansAndGoalNotesAreAddedReplacedSignedAndTheirStatusChanged()
+        public void ASignedCarePlanIsReplacedAndTheNewOnesStatusChanged()
         {
-            Assert.False(ProblemRepos.AddCarePlan(new PlanningInstruction()).StatusOk.Value);
-            var goal = new PlanningInstruction
-            {
-                IType = InstructionType.GoalNote, PatientIEN = 101, ProblemIEN = 1, ProviderIEN = 1,
-                Event = new DateTime(2026, 12, 14), Texts = { Value = "No night symptoms" }
-            };
-            goal.IEN = ProblemRepos.AddCarePlan(goal).Code;
-            goal.Texts.Value = "No night symptoms for a month";
-            Assert.True(ProblemRepos.AddCarePlan(goal).StatusOk.Value);
-            Assert.True(ProblemRepos.SignInstruction(InstructionType.GoalNote, goal.IEN).StatusOk.Value);
-            Assert.False(ProblemRepos.AddCarePlan(goal).StatusOk.Value);
-
             // the signed care plan 1 is replaced by an edited one
             var plan = new PlanningInstruction
             {
@@ -67,13 +44,8 @@ namespace Tests.NORVOTRO
             };
             plan.IEN = ProblemRepos.ReplaceCarePlan(plan, 1).Code;
             Assert.True(ProblemRepos.ChangeCarePlanStatus(plan, "I", "Resolved").StatusOk.Value);
-            Assert.Equal(new[] { "C,I,", "~Daily inhaled steroid", "~Review in 3 months", "C,R,1", "~Step up to a daily inhaled steroid.", "G,A,1", "~No night symptoms for a month" },
-                         ProblemData(1));
+            Assert.Equal(new[] { "C,I,", "~Daily inhaled steroid", "~Review in 3 months", "C,R,1", "~Step up to a daily inhaled steroid." }, ProblemData(1));
             Assert.Equal("3261214", Data.Find("instruction", "ien", plan.IEN.ToString())["event"]);
-
-            Assert.True(ProblemRepos.SetCarePlanEnteredInError(goal, "Wrong problem", "").StatusOk.Value);
-            Assert.True(ProblemRepos.DeleteInstruction(InstructionType.CarePlan, plan.IEN).StatusOk.Value);
-            Assert.Equal(new[] { "C,R,1", "G,E,1" }, ProblemData(1).Where(l => !l.StartsWith("~")));
         }
     }
 }

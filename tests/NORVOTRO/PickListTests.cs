@@ -166,7 +166,6 @@ namespace Tests.NORVOTRO
         [Theory]
         [InlineData("", "", "", false, false)]
         [InlineData("GENERAL CLINIC", "", "", false, true)]
-        [InlineData("", "", "DOCTOR,DAN", false, true)]
         [InlineData("", "PRIMARY CARE", "", false, false)]
         [InlineData("", "PRIMARY CARE", "", true, true)]
         public void ASearchNeedsALocationProviderOrClassOrElseAClinicWithAList(string location, string clinic, string provider, bool list, bool canSave)

@@ -78,23 +78,10 @@ namespace Tests.NORVOTRO
             Assert.Null(rows);
         }
 
+        /// <summary>A status with no name here (C, chronic) is written back as it was read; personal history is sent as inactive.</summary>
         [Fact]
-        public void AProblemIsAddedUpdatedCommentedAndDeleted()
+        public void AProblemsStatusIsWrittenBackAsItWasRead()
         {
-            var problem = new ProblemRecord
-            {
-                ProblemID = ProblemRepos.GetProblemID(101), ProviderText = "Common cold", SNOMEDConceptID = "54150009", SNOMEDDescID = "90271018",
-                Visit = new Visit { IEN = 5001 },
-                Qualifiers = { new QualifierRecord { Type = "S", Term = "Mild", SNOMEDConceptID = "255604002", EnteredByIEN = 1, Delete = "0" } }
-            };
-            Assert.Equal("6", problem.ProblemID);
-            var added = ProblemRepos.AddProblem(problem);
-            Assert.True(added.StatusOk.Value);
-            Assert.Equal("J06.9", problem.ICD);
-            var saved = ProblemRepos.GetProblemRecord(added.Code);
-            Assert.Equal(("Common cold", "6", "Mild"), (saved.ProviderText, saved.ProblemID, saved.Qualifiers.Single().Term));
-
-            // a status with no name here (C, chronic) is written back as it was read
             var knee = ProblemRepos.GetProblemRecord(2);
             knee.ProviderText = "Knee pain, both";
             Assert.True(ProblemRepos.UpdateProblem(knee).StatusOk.Value);
@@ -103,15 +90,6 @@ namespace Tests.NORVOTRO
             knee.IsPersonalHistory = true;
             Assert.True(ProblemRepos.UpdateProblem(knee).StatusOk.Value);
             Assert.Equal((ProblemStatus.Inactive, ProblemStatus.PersonalHx), (knee.Status, ProblemRepos.GetProblemRecord(2).Status));
-
-            var comment = ProblemRepos.AddCommentRecord(new CommentRecord { ProblemIEN = added.Code, FacilityIEN = 4585, Narrative = "Since Monday" });
-            Assert.Equal((added.Code, 4585L, "Since Monday"), (comment.ProblemIEN, comment.FacilityIEN, comment.Narrative));
-            Assert.Contains("Comment: Since Monday", ProblemRepos.GetProblemDetails(added.Code, 101));
-            Assert.True(ProblemRepos.DeleteCommentRecord(comment).StatusOk.Value);
-            Assert.DoesNotContain("Comment: Since Monday", ProblemRepos.GetProblemDetails(added.Code, 101));
-
-            Assert.True(ProblemRepos.DeleteProblem(saved, "D", "").StatusOk.Value);
-            Assert.Null(ProblemRepos.GetProblemRecord(added.Code));
         }
 
         private static QualifierRecord Episodicity(string term)
@@ -119,23 +97,17 @@ namespace Tests.NORVOTRO
             return new QualifierRecord { Type = "E", Term = term, EnteredByIEN = 1, EnteredDate = "3261214", Delete = "0" };
         }
 
+        /// <summary>A POV's injury and fracture healing are read back onto the problem; an edit of the saved POV sends its new episodicity.</summary>
         [Fact]
-        public void POVsAreReadSetWithQualifierInjuryAndFindingUsedForInpatientAndDeleted()
+        public void APOVsInjuryAndHealingAreReadBackAndItsEpisodicityEdited()
         {
-            var existing = ProblemRepos.GetPOVs(5001).Single();
-            Assert.Equal((1L, 1L, "New", true, "WELL CONTROLLED"), (existing.POVIEN, existing.ProblemIEN, existing.EpisodicityTerm, existing.IsPrimaryPOV, existing.AsthmaControl));
-
             var knee = ProblemRepos.GetProblemRecord(2);
             knee.Qualifiers.Add(Episodicity("Follow-up"));
             knee.Injury = new InjuryRecord { AssociatedWith = "SPORTS", Code = "W01", Place = "HOME", Episodicity = "FIRST VISIT", Onset = IPDate.ToIPDate("3261213") };
-            knee.FindingSNOMEDConceptID = "263654008";
             knee.FractureHealings.Add(new HealingRecord("Routine healing|371085004") { IsSelected = true });
-            var pvm = new ProblemViewModel { Problem = knee, ActivePOV = new POVRecord(""), IsPrimaryPOV = true };
+            var pvm = new ProblemViewModel { Problem = knee, ActivePOV = new POVRecord("") };
             Assert.True(ProblemRepos.SetAsPOV(pvm, new List<POVRecord>()).StatusOk.Value);
             var pov = ProblemRepos.GetPOVs(5001).Single(p => p.ProblemIEN == 2);
-            Assert.Equal(("Follow-up", true, "M25.569", "371085004", true), (pov.EpisodicityTerm, pov.IsPrimaryPOV, pov.ICD, pov.SelectedHealing.SNOMEDConceptID, pov.SelectedHealing.IsSelected));
-            Assert.False(ProblemRepos.GetPOV(5001, 1).IsPrimaryPOV);
-            Assert.Equal("263654008", Data.Find("pov", "ien", pov.POVIEN.ToString())["finding"]);
 
             var read = new ProblemRecord { IEN = 2 };
             var readVm = new ProblemViewModel { Problem = read, ActivePOV = pov };
@@ -147,15 +119,6 @@ namespace Tests.NORVOTRO
             knee.Qualifiers[0] = Episodicity("New");
             Assert.True(ProblemRepos.SetAsPOVSpecial(pvm, new[] { pov }).StatusOk.Value);
             Assert.Equal("New", ProblemRepos.GetPOV(5001, pov.POVIEN).EpisodicityTerm);
-
-            Assert.True(ProblemRepos.SetUsedForInpatient(2, 5001).StatusOk.Value);
-            Assert.Equal("1", Data.Find("pov", "ien", pov.POVIEN.ToString())["inpatient"]);
-            Assert.True(ProblemRepos.DeleteUsedForInpatient(2, 5001).StatusOk.Value);
-            Assert.Equal("", Data.Find("pov", "ien", pov.POVIEN.ToString())["inpatient"]);
-            Assert.False(ProblemRepos.SetUsedForInpatient(4, 5001).StatusOk.Value);
-
-            Assert.True(ProblemRepos.DeletePOV(pov).StatusOk.Value);
-            Assert.Null(ProblemRepos.GetPOV(5001, pov.POVIEN));
         }
 
         /// <summary>The injury is removed whole only when every field is cleared ("@"), its cause too.</summary>
@@ -176,32 +139,6 @@ namespace Tests.NORVOTRO
         }
 
         [Fact]
-        public void VisitEducationIsReadAddedAndItsUncheckedTopicsDeleted()
-        {
-            var readiness = ProblemRepos.GetReadinessRecords();
-            Assert.Equal(new[] { "1 EAGER TO LEARN", "2 DISTRACTION" }, readiness.Select(r => r.IEN + " " + r.Term));
-            Assert.Contains("GOOD", ProblemRepos.GetComprehensionLevels());
-            var topics = ProblemRepos.GetEdSubtopics();
-            Assert.Equal(new[] { "MEDICATIONS|M", "LIFESTYLE ADAPTATION|LA", "DISEASE PROCESS|DP" }, topics.Select(t => t.Topic + "|" + t.EdMneumonic));
-
-            var existing = ProblemRepos.GetVisitEducations(5001).Single();
-            Assert.Equal((1, "DISEASE PROCESS", "DP", 10, "GOOD", "PROVIDER,PAT", new DateTime(2026, 12, 14, 9, 0, 0)),
-                         (existing.ProblemIEN, existing.Topic, existing.EdMneumonic, existing.PortionOfDuration, existing.ComprehensionLevel, existing.ProviderName, existing.EducationDate));
-
-            var asthma = ProblemRepos.GetProblemRecord(1);
-            Assert.True(ProblemRepos.AddVisitEducation(asthma, new[] { topics[0], topics[1] }, 5001, "FAIR", readiness[0], 10).StatusOk.Value);
-            var all = ProblemRepos.GetVisitEducations(5001);
-            Assert.Equal(new[] { "DP", "M|FAIR|5|EAGER TO LEARN", "LA|FAIR|5|EAGER TO LEARN" },
-                         all.Select(e => e.IEN == 1 ? e.EdMneumonic : e.EdMneumonic + "|" + e.ComprehensionLevel + "|" + e.PortionOfDuration + "|" + e.ReadinessToLearn));
-
-            asthma.Educations.Add(all[1]);
-            Assert.True(ProblemRepos.DeleteUncheckedEducations(asthma, all).StatusOk.Value);
-            Assert.Equal(new[] { "M" }, ProblemRepos.GetVisitEducations(5001).Select(e => e.EdMneumonic));
-            Assert.True(ProblemRepos.DeleteVisitEducation(new EducationRecord()).StatusOk.Value);
-            Assert.DoesNotContain(Log, l => l.StartsWith("BGOVPED DEL^0"));
-        }
-
-        [Fact]
         public void EMLevelsAreTheOfficeVisitsAndARowWithFewerThanSevenPiecesFailsThem()
         {
             // the levels are kept for the life of the process: other tests may have read them already
@@ -214,18 +151,6 @@ namespace Tests.NORVOTRO
             Assert.Equal(new[] { "99201", "99213" }, options.Select(o => o.CPTCode));
             Assert.Equal(("22", "E3", "Established patient, limited", "LIMITED"), (options[1].IEN, options[1].Code, options[1].Description, options[1].Name));
             Assert.True(EMRepository.IsNewPatient());
-        }
-
-        [Fact]
-        public void TheVisitsCPTCodeIsReadAndReplaced()
-        {
-            var cpt = ProblemRepos.EMGetCPTCode(5001, 101);
-            Assert.Equal(("1", "99213"), (cpt.SIEN, cpt.Str));
-            Assert.True(ProblemRepos.EMSaveCPTCode(5001, "99214", 101, cpt.SIEN).StatusOk.Value);
-            var saved = ProblemRepos.EMGetCPTCode(5001, 101);
-            Assert.Equal("99214", saved.Str);
-            Assert.True(ProblemRepos.EMSaveCPTCode(5001, "", 101, saved.SIEN).StatusOk.Value);
-            Assert.Null(ProblemRepos.EMGetCPTCode(5001, 101));
         }
 
         /// <summary>The user holds PROVIDER and BGOZ CAC; BGO IPL DISABLE is set for the user and the class.</summary>

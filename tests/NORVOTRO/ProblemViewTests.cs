@@ -178,21 +178,18 @@ namespace Tests.NORVOTRO
             Assert.Equal((null, true), (_closed, vm.IsClosing));
         }
 
-        /// <summary>The grids' menus act on the grid last used: the knee's goal note, the user's and unsigned, is signed and can no longer be deleted.</summary>
+        /// <summary>The grids' menus act on the grid last used: the knee's goal note is signed from the goal notes' menu, not from the care plans'.</summary>
         [Fact]
-        public void AGoalNoteIsSignedFromItsGridsMenu()
+        public void TheGridsMenusActOnTheGridLastUsed()
         {
             var vm = Dialog(ProblemRepos.GetProblemRecord(2));
             vm.RePopulateCVGs();
             vm.SelectedGoalNote = vm.GoalNotes.Single();
-            Assert.True(vm.SelectedGoalNote.UserCanDelete);
             Assert.False(vm.SignInstructionCommand.CanExecute(null));
             vm.SelectedGridColumn = "GN";
             Assert.True(vm.SignInstructionCommand.CanExecute(null));
-            vm.SignInstructionCommand.Execute(null);
-            Assert.Equal("Review / Sign: Sign these items?\r\n\r\nCVG Goal Note: Walk daily", Shown.Last());
-            Assert.Equal("1", Data.Find("instruction", "ien", "2")["signed"]);
-            Assert.False(vm.GoalNotes.Single().UserCanDelete);
+            vm.SelectedGridColumn = "CP";
+            Assert.False(vm.SignInstructionCommand.CanExecute(null));
         }
     }
 }

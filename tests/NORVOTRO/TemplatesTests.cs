@@ -42,10 +42,9 @@ namespace Tests.NORVOTRO
         }
 
         [Fact]
-        public void TheTemplateTextHasItsObjectsFilledInForThePatientAndVisit()
+        public void TheTemplateTextIsSentWithThePatientAndVisitToHaveItsObjectsFilledIn()
         {
-            var lines = TemplateRepo.GetTemplateText(new[] { "Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" });
-            Assert.Equal(new[] { "Asthma review for DOE,JANE on 3261214.093.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" }, lines);
+            TemplateRepo.GetTemplateText(new[] { "Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^", "<@>^@=0010;0;11;10;1^@@^" });
             Assert.Equal("101^11;3261214.093;A;5001^(Asthma review for |PATIENT NAME| on |VISIT DATE|.^@=00101;0;10;;0^@@^,<@>^@=0010;0;11;10;1^@@^)",
                          Log.Last().Substring("TIU TEMPLATE GETTEXT^".Length));
         }

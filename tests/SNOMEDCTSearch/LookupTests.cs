@@ -44,7 +44,7 @@ namespace Tests.SNOMEDCTSearch
                         grid.DisplayLayout.Bands["AllData"].Columns.Cast<UltraGridColumn>().Where(c => !c.Hidden).Select(c => c.Key));
                     Assert.Equal("is a Pain in limb (finding)\n", Cell(knee, "ISA"));
                     Assert.Equal("M25.561\nM25.562", Cell(knee, "MAPPED_ICD"));
-                    Assert.Equal(new[] { "Knee pain", "Gonalgia" }, Column(knee.ChildRows, "SYNONYMS"));
+                    Assert.Equal(new[] { "Knee pain", "Gonalgia" }, ChildColumn(grid, knee, "SYNONYMS", 2));
                     Choose(grid, knee);
                     Assert.Equal("Default Status: Episodic" + LateralityRequired, Ui.Find<Label>(f, "lblDescription").Text);
 
@@ -214,8 +214,8 @@ namespace Tests.SNOMEDCTSearch
                     var knee = grid.Rows[0];
                     Assert.Equal(new[] { "Knee pain" }, Column(grid.Rows, "PREF_TRM"));
                     Assert.Equal("719.46", Cell(knee, "ICD9"));
-                    Assert.Equal(new[] { "Parent (IsA)", "Child" }, Column(knee.ChildRows, "RELATION"));
-                    Assert.Equal(new[] { "Pain in limb (finding)", "Chronic knee pain" }, Column(knee.ChildRows, "TERM"));
+                    Assert.Equal(new[] { "Parent (IsA)", "Child" }, ChildColumn(grid, knee, "RELATION", 2));
+                    Assert.Equal(new[] { "Pain in limb (finding)", "Chronic knee pain" }, ChildColumn(grid, knee, "TERM", 2));
                     Choose(grid, knee);
                     Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Right));
                     for (int i = 0; i < downs; i++)
@@ -422,6 +422,20 @@ namespace Tests.SNOMEDCTSearch
         private static string[] Column(RowsCollection rows, string column)
         {
             return rows.Cast<UltraGridRow>().Where(r => !r.Hidden).Select(r => Cell(r, column)).ToArray();
+        }
+
+        /// <summary>The column's values in the row's first child rows, as the user goes through them: the row expanded with the right arrow, down, and back with the left arrow.</summary>
+        private static string[] ChildColumn(UltraGrid grid, UltraGridRow row, string column, int count)
+        {
+            Choose(grid, row);
+            Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Right));
+            var values = Enumerable.Range(0, count).Select(i =>
+            {
+                Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Down));
+                return Cell(grid.Selected.Rows[0], column);
+            }).ToArray();
+            Ui.Call(grid, "OnKeyDown", new KeyEventArgs(Keys.Left));
+            return values;
         }
 
         /// <summary>Moves down the grid with the arrow key, as the user does, until the row is selected.</summary>
