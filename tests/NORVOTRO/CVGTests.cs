@@ -137,6 +137,19 @@ namespace Tests.NORVOTRO
             Assert.Equal(("Physical therapy\r\nInhaled steroid", ""), (cvg.TreatmentDetail.Value, cvg.EducationDetail.Value));
         }
 
+        /// <summary>The provider text dialog keeps the text as typed (the view updates it on each keystroke) and saves it trimmed; blanks alone leave Save disabled.</summary>
+        [Fact]
+        public void TheProviderTextDialogSavesTheTextTypedTrimmed()
+        {
+            string saved = null;
+            var vm = new AddProviderTextViewModel { ProviderText = "  ", CloseCallback = t => saved = t };
+            Assert.False(vm.SaveCommand.CanExecute(null));
+            vm.ProviderText = "Left ";
+            Assert.Equal("Left ", vm.ProviderText);
+            vm.SaveCommand.Execute(null);
+            Assert.Equal("Left", saved);
+        }
+
         /// <summary>The problem's provider text is added, replaced or deleted, and the undo writes the old one back.</summary>
         [Theory]
         [InlineData("Add", "Left knee pain")]

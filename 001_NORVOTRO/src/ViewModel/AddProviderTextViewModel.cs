@@ -19,9 +19,9 @@ namespace NORVOTRO.ViewModel
             get { return _providerText; }
             set
             {
-                // Trimming here means whitespace-only input leaves the text empty, so Save stays
-                // disabled; a null value would throw.
-                _providerText = value.Trim();
+                // Kept as typed: the view updates it on each keystroke, and a trimmed value read
+                // back would drop the space just typed. Save trims it.
+                _providerText = value;
                 NotifyPropertyChanged("ProviderText");
             }
         }
@@ -48,8 +48,8 @@ namespace NORVOTRO.ViewModel
             {
                 return GetCommand("SaveCommand", parameter =>
                 {
-                    if (CloseCallback != null) CloseCallback(ProviderText);
-                }, parameter => (ProviderText.Length > 0));
+                    if (CloseCallback != null) CloseCallback(ProviderText.Trim());
+                }, parameter => (ProviderText.Trim().Length > 0));
             }
         }
     }
