@@ -206,8 +206,8 @@ namespace Stubs.Server
             var mapping = Data.Find("mapping", "conceptid", p["conceptid"]);
             if (p["icd"].Length == 0) p["icd"] = mapping == null ? ".9999" : mapping["icd"];
             var concept = Data.Find("concept", "id", p["conceptid"]);
-            var term = concept == null ? null : concept.All("term").Concat(concept.All("synonym")).FirstOrDefault(t => t.Split('|')[0] == p["descid"]);
-            if (term != null) p["desc"] = term.Split('|')[1];
+            var term = concept == null ? null : Terms(concept).FirstOrDefault(t => t[0] == p["descid"]);
+            if (term != null) p["desc"] = term[1];
             p["qualifier"] = null;
             foreach (var q in rows.Where(r => P(r, 1) == "Q" && P(r, 7) != "1"))
                 p.Add("qualifier", string.Join("|", P(q, 2), P(q, 3), P(q, 4), P(q, 5), P(q, 6)));
