@@ -20,14 +20,18 @@ namespace Tests
         {
             var queue = new System.Collections.Generic.Queue<Action<Form>>(steps);
             var timer = new Timer { Interval = 50 };
-            Form last = null;
+            Form last = null, seen = null;
             Exception failure = null;
             int ticks = 0;
             timer.Tick += (s, e) =>
             {
                 if (++ticks > 400) { timer.Stop(); failure = new TimeoutException("a window stayed open"); CloseAll(); return; }
                 var top = Form.ActiveForm ?? Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Visible);
-                if (top == null || top == last || queue.Count == 0) return;
+                // A window must be on top for two ticks in a row: between one modal window closing
+                // and the next one showing, the window under them is briefly on top.
+                bool settled = top == seen;
+                seen = top;
+                if (top == null || top == last || queue.Count == 0 || !settled) return;
                 last = top;
                 var step = queue.Dequeue();
                 // Run from the message loop, not inside this tick: Mono fires no tick while one is

@@ -386,6 +386,9 @@ namespace Tests.SNOMEDCTSearch
             var compiled = new CSharpCodeProvider().CompileAssemblyFromSource(new CompilerParameters(references, exe) { GenerateExecutable = true }, BrokenConnectionProgram);
             Assert.False(compiled.Errors.HasErrors);
             File.Copy(Path.Combine(dir, "Tests.dll.config"), exe + ".config", true);
+            // This process holds a display connection first: were the child the X server's only
+            // client, the server would reset as it exits, and the next child could find no display.
+            new Control().Dispose();
             var start = new ProcessStartInfo("mono", "\"" + exe + "\" " + dialog + " \"" + Data + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
             using (var program = Process.Start(start))
             {
