@@ -129,7 +129,8 @@ namespace Tests.NORVOTRO
         [InlineData("PROVIDER|BGOZ VIEW ONLY", "", "", false, "You have the 'BGOZ VIEW ONLY' security key")]
         [InlineData("PROVIDER", "USR", "1", false, "You have been assigned the 'BGO DISABLE POV EDITING' parameter")]
         [InlineData("PROVIDER", "CLS", "NURSE", false, "You are a member of the user class 'NURSE' which has been assigned the 'BGO DISABLE POV EDITING' parameter")]
-        public void TheSecurityCheckTellsWhyTheUserCannotEditAndWhetherTheUserHasTheCACKey(string keys, string entity, string value, bool cac, string why)
+        [InlineData("BGOZ VPOV EDIT", "", "", false, "You do not have the 'PROVIDER' key", "")]
+        public void TheSecurityCheckTellsWhyTheUserCannotEditAndWhetherTheUserHasTheCACKey(string keys, string entity, string value, bool cac, string why, string functionKey = "BGOZ VPOV EDIT")
         {
             var user = Data.Find("user", "ien", "1");
             user["key"] = null;
@@ -141,7 +142,7 @@ namespace Tests.NORVOTRO
                 parameter["entity"] = entity;
                 parameter["value"] = value;
             }
-            Assert.Equal(why.Length == 0 ? "" : why + ", thus you cannot make modifications.", PickListViewModel.Get().InitSecurity("BGO DISABLE POV EDITING", "BGOZ VPOV EDIT"));
+            Assert.Equal(why.Length == 0 ? "" : why + ", thus you cannot make modifications.", PickListViewModel.Get().InitSecurity("BGO DISABLE POV EDITING", functionKey));
             Assert.Equal(cac, PickListRepos.HasCACKey);
         }
 

@@ -42,8 +42,8 @@ namespace NORVOTRO.ViewModel.PickList
         /// </summary>
         public void Init(string title, bool singlePLItem, ObservableCollection<ProblemRecord> listproblems)
         {
-            // A non-empty result explains why the user cannot make modifications. It is only shown
-            // as a message and does not stop the rest of Init.
+            // A non-empty result explains why the user cannot make modifications. It is shown as a
+            // message, turns off managing the pick lists, and does not stop the rest of Init.
             string s = InitSecurity("BGO DISABLE POV EDITING", "BGOZ VPOV EDIT");
             if (s != "")
                 ShowMessage(s, "Security Check");
@@ -68,8 +68,9 @@ namespace NORVOTRO.ViewModel.PickList
                 MessageService.ErrorMessage(e);
             }
 
-            // This is set to true after every Init, whatever the security check returned.
-            CanManagePickList = true;
+            // Set after every Init from the security check: only a user who may make
+            // modifications manages the pick lists.
+            CanManagePickList = s == "";
         }
 
         public bool SinglePLItem { get; set; }
@@ -355,9 +356,9 @@ namespace NORVOTRO.ViewModel.PickList
             if (sKeyVals.Piece("|", 3) == "1") bOKUC = true;
 
             bOKRP = false;
-            // With no function key given, this check counts as passed, so only the PROVIDER key
+            // With no function key given, this check does not pass, so only the PROVIDER key
             // decides.
-            if (sKeyVals.Piece("|", 4) == "1" | sFunctionKey == "") bOKRP = true;
+            if (sKeyVals.Piece("|", 4) == "1") bOKRP = true;
 
             bOKFC = false;
             if (sParmVals.Piece("~", 1) == "1") bOKFC = true;
@@ -404,7 +405,7 @@ namespace NORVOTRO.ViewModel.PickList
                                   // The current selection is kept if a list with the same Str
                                   // still exists. Otherwise the first list is passed to the
                                   // manager.
-                                  bFound = _pickLists.Any(pl => pl.Record.Str == _selectedPickList.Record.Str);
+                                  bFound = _selectedPickList != null && _pickLists.Any(pl => pl.Record.Str == _selectedPickList.Record.Str);
                                   if (!bFound && _pickLists.Count > 0) _selectedPickList = _pickLists[0];
                               }
 
