@@ -305,9 +305,9 @@ namespace NORVOTRO.Model.Repository
 
                 if (AllInjuryFieldsAreEmpty(injury)) return;
 
-                // A place other than "~" is cut at its first "~". If it contains no "~", IndexOf
-                // returns -1 and Substring throws.
-                if (injury.Place != "~")
+                // A place other than "~" is cut at its first "~". A place with no "~" (or an
+                // empty one) is kept as it is.
+                if (injury.Place != "~" && injury.Place.Contains("~"))
                 {
                     var place = injury.Place.Substring(0, injury.Place.IndexOf('~'));
                     injury.Place = place;
