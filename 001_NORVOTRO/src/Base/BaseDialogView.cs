@@ -110,8 +110,8 @@ namespace NORVOTRO.Base
 
         private bool DialogCanClose()
         {
-            // With no provider, closing is always allowed.
-            return this.CloseCommandProvider == null || this.CloseCommandProvider.CloseCommand.CanExecute(null);
+            // With no provider or no close command, closing is always allowed.
+            return this.CloseCommandProvider == null || this.CloseCommandProvider.CloseCommand == null || this.CloseCommandProvider.CloseCommand.CanExecute(null);
         }
 
         private const int GWL_STYLE = -16;

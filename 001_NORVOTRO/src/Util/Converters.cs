@@ -134,8 +134,8 @@ namespace NORVOTRO.Util
         public static string Repeat(this string s, int reps)
         {
             // Zero or negative reps return an empty string; the capacity is computed before that
-            // check, so the reps guard must stay ahead of any use of a negative size.
-            var sb = new System.Text.StringBuilder(reps * s.Length);
+            // check, so a negative count is taken as zero there.
+            var sb = new System.Text.StringBuilder(Math.Max(reps, 0) * s.Length);
             if (reps > 0)
             {
                 for (int i = 0; i < reps; i++)

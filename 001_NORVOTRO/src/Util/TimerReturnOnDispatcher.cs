@@ -20,8 +20,9 @@ namespace NORVOTRO.Util
             _isEnabled = true;
             _action = action;
 
-            // Timer fires once, not repeatedly; a new Start replaces the subscription without
-            // disposing any earlier one.
+            // Timer fires once, not repeatedly; a new Start disposes any earlier subscription
+            // before replacing it.
+            if (_timerSub != null) _timerSub.Dispose();
             _timerSub = Observable
                  //Allows to create an IObservable<T> that reports a message after the specified interval.
                  .Timer(interval) 

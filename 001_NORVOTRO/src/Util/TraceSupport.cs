@@ -79,8 +79,10 @@ namespace NORVOTRO.Util
         		if (!TraceAvailable)
         			return;
         		
-                _traceWriter.Close();
-                _traceWriter.Dispose();
+                // The writer is the process's console output, which is not ours to close: it is
+                // flushed, and the next GetTraceSupport makes a new instance.
+                _traceWriter.Flush();
+                _singleton = null;
             }
         }
 

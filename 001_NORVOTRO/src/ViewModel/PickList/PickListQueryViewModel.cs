@@ -102,6 +102,9 @@ namespace NORVOTRO.ViewModel.PickList
             {
                 this._queryRecord = value;
                 this.NotifyPropertyChanged("QueryRecord");
+                // An empty name tells bindings that every property changed, so the fields read
+                // through the new record.
+                this.NotifyPropertyChanged(string.Empty);
             }
         }
 
