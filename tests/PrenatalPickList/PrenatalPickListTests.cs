@@ -113,6 +113,23 @@ namespace Tests.PrenatalPickList
         }
 
         [Fact]
+        public void WithNoLocalSessionThePanelLoadsDisabled()
+        {
+            RpcServer.Start(DataFile);
+            using (var form = new Form { Size = new Size(800, 360) })
+            {
+                var component = new PrenatalPickListComponent { Dock = DockStyle.Fill };
+                ((GalvoZa.BMXNet.WinForm.LocalConsumer)component.Controls[0]).LocalSession = null;
+                form.Controls.Add(component);
+                Ui.ShowDialog(form, Done(f =>
+                {
+                    Assert.False(List(f).Enabled);
+                    Assert.False(Ui.Find<ListBox>(f, "lbPickLists").Enabled);
+                }));
+            }
+        }
+
+        [Fact]
         public void ChoosingAPickListShowsItsEntries()
         {
             Host("", Done(f =>
@@ -121,6 +138,25 @@ namespace Tests.PrenatalPickList
                 lists.SelectedIndex = lists.FindStringExact("Complications");
                 Assert.Equal("[x]Preeclampsia", Shown(f));
                 Assert.Equal("BJPN GET PICK LIST^2^101", Log.Last());
+            }));
+        }
+
+        [Fact]
+        public void ARefreshFollowsThePickListsAsTheServerChangesThem()
+        {
+            Host("", Done(f =>
+            {
+                var shell = new CIA_CSS.CSS_Server().Session;
+                Change("pick list.name=First trimester");
+                shell.FireEvent("PCC.101.PIP", "");
+                Assert.Equal("First trimester", Ui.Find<ListBox>(f, "lbPickLists").Text);
+                Assert.Equal("Anemia,[x]Edema,[x]Nausea,[x]Preeclampsia,Twins", Shown(f));
+                foreach (var list in RpcServer.Current.Data.Of("pick list"))
+                    RpcServer.Current.Data.Remove(list);
+                shell.FireEvent("PCC.101.PIP", "");
+                List(f).Items.First(i => i.Text == "Anemia").CheckState = CheckState.Checked;
+                Assert.Equal("[x]Anemia", Shown(List(f).Items.First(i => i.Text == "Anemia")));
+                Assert.Equal("BJPN SET PROB TO PIP^5001^1^^", Log.Last());
             }));
         }
 

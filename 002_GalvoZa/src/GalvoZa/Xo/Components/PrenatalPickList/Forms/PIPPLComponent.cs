@@ -153,13 +153,13 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
         }
 
         /// <summary>
-        /// With no visit, every control except the pick-list box is disabled and the method
-        /// returns. Otherwise blnEnabled drives the browsing controls, and blnViewOnly disables
-        /// only the check list so lists can still be browsed.
+        /// With a context but no visit, every control except the pick-list box is disabled and the
+        /// method returns. Otherwise blnEnabled drives the browsing controls, and blnViewOnly
+        /// disables only the check list so lists can still be browsed.
         /// </summary>
         private void SetPIPPLEnabled(bool blnEnabled, bool blnViewOnly)
         {
-            if (!this.Context.HasVisit)
+            if (this.Context != null && !this.Context.HasVisit)
             {
                 this.ulvPickList.Enabled = false;
                 this.cbFreqRank.Enabled = false;
@@ -516,7 +516,8 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             this.lbPickLists.ValueMember = "HIDDEN_PLIEN";
             this.lbPickLists.DataSource = rspGetPickLists.DefaultView;
 
-            // With no earlier selection, the first pick list is chosen if any exist.
+            // With no earlier selection, or when the earlier one is no longer listed, the first
+            // pick list is chosen if any exist.
             if (strPickList == "")
             {
                 if (rspGetPickLists.Rows.Count > 0)
@@ -528,7 +529,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             {
                 if (this.lbPickLists.Items.Count > 0)
                 {
-                    this.lbPickLists.SetSelected(this.lbPickLists.FindStringExact(strPickList), true);
+                    this.lbPickLists.SetSelected(Math.Max(this.lbPickLists.FindStringExact(strPickList), 0), true);
                 }
 
                 this.lbPickLists.Update();
@@ -928,10 +929,14 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
                 strRequest1 += "^" + strProblemIEN;
 
                 DataTable rspRequest1 = this.RemoteSession.TableFromCommand(strRequest1, "BJPNRPC");
-                // A response with no rows is reported as a failed duplicate check.
+                // A response with no rows is reported as a failed duplicate check, and the box is
+                // set back to Unchecked.
                 if (rspRequest1.Rows.Count == 0)
                 {
                     MessageBox.Show(this, "Unable to check for duplicate problem.\n\n", "Add Problem - Check for Duplicate Problem Error");
+                    this.ulvPickList.ItemCheckStateChanging -= new ItemCheckStateChangingEventHandler(this.ulvPickList_ItemCheckStateChanging);
+                    e.NewValue = CheckState.Unchecked;
+                    this.ulvPickList.ItemCheckStateChanging += new ItemCheckStateChangingEventHandler(this.ulvPickList_ItemCheckStateChanging);
                     return;
                 }
                 else if (rspRequest1.Rows.Count == 1)
@@ -980,9 +985,10 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
                 }
 
                 string strPickList = String.Empty;
-                // The pick-list IEN is sent only while the pick-list box is enabled. Under Show
-                // All the box is disabled, so adds carry an empty pick-list piece.
-                if (this.lbPickLists.Enabled == true)
+                // The pick-list IEN is sent only while the pick-list box is enabled and a list is
+                // selected. Under Show All the box is disabled, so adds carry an empty pick-list
+                // piece, as do adds when the server has no pick lists.
+                if (this.lbPickLists.Enabled == true && this.lbPickLists.SelectedItem != null)
                 {
                     DataRowView drPickList = (DataRowView)this.lbPickLists.SelectedItem;
                     strPickList = drPickList["HIDDEN_PLIEN"].ToString();
