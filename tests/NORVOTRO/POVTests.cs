@@ -112,6 +112,26 @@ namespace Tests.NORVOTRO
             Assert.Equal(usedUnticked, Pov("1")?["inpatient"]);
         }
 
+        /// <summary>With no visit in the dialog's context yet there are no POVs at it, and the ticked problems are saved.</summary>
+        [Fact]
+        public void TickedProblemsAreSavedBeforeTheVisitIsKnown()
+        {
+            var vm = OpenPOV();
+            vm.VisitContext = new VisitContext();
+            Save(vm);
+            Assert.Equal(new long[] { 1, 2, 3 }, vm.MVM.ExistingPOVs.Select(p => p.ProblemIEN));
+        }
+
+        /// <summary>Two change managers of the knee: equal when nothing changed, different once its goal note's text is.</summary>
+        [Fact]
+        public void AGoalNoteChangedSinceIsSeenAsAChange()
+        {
+            var before = OpenPOV().ChangeManager;
+            Assert.False(RPCChangeManager.ProblemInstructionHasChanged(2, before, OpenPOV().ChangeManager));
+            Data.Find("instruction", "ien", "1")["text"] = "Walk twice daily";
+            Assert.True(RPCChangeManager.ProblemInstructionHasChanged(2, before, OpenPOV().ChangeManager));
+        }
+
         [Fact]
         public void TickedTreatmentsAreAddedAndUntickedOnesRemoved()
         {
@@ -143,6 +163,10 @@ namespace Tests.NORVOTRO
             Assert.Equal((2, 2, false), (committed, vm.ChangeManager.RescindableActions.Count, vm.RollbackHasBeenCompleted));
             Assert.Equal(new[] { "Walk twice daily", "Ice the knee and rest it" }, Data.Of("instruction").Select(i => string.Join("/", i.All("text"))));
 
+            // none ticked: both are kept, in their order
+            var written = vm.ChangeManager.RescindableActions.ToArray();
+            vm.ChangeManager.Rollback();
+            Assert.Equal(written, vm.ChangeManager.RescindableActions);
             Rollback(vm);
             Assert.Equal(new[] { "Walk daily", "Ice the knee" }, Data.Of("instruction").Select(i => string.Join("/", i.All("text"))));
             Assert.Equal((0, true, "Walk daily"), (vm.ChangeManager.RescindableActions.Count, vm.RollbackHasBeenCompleted, knee.ProviderInfo.InUnitGoalNotes[0].Texts.Value));

@@ -67,8 +67,6 @@ namespace NORVOTRO.ViewModel
 
             _fillEandM();
 
-            SelectedPatientType = EMPatientType.EstablishedPatient;
-
             // Set last: it reads the visit's saved CPT code, which needs the E&M levels filled.
             VisitContext = visitContext;
         }
@@ -107,7 +105,7 @@ namespace NORVOTRO.ViewModel
                                                                      trm.ProviderIEN = MSC.VC.Common.VueCentric.Context.Encounter.Provider;
                                                                      trm.EnteredDate = MSC.VC.Common.VueCentric.Context.Session.HostDateTime;
 
-                                                                     if (trm.IsSelected)
+                                                                     if (trm.IsSelected && !trm.Delete)
                                                                      {
                                                                          postTreatments.Add(trm);
                                                                      }
@@ -116,11 +114,8 @@ namespace NORVOTRO.ViewModel
                                                                          trm.Delete = true;
                                                                          postTreatments.Add(trm);
                                                                      }
-                                                                     // This branch can add a record a second time,
-                                                                     // because a checked record was already queued just
-                                                                     // above. ProcessTreatments only adds records whose
-                                                                     // IEN is 0, so a duplicate entry with an IEN is not
-                                                                     // sent again.
+                                                                     // A checked record still flagged for deletion is
+                                                                     // queued here only, once its flag is cleared.
                                                                      if(trm.Delete && trm.IsSelected)
                                                                      {
                                                                          trm.Delete = false;
@@ -277,12 +272,12 @@ namespace NORVOTRO.ViewModel
         public IList<POVRecord> ExistingPOVs
         {
             // The list is loaded once from MVM and cached until TryToDeletePOVs clears it. If
-            // there is no visit yet, null is returned and nothing is cached.
+            // there is no visit yet, an empty list is returned and nothing is cached.
             get
             {
                 if (_existingPOVs == null)
                 {
-                    if (_visitContext.Visit == null) return _existingPOVs;
+                    if (_visitContext.Visit == null) return new List<POVRecord>();
                     _existingPOVs = MVM.ExistingPOVs;
                     // For each existing POV that matches a problem in this dialog, the problem's
                     // previously saved provider text, episodicity and fracture healing are restored
@@ -529,8 +524,7 @@ namespace NORVOTRO.ViewModel
                                     p.IsPOV = p.LocalIsPOV;
                                 }
                             }
-                            Save();
-                            if (CloseCallback != null)
+                            if (Save() && CloseCallback != null)
                             {
                                 CloseCallback(true);
                             }
@@ -740,8 +734,7 @@ namespace NORVOTRO.ViewModel
             }
             bool isNew = EMRepository.IsNewPatient();
             // 0 and 1 map to the first two EMPatientType values: new when the repository reports a
-            // new patient, otherwise established. The constructor then sets established again
-            // after this call.
+            // new patient, otherwise established.
             SelectedPatientType = (EMPatientType)(isNew ? 0 : 1);
         }
 
@@ -878,7 +871,7 @@ namespace NORVOTRO.ViewModel
             foreach (POVRecord epe in ExistingPOVs) epe.ReloadInitialState();
         }
 
-        void Save()
+        bool Save()
         {
             try
             {
@@ -922,10 +915,12 @@ namespace NORVOTRO.ViewModel
                     EMSaveCPTCode();
                     SavePOVs();
                 }
+                return true;
             }
             catch (Exception ex)
             {
                 ShowMessage("Error: " + ex.Message + "\r\n\r\nStack Trace\r\n" + ex.StackTrace, "Save POV Error");
+                return false;
             }
         }
 

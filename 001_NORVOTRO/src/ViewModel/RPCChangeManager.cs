@@ -178,10 +178,10 @@ namespace NORVOTRO.ViewModel
                 if (action.IsSelected) // Those actions that are selected will be rolled back.
                     action.Rollback();
                 else
-                    rescuedActions.Add(action);
+                    rescuedActions.Insert(0, action);
             }
-            // The unselected actions were collected newest first, so pushing them back in that
-            // order reverses their original stack order. Below rollbackToCount nothing is touched.
+            // The unselected actions are collected oldest first, so pushing them back keeps their
+            // original stack order. Below rollbackToCount nothing is touched.
             foreach (RPCActionSnapShot action in rescuedActions)
                 RescindableActions.Push(action);
         }
@@ -376,11 +376,12 @@ namespace NORVOTRO.ViewModel
                 return true;
 
             List<KeyValuePair<long, string>> t1 = c1.OrigGNDic[ien].ToList();
-            // The sorted goal lists t1 and t2 are never compared element by element below; for
-            // goal notes only a difference in count is reported as a change.
             t1.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
             List<KeyValuePair<long, string>> t2 = c2.OrigGNDic[ien].ToList();
             t2.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
+            for (int i = 0; i < t1.Count; i++)
+                if (t1[i].Value.Trim() != t2[i].Value.Trim())
+                    return true;
 
             // Counts are already known equal here, so indexing both sorted lists up to count
             // cannot run past either end.
@@ -496,6 +497,8 @@ namespace NORVOTRO.ViewModel
                     // never overwrite it.
                     if (!dics[problemIen].ContainsKey(ien))
                         dics[problemIen].Add(ien, snomed);
+                    if (actionType == Model.RPCAction.Replace)
+                        dics[problemIen].Remove(rpcAction.OldIEN);
                 }
                 else if (actionType == Model.RPCAction.Update)
                 {
