@@ -105,14 +105,16 @@ namespace Tests.NORVOTRO
             Assert.Equal(("V A 1: Ice the knee", "Ice the knee"), (Instructions()[1], _knee.ProviderInfo.InUnitVisitInstructions[0].Texts.Value));
         }
 
-        /// <summary>Inactivate and delete (by the author when not signed, else marked in error for a reason), and their undo.</summary>
+        /// <summary>Inactivate and delete (by the author when not signed, else marked in error for a reason), and their undo; the goal note may be another author's (the user then has none).</summary>
         [Theory]
         [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily")]
+        [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily", "2")]
         [InlineData("Goal", "Walk daily", "Delete", "", "G A : Walk daily")]
         [InlineData("Goal", "Walk daily", "MarkInError", "G E : Walk daily", "G A : Walk daily")]
         [InlineData("Visit", "Ice the knee", "MarkInError", "V E : Ice the knee", "V E : Ice the knee,V A : Ice the knee")]
-        public void AnInstructionIsInactivatedOrDeletedAndTheUndoRestoresIt(string cell, string text, string action, string after, string undone)
+        public void AnInstructionIsInactivatedOrDeletedAndTheUndoRestoresIt(string cell, string text, string action, string after, string undone, string goalAuthor = "1")
         {
+            Data.Find("instruction", "ien", "1")["author"] = goalAuthor;
             var menu = Menu(cell, text);
             if (action == "Inactivate") Ui.Call(menu, "Inactivate", "Resolved");
             else Ui.Call(menu, "Delete", action == "MarkInError", "E", "");
@@ -122,6 +124,28 @@ namespace Tests.NORVOTRO
 
             Rollback(_pov);
             Assert.Equal(undone, string.Join(",", Instructions().Where(i => i[0] == cell[0])));
+        }
+
+        /// <summary>Save when the store refuses a goal note or care plan (signed meanwhile): the error is told, nothing is queued for signature and the dialog stays.</summary>
+        [Theory]
+        [InlineData("G", 836)]
+        [InlineData("C", 837)]
+        public void ANoteTheStoreRefusesIsToldNotQueuedAndTheDialogStays(string type, int signatureType)
+        {
+            var stored = Data.Add("instruction");
+            foreach (var kv in new[] { "ien=3", "type=" + type, "patient=101", "problem=2", "event=3261210", "author=1", "status=A", "text=Rest" })
+                stored[kv.Split('=')[0]] = kv.Split('=')[1];
+            Menu("Goal");
+            bool closed = false;
+            var cvg = new CVGViewModel(_knee) { Problem = _knee.Problem, CloseCallback = p => closed = true };
+            var note = _knee.GoalNotes.Concat(_knee.CarePlans).Single(p => p.IEN == 3).Clone();
+            if (type == "G") cvg.GN = note; else cvg.CP = note;
+            note.Texts.Value = "Rest and elevate";
+            stored["signed"] = "1";
+            cvg.SaveCommand.Execute(null);
+
+            var esig = (ESigService)Context.Session.FindServiceByProgID("BEHESigService.ESigService");
+            Assert.Equal(("AddCarePlan error: A signed instruction cannot be changed Code: -1", false, false), (Shown.Last(), esig.Exist(signatureType, note.SignatureUID), closed));
         }
 
         /// <summary>Treatment/Regimen on the knee, which has no education: the treatments ticked are written, the problem read again and the details rebuilt.</summary>

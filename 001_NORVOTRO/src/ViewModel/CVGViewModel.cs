@@ -423,13 +423,13 @@ namespace NORVOTRO.ViewModel
         
         /// <summary>
         /// Trims the text in place first. A blank visit instruction returns before anything is
-        /// marked for update or sent to the store.
+        /// marked for update or sent to the store. False when the store refused it.
         /// </summary>
-        public void SaveVI()
+        public bool SaveVI()
         {
             VI.Texts.Value = VI.Texts.Value.Trim();
             if (VI.Texts.Value.Length == 0)
-                return;
+                return true;
             // The problem is marked as updated before the store call, so it stays marked even if
             // AddVisitInstruction fails.
             MainViewModel.AppendToUpdateDictionary(PVM.Problem.IEN);
@@ -531,17 +531,19 @@ namespace NORVOTRO.ViewModel
             else
             {
                 ShowMessage(result.Message + " Code: " + result.Code.ToString(), "AddVisitInstruction error");
+                return false;
             }
+            return true;
         }
         
         /// <summary>
         /// Same flow as SaveVI, for the OB note through AddOBNote.
         /// </summary>
-        public void SaveOB()
+        public bool SaveOB()
         {
             OB.Texts.Value = OB.Texts.Value.Trim();
             if (OB.Texts.Value.Length == 0)
-                return;
+                return true;
             MainViewModel.AppendToUpdateDictionary(PVM.Problem.IEN);
             OB.VisitIEN = Context.Encounter.Handle;
             OB.ProblemIEN = Problem.IEN;
@@ -629,18 +631,20 @@ namespace NORVOTRO.ViewModel
             else
             {
                 ShowMessage(result.Message + " Code: " + result.Code.ToString(), "AddOBNote error");
+                return false;
             }
+            return true;
         }
         
         /// <summary>
         /// Three paths: create when IEN is 0, update when not signed, replace when signed. Goal
         /// notes share the care plan store calls and are told apart by IType.
         /// </summary>
-        public void SaveGN()
+        public bool SaveGN()
         {
             GN.Texts.Value = GN.Texts.Value.Trim();
             if(GN.Texts.Value.Length == 0)
-                return;
+                return true;
             MainViewModel.AppendToUpdateDictionary(PVM.Problem.IEN);
             GN.ProblemIEN = Problem.IEN;
             GN.ProviderIEN = Context.User.Handle;
@@ -713,7 +717,7 @@ namespace NORVOTRO.ViewModel
                     }      
                 }
             }
-            else if (GN.IsSigned)
+            else
             {
                 // A signed goal note is never edited in place. A new record is built with IEN 0
                 // and the current session's user and time, and the store's replace call links it
@@ -775,19 +779,23 @@ namespace NORVOTRO.ViewModel
                 }
             }
             // Unlike SaveVI and SaveOB, this reload has no try/catch and runs even when the store
-            // call failed. No message is shown for a failed AddCarePlan or ReplaceCarePlan here.
+            // call failed; a failed AddCarePlan or ReplaceCarePlan is then told.
             Problem = PVM.MVM.LoadProblem(Problem);
             PVM.RePopulateCVGs();
+            if (result.StatusOk.HasValue && result.StatusOk.Value)
+                return true;
+            ShowMessage(result.Message + " Code: " + result.Code.ToString(), "AddCarePlan error");
+            return false;
         }
         
         /// <summary>
         /// Same three paths as SaveGN, using InstructionType.CarePlan.
         /// </summary>
-        public void SaveCP()
+        public bool SaveCP()
         {
             CP.Texts.Value = CP.Texts.Value.Trim();
             if(CP.Texts.Value.Length == 0)
-                return;
+                return true;
             MainViewModel.AppendToUpdateDictionary(PVM.Problem.IEN);
             CP.ProblemIEN = Problem.IEN;
             CP.ProviderIEN = Context.User.Handle;
@@ -832,10 +840,7 @@ namespace NORVOTRO.ViewModel
                 {
                     PlanningInstruction planningInstructionRA = CP.Clone();
                     planningInstructionRA.Texts.Value = CP.Texts.Value;
-                    // Unlike the other note kinds, line breaks here are removed rather than
-                    // replaced with a space. For example, "a\r\nb" becomes "ab" in the rollback
-                    // text.
-                    string originalText = OriginalCarePlanText.Replace("\r\n", "");
+                    string originalText = OriginalCarePlanText.Replace("\r\n", " ");
                     RPCActionSnapShot rpcActionSnapShot = new RPCActionSnapShot(PVM, null, planningInstructionRA, RPCAction.Update,
                         "Changed a care planning instruction.", "Rolling back will restore the care planning instruction--> " + (originalText == "" ? "<empty string>" : originalText),
                         IPLType.PlanningInstruction, IPLType.InstructionText, InstructionType.CarePlan,
@@ -858,7 +863,7 @@ namespace NORVOTRO.ViewModel
                     }
                 }
             }
-            else if (CP.IsSigned)
+            else
             {
                 // A signed care plan is replaced rather than edited, the same way as a signed goal
                 // note: a new record with IEN 0 is passed with CP.IEN as the record being
@@ -914,9 +919,13 @@ namespace NORVOTRO.ViewModel
                 }
             }
             // This runs whether or not the store call succeeded, and it is not guarded by a
-            // try/catch.
+            // try/catch; a failed call is then told.
             Problem = PVM.MVM.LoadProblem(Problem);
             PVM.RePopulateCVGs();
+            if (result.StatusOk.HasValue && result.StatusOk.Value)
+                return true;
+            ShowMessage(result.Message + " Code: " + result.Code.ToString(), "AddCarePlan error");
+            return false;
         }
         
         public ICommand TemplateSelectionCommand
@@ -1118,7 +1127,7 @@ namespace NORVOTRO.ViewModel
                                    tri.VisitIEN = Context.Encounter.Handle;
                                    tri.ProviderIEN = Context.Encounter.Provider;
                                    tri.EnteredDate = Context.Session.HostDateTime;
-                                   if (tri.IsSelected)
+                                   if (tri.IsSelected && !tri.Delete)
                                    {
                                        tr.Add(tri);
                                    }
@@ -1127,8 +1136,8 @@ namespace NORVOTRO.ViewModel
                                        tri.Delete = true;
                                        tr.Add(tri);
                                    }
-                                   // A selected entry reaching this check was already added by the
-                                   // first test, so this adds it to the list a second time.
+                                   // A selected entry still flagged Delete is added here only, once
+                                   // its flag is cleared.
                                    if (tri.Delete && tri.IsSelected)
                                    {
                                        tri.Delete = false;
@@ -1205,10 +1214,10 @@ namespace NORVOTRO.ViewModel
                             // The four saves run in a fixed order (visit instruction, care plan,
                             // goal note, OB note). Each one reloads Problem and repopulates the
                             // CVG lists, so later saves see the state produced by earlier ones.
-                            SaveVI();
-                            SaveCP();
-                            SaveGN();
-                            SaveOB();
+                            // A note the store refused has been told: nothing is queued and the
+                            // dialog stays open with the texts.
+                            if (!(SaveVI() & SaveCP() & SaveGN() & SaveOB()))
+                                return;
                             // Enqueueing is based on the text left after each Save method trimmed
                             // it, so an item whose save returned early on empty text is never
                             // queued. The numeric second argument differs per note kind and is

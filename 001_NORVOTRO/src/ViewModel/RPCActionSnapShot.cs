@@ -209,14 +209,14 @@ namespace NORVOTRO.ViewModel
                     switch (this.InstructionType)
                     {
                         case InstructionType.GoalNote:
-                            // Only the first ProviderInfo entry is swapped, and only when its IEN
-                            // matches the restored one. Other positions stay untouched until the
-                            // reload below.
-                            if (this.PVM.ProviderInfo.InUnitGoalNotes[0].IEN == rallbackParam.TargetPI.IEN)
+                            // Only the first ProviderInfo entry, if any, is swapped, and only when
+                            // its IEN matches the restored one. Other positions stay untouched
+                            // until the reload below.
+                            if (this.PVM.ProviderInfo.InUnitGoalNotes.Count > 0 && this.PVM.ProviderInfo.InUnitGoalNotes[0].IEN == rallbackParam.TargetPI.IEN)
                                 this.PVM.ProviderInfo.InUnitGoalNotes[0] = rallbackParam.TargetPI;
                             break;
                         case InstructionType.CarePlan:
-                            if (this.PVM.ProviderInfo.InUnitCarePlans[0].IEN == rallbackParam.TargetPI.IEN)
+                            if (this.PVM.ProviderInfo.InUnitCarePlans.Count > 0 && this.PVM.ProviderInfo.InUnitCarePlans[0].IEN == rallbackParam.TargetPI.IEN)
                                 this.PVM.ProviderInfo.InUnitCarePlans[0] = rallbackParam.TargetPI;
                             break;
                     }
@@ -360,11 +360,11 @@ namespace NORVOTRO.ViewModel
                         switch (this.InstructionType)
                         {
                             case InstructionType.GoalNote:
-                                if (this.PVM.ProviderInfo.InUnitGoalNotes[0].IEN == rallbackParam.TargetPI.IEN)
+                                if (this.PVM.ProviderInfo.InUnitGoalNotes.Count > 0 && this.PVM.ProviderInfo.InUnitGoalNotes[0].IEN == rallbackParam.TargetPI.IEN)
                                     this.PVM.ProviderInfo.InUnitGoalNotes[0] = rallbackParam.TargetPI;
                                 break;
                             case InstructionType.CarePlan:
-                                if (this.PVM.ProviderInfo.InUnitCarePlans[0].IEN == rallbackParam.TargetPI.IEN)
+                                if (this.PVM.ProviderInfo.InUnitCarePlans.Count > 0 && this.PVM.ProviderInfo.InUnitCarePlans[0].IEN == rallbackParam.TargetPI.IEN)
                                     this.PVM.ProviderInfo.InUnitCarePlans[0] = rallbackParam.TargetPI;
                                 break;
                         }
@@ -634,7 +634,7 @@ namespace NORVOTRO.ViewModel
                     // to the front.
                     if (this.Callback != null)
                     {
-                        if (this.PVM.ProviderInfo.InUnitVisitInstructions[0].IEN == rallbackParam.TargetVI.IEN)
+                        if (this.PVM.ProviderInfo.InUnitVisitInstructions.Count > 0 && this.PVM.ProviderInfo.InUnitVisitInstructions[0].IEN == rallbackParam.TargetVI.IEN)
                             this.PVM.ProviderInfo.InUnitVisitInstructions[0] = rallbackParam.TargetVI;
 
                         this.PVM.Problem = this.PVM.MVM.LoadProblem(this.PVM.Problem);
@@ -818,7 +818,7 @@ namespace NORVOTRO.ViewModel
                     
                     if (this.Callback != null)
                     {
-                        if (this.PVM.ProviderInfo.InUnitOBNotes[0].IEN == rallbackParam.TargetOB.IEN)
+                        if (this.PVM.ProviderInfo.InUnitOBNotes.Count > 0 && this.PVM.ProviderInfo.InUnitOBNotes[0].IEN == rallbackParam.TargetOB.IEN)
                             this.PVM.ProviderInfo.InUnitOBNotes[0] = rallbackParam.TargetOB;
 
                         this.PVM.Problem = this.PVM.MVM.LoadProblem(this.PVM.Problem);
