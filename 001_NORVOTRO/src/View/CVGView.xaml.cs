@@ -146,9 +146,10 @@ namespace NORVOTRO.View
                 
                 string topic = ed.Content.ToString().ToUpper();
                 EducationRecord er = educations.FirstOrDefault(ed2 => ed2.Topic.ToUpper() == topic);
-                // A box is checked only if the problem already holds the topic; a visit record
-                // alone does not check it.
-                if (er != null) { _educationValues.Add(topic, er); ed.IsChecked = _vm.Problem.Educations.Any(ed2 => ed2.Topic.ToUpper() == topic); }
+                // A box is checked when the problem already holds the topic, whether or not a visit
+                // record exists for it; a visit record alone does not check it.
+                if (er != null) _educationValues.Add(topic, er);
+                ed.IsChecked = _vm.Problem.Educations.Any(ed2 => ed2.Topic.ToUpper() == topic);
             }
 
             _vm.ProblemHasEducations = _vm.Problem.Educations.Count > 0;

@@ -331,9 +331,9 @@ namespace NORVOTRO.View
             }
 
             // Selecting the first row gives SelectedProblemViewModel a value before it is read on
-            // the next line; with no rows it stays null.
+            // the next line; with no rows it stays null and there is no education.
             POVDataGrid.SelectedItem = POVDataGrid.Items.Count == 0 ? null : POVDataGrid.Items[0];
-            vm.HasAnyEducation = vm.SelectedProblemViewModel.HasAnyEducation;
+            vm.HasAnyEducation = vm.SelectedProblemViewModel != null && vm.SelectedProblemViewModel.HasAnyEducation;
         }
 
         private void EducationCheckBox_Click(object sender, RoutedEventArgs e)
