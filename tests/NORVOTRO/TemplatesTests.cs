@@ -37,6 +37,7 @@ namespace Tests.NORVOTRO
         {
             Assert.Equal("30^T^A^My exam^^^^0", TemplateRepo.TemplateIDInfo("30"));
             Assert.Equal("10^G^A^Asthma visit^^1^^3^1", TemplateRepo.TemplateIDInfo("10"));
+            Assert.Equal("100^T^A^Asthma follow-up^^^^0", TemplateRepo.TemplateIDInfo("100"));
             Assert.Equal("", TemplateRepo.TemplateIDInfo("40"));
             Assert.Equal("", TemplateRepo.TemplateIDInfo("11"));
         }

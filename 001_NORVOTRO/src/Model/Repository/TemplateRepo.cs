@@ -125,9 +125,9 @@ namespace NORVOTRO.Model.Repository
                 foreach (var child in children)
                 {
                     string childId = StringExtensions.Piece(child, "^", 1);
-                    // The prefix test runs before the exact id test, so id "12" returns a line
-                    // starting "123^" if that child comes first.
-                    if (child.StartsWith(id)) return child;
+                    // The prefix test takes the id with its "^", so id "12" does not return a line
+                    // starting "123^".
+                    if (child.StartsWith(id + "^")) return child;
                     if (childId == id) return child;
                 }
             }
