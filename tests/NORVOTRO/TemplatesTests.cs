@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using MSC.VC.Controls;
 using NORVOTRO.Model;
@@ -122,6 +123,41 @@ namespace Tests.NORVOTRO
         }
 
         [Fact]
+        public void ADialogEntryUnderACheckedRowIsBuiltOnceAndCutsAWordWiderThanTheRow()
+        {
+            var main = MainPanel();
+            try
+            {
+                var word = new string('x', 200);
+                var text = "Complaint " + Fld("COMPLAINT") + " " + word;
+                var entry = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", text);
+                Assert.Same(entry, TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", text));
+
+                int width = (int)(main.Font.Size * 80);
+                var panel = entry.GetPanel(width, new TvcCheckBox { Checked = true });
+                Assert.InRange(panel.Width, 1, width);
+                var labels = panel.Controls.Cast<Control>().Where(c => c.GetType() == typeof(Label)).Select(c => c.Text).ToList();
+                Assert.Equal("Complaint  " + word, string.Concat(labels));
+                Assert.Same(panel, entry.GetPanel(width, main));
+                Assert.Equal(labels.Count, panel.Controls.Cast<Control>().Count(c => c.GetType() == typeof(Label)));
+            }
+            finally { main.FindForm().Close(); }
+        }
+
+        [Fact]
+        public void AButtonShowsItsDefaultItemAndOneWithoutItemsKeepsTheTextAfterIt()
+        {
+            var main = MainPanel();
+            try
+            {
+                var entry = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", "Dose " + Fld("DOSE") + " when " + Fld("WHEN") + ".");
+                Assert.Equal(new[] { "Dose ", "as needed", " when ", "", "." }, entry.FControls.Select(c => c.Control == null ? c.Text : c.Control.Text));
+                Assert.Empty(Shown);
+            }
+            finally { main.FindForm().Close(); }
+        }
+
+        [Fact]
         public void TheFilledInFieldsResolveToTheNoteText()
         {
             var main = MainPanel();
@@ -153,6 +189,24 @@ namespace Tests.NORVOTRO
                              "See Asthma guide. Review inhaler technique. Plan: Continue inhaled steroid.\r\n" +
                              "Review in 3 months.Seen.\r\n\r\n",
                              TemplateField.ResolveTemplateFields(text, false, false, true));
+            }
+            finally { main.FindForm().Close(); }
+        }
+
+        [Fact]
+        public void ALongLineWhoseValueHoldsAnUnclosedFieldMarkerIsWrapped()
+        {
+            var main = MainPanel();
+            try
+            {
+                var text = "Complaint " + Fld("COMPLAINT") + ", worse when cold and at night, better with rest and the reliever.";
+                var edit = TemplateField.UDlgEntries.GetDialogEntry(main, "DLG1", text).FControls.Single(c => c.Control != null).Control;
+                edit.Text = "cough {FLD:";
+                string note = null;
+                var worker = new Thread(() => note = TemplateField.ResolveTemplateFields(text, false)) { IsBackground = true };
+                worker.Start();
+                Assert.True(worker.Join(5000));
+                Assert.Equal("Complaint cough {FLD:, worse when cold and at night, better with rest and the\r\nreliever.\r\n", note);
             }
             finally { main.FindForm().Close(); }
         }

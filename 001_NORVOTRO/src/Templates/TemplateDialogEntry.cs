@@ -49,6 +49,7 @@ namespace NORVOTRO.Templates
         private int _maxX;
         private int _yinc;
         private int _ybase;
+        private int _maxLen;
         private bool FUpdating { get; set; }
 
         public TemplateDialogEntry(Control parent, string aid, List<string> textList)
@@ -340,9 +341,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public Panel GetPanel(int maxLen, Control parent)
         {
-            if (FFirstBuild || FPanel.Width != maxLen)
+            if (FFirstBuild || _maxLen != maxLen)
             {
                 if (FFirstBuild) FFirstBuild = false;
+                _maxLen = maxLen;
                 _y = 0;
                 _x = 0;
                 _maxX = 0;
@@ -398,13 +400,15 @@ namespace NORVOTRO.Templates
                                 } while (--fit > 0);
                                 if (fit == 0)
                                 {
-                                    // No space was found: at row start the text is cut at maxLen;
-                                    // otherwise the text moves to a new row and is tried again.
+                                    // No space was found: at row start the text is cut after the
+                                    // characters that fit in maxLen; otherwise the text moves to a
+                                    // new row and is tried again.
                                     if (_x == 0)
                                     {
-                                        DoLabel(text.Substring(0, maxLen));
+                                        fit = NumCharsFitInWidth(FFont, text, maxLen);
+                                        DoLabel(text.Substring(0, fit));
                                         NextLine();
-                                        text = text.Substring(maxLen + 1);
+                                        text = text.Substring(fit);
                                     }
                                     else
                                         NextLine();
@@ -430,7 +434,7 @@ namespace NORVOTRO.Templates
                             // check that follows moves it to a new row.
                             if (_x < maxLen && fcontrol.Control is TvcCheckBox && ((TvcCheckBox)fcontrol.Control).StringData == "NL")
                                 _x = maxLen;
-                            if (parent is TvcCheckBox && ((TvcCheckBox)parent).@Checked)
+                            if (parent is TvcCheckBox && ((TvcCheckBox)parent).@Checked && fcontrol.Control is TvcCheckBox)
                                 ((TvcCheckBox)fcontrol.Control).@Checked = true;
                             if (fcontrol.Control.Width + _x + indent > maxLen)
                                 NextLine();

@@ -372,12 +372,12 @@ namespace NORVOTRO.Templates
                 if (brkt > 0)
                 {
                     endx = vRet.Substring(vEmbed + "{FLD:".Length).IndexOf("{FLD:", StringComparison.Ordinal);
-                    if (endx == 0) endx = vRet.Length;
+                    if (endx < 0) endx = vRet.Length;
                     else endx = vEmbed + "{FLD:".Length + endx - 1;
                 }
 
-                // A marker with no closing brace is treated as plain text.
-                if (vEmbed > 0 && brkt == 0) vEmbed = 0;
+                // A marker with no closing brace is treated as plain text and ends the scan.
+                if (vEmbed >= 0 && brkt < 0) vEmbed = -1;
 
                 if (vEmbed >= 0 && brkt > 0)
                 {
@@ -728,7 +728,7 @@ namespace NORVOTRO.Templates
                     else
                     {
                         vCbx.Width = FontWidth() * TextWidth();
-                        vCbx.MaxDropDownItems = vCbx.Items.Count;
+                        vCbx.MaxDropDownItems = Math.Max(vCbx.Items.Count, 1);
                     }
                     vCtrl = vCbx;
                     break;
@@ -745,9 +745,9 @@ namespace NORVOTRO.Templates
                     };
                     foreach (string item in Items)
                         vBtn.Items.Add(StripEmbedded(item));
-                    // Needs at least one item; this shows the raw first item, embeds included, and
-                    // replaces the stripped default set above.
-                    vBtn.Text = Items[0];
+                    // Without a default the button shows its first item, embeds stripped.
+                    if (vBtn.Text == "" && vBtn.Items.Count > 0)
+                        vBtn.Text = vBtn.Items[0];
                     vCtrl = vBtn;
                     break;
                 case TemplateFieldType.DftCheckBoxes:

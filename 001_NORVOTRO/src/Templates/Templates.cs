@@ -399,7 +399,6 @@ namespace NORVOTRO.Templates
 			// for an empty value.
 			FIsReminderDialog = (ReminderDialogIEN() != "");
 			FCOMObject = (data.Piece("^", 19)).ToIntDef(0);
-			FFileLink = data.Piece("^", 21);
 			// FCOMObject's setter updates this flag only on a change, so it is set again here.
 			IsCOMObject = (FCOMObject > 0);
 			FGap = (data.Piece("^", 6)).ToIntDef(0);
@@ -421,6 +420,8 @@ namespace NORVOTRO.Templates
 					FChildren = TemplateChildren.TcNone;
 					break;
 			}
+			// Set after FChildren: a link walks the children, which are loaded only when known.
+			FFileLink = data.Piece("^", 21);
 		}
 		public void AddChild(Template child)
 		{
@@ -556,11 +557,11 @@ namespace NORVOTRO.Templates
 				{
 					return this._text;
 				}
+				// The outer state is saved so that nested dialog groups do not reset the indent
+				// level or clear the flag for the outer call.
+				bool isGettingText = TMShared.GettingDialogText;
 				try
 				{
-					// The outer state is saved so that nested dialog groups do not reset the
-					// indent level or clear the flag for the outer call.
-					bool isGettingText = TMShared.GettingDialogText;
 					if (IsDialog())
 					{
 						TMShared.GettingDialogText = true;
@@ -569,8 +570,8 @@ namespace NORVOTRO.Templates
 						if (!isGettingText) TMShared.UIndentLevel = 0;
 					}
 					List<string> boilerPlate = this.FullBoilerPlate().ToList();
-					// The flag is restored only when boilerplate building returns; if it throws,
-					// the catch leaves GettingDialogText set to true.
+					// The flag is restored when boilerplate building returns, or by the catch when
+					// it throws.
 					if (IsDialog())
 						TMShared.GettingDialogText = isGettingText;
 					List<string> boilerPlateText = TemplateRepo.GetTemplateText(boilerPlate);
@@ -580,6 +581,7 @@ namespace NORVOTRO.Templates
 				}
 				catch (Exception ex)
 				{
+					TMShared.GettingDialogText = isGettingText;
 					MessageService.ErrorMessage(ex, "Text()");
 				}
 				return this._text;
@@ -750,21 +752,20 @@ namespace NORVOTRO.Templates
 			FEntries = new List<TemplateDialogEntry>();
 		}
 		/// <summary>
-		/// An empty ID never matches. The search is over FEntries, not the list this class inherits
-		/// from.
+		/// An empty ID never matches. The search is over the list this class inherits from, where
+		/// each new entry adds itself.
 		/// </summary>
 		public TemplateDialogEntry Find(string anID)
 		{
 			if (anID != "")
-				return FEntries.FirstOrDefault(entry=>entry.FID == anID);
+				return this.FirstOrDefault(entry=>entry.FID == anID);
 			else
 				return null;
 		}
 		public TemplateDialogEntry GetDialogEntry(System.Windows.Forms.Control aParent, string anID, string aText)
 		{
 			TemplateDialogEntry result = Find(anID);
-			// A new entry is not added to FEntries, so a later Find with the same ID does not
-			// return it.
+			// A new entry adds itself to this list, so a later Find with the same ID returns it.
 			if ((result == null) && (anID != ""))
 				result = new TemplateDialogEntry(aParent, anID, (aText.Trim()).ToList());
 			return result;
