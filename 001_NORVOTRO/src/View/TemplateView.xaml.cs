@@ -107,8 +107,8 @@ namespace NORVOTRO.View
                 {
                     ix  = tx.IndexOf("^@@^",StringComparison.Ordinal);
 
-                    // A marker at position 0 is never counted and the loop stops there, since tx
-                    // is only shortened when ix > 0.
+                    // A marker at position 0 is never counted and the loop stops there, since it
+                    // goes on only while ix > 0.
                     if(ix >  0)
                     {
                         int jx  = tx.IndexOf("^@=",StringComparison.Ordinal);
@@ -143,7 +143,7 @@ namespace NORVOTRO.View
                     if (ix > 0)
                         tx = tx.Remove(0, ix + "^@@^".Length);
 
-                }while(ix >= 0);
+                }while(ix > 0);
 
                 if (FCount > 0)
                 {
@@ -577,20 +577,17 @@ namespace NORVOTRO.View
                                 int w = txtValue.IndexOf("\r\n", StringComparison.Ordinal);
                                 if (w > 0)
                                 {
-                                    w--;
-                                    // Long first lines are cut at the last space at or before
-                                    // column 71; with no space they are cut at 70, and " ..." is
-                                    // appended.
+                                    // w is the first line's length. Lines over 70 characters are
+                                    // cut before the last space at or before column 71; with no
+                                    // space they are cut at 70, and " ..." is appended.
                                     if (w > 70)
                                     {
-                                        w = 71;
+                                        w = 70;
                                         while (w > 0 && txtValue[w] != ' ')
                                             w--;
 
                                         if (w == 0)
                                             w = 70;
-                                        else
-                                            w--;
                                     }
 
                                     txtValue = txtValue.Substring(0, (w)) + " ...";
