@@ -105,16 +105,18 @@ namespace Tests.NORVOTRO
             Assert.Equal(("V A 1: Ice the knee", "Ice the knee"), (Instructions()[1], _knee.ProviderInfo.InUnitVisitInstructions[0].Texts.Value));
         }
 
-        /// <summary>Inactivate and delete (by the author when not signed, else marked in error for a reason), and their undo; the goal note may be another author's (the user then has none).</summary>
+        /// <summary>Inactivate and delete (by the author when not signed, else marked in error for a reason), and their undo; the goal note may be another author's (the user then has none), or have two lines.</summary>
         [Theory]
         [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily")]
         [InlineData("Goal", "Walk daily", "Inactivate", "G I : Walk daily", "G A : Walk daily", "2")]
+        [InlineData("Goal", "Walk daily\r\nto the park", "Inactivate", "G I : Walk daily/to the park", "G A : Walk daily to the park")]
         [InlineData("Goal", "Walk daily", "Delete", "", "G A : Walk daily")]
         [InlineData("Goal", "Walk daily", "MarkInError", "G E : Walk daily", "G A : Walk daily")]
         [InlineData("Visit", "Ice the knee", "MarkInError", "V E : Ice the knee", "V E : Ice the knee,V A : Ice the knee")]
         public void AnInstructionIsInactivatedOrDeletedAndTheUndoRestoresIt(string cell, string text, string action, string after, string undone, string goalAuthor = "1")
         {
             Data.Find("instruction", "ien", "1")["author"] = goalAuthor;
+            if (text.Contains("\r\n")) Data.Find("instruction", "ien", "1").Add("text", "to the park");
             var menu = Menu(cell, text);
             if (action == "Inactivate") Ui.Call(menu, "Inactivate", "Resolved");
             else Ui.Call(menu, "Delete", action == "MarkInError", "E", "");

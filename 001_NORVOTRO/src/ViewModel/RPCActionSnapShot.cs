@@ -187,9 +187,9 @@ namespace NORVOTRO.ViewModel
         {
             var param = new CVGCommandParameter();
             var pi = ((PlanningInstruction)this.ClonedTarget).Clone();
-            // Line breaks are removed and the text is trimmed. For example, "Take daily\r\n with
+            // Line breaks become spaces and the text is trimmed. For example, "Take daily\r\nwith
             // food " becomes "Take daily with food".
-            pi.Texts.Value = this.PreviousText.Replace("\r\n", "").Trim();
+            pi.Texts.Value = this.PreviousText.Replace("\r\n", " ").Trim();
             pi.IType = this.InstructionType;
             param.TargetPI = pi;
             this.RollbackParameter = param;
@@ -200,7 +200,7 @@ namespace NORVOTRO.ViewModel
                     return;
                 // The text is applied again at execution, so the restored text is correct even if
                 // the parameter object was changed after setup.
-                rallbackParam.TargetPI.Texts.Value = this.PreviousText.Replace("\r\n", "").Trim();
+                rallbackParam.TargetPI.Texts.Value = this.PreviousText.Replace("\r\n", " ").Trim();
 
                 NORVOTRO.Model.Repository.ProblemRepos.ReactivatePlan(rallbackParam.TargetPI);
 
