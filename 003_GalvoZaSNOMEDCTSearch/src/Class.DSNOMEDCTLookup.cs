@@ -466,7 +466,9 @@ namespace GalvoZa.SNOMEDCTSearch
                 }
 
                 string strLocked = string.Empty;
-                if (this.DefaultSubset != null && this.DefaultSubset.Count > 0)
+                // Whether the caller gave defaults is kept, because the loop below empties the list.
+                bool blnDefaults = this.DefaultSubset != null && this.DefaultSubset.Count > 0;
+                if (blnDefaults)
                 {
                     string strFind = string.Empty;
 
@@ -502,11 +504,11 @@ namespace GalvoZa.SNOMEDCTSearch
 
                 if (strLocked != "")
                 {
-                    // When defaults were found, only those subsets appear in the list; otherwise
-                    // every subset returned is listed.
+                    // When defaults were found, only those subsets appear in the list; when none
+                    // of them was found, no subset is listed; with no defaults, every subset is.
                     dtbREMOTE.DefaultView.RowFilter = strLocked;
                 }
-                else if (this.DefaultSubset != null && this.DefaultSubset.Count > 0)//if nothing was found, then filter them out
+                else if (blnDefaults)//if nothing was found, then filter them out
                 {
                     dtbREMOTE.DefaultView.RowFilter = "SUBSET = ''";
                 }
@@ -1136,10 +1138,13 @@ namespace GalvoZa.SNOMEDCTSearch
                             InternalLateralityValues = "";
                             ExternalLateralityValues = "";
                             m_Laterality = new Laterality();
+                            // The dialog is disposed once closed; its LateralityValue stays readable.
+                            DialogResult drLaterality = m_Laterality.ShowDialog();
+                            m_Laterality.Dispose();
 
                             // Cancelling the laterality dialog returns without closing the lookup
                             // form, leaving DisplayLaterality at 1 and both value strings empty.
-                            if (m_Laterality.ShowDialog() == DialogResult.OK)
+                            if (drLaterality == DialogResult.OK)
                             {
                                 switch (m_Laterality.LateralityValue)
                                 {
@@ -1542,7 +1547,7 @@ namespace GalvoZa.SNOMEDCTSearch
             {
                 ubtnALLSNOMED.Focus();
                 // When every listed subset is locked, the ALL button searches only those subsets.
-                if (lstSubset.Items.Count == alLocked.Count)
+                if (alLocked.Count > 0 && lstSubset.Items.Count == alLocked.Count)
                 {
                     ExecuteSearch(this.txtSearch.Text, "FILTERED");
                 }

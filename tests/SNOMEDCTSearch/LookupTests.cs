@@ -91,6 +91,22 @@ namespace Tests.SNOMEDCTSearch
         }
 
         [Fact]
+        public void DefaultSubsetsNotOnTheServerListNoneAndTheAllButtonSearchesAll()
+        {
+            using (var lookup = Lookup("knee"))
+            {
+                lookup.DefaultSubset = new ArrayList { "Cardiology" };
+                Ui.ShowDialog(lookup, f =>
+                {
+                    Assert.Empty(Ui.Find<ListBox>(f, "lstSubset").Items);
+                    Ui.Press(f, "ALL SNOMED");
+                    Ui.Press(f, "Cancel");
+                });
+                Assert.StartsWith("BSTS SNOMED SEARCH^knee|F||ALL|", RpcServer.Current.Log[2]);
+            }
+        }
+
+        [Fact]
         public void TheSubsetListFiltersTheResultsAndKeepsLockedSubsets()
         {
             using (var lookup = Lookup("knee"))
@@ -181,6 +197,7 @@ namespace Tests.SNOMEDCTSearch
             using (var lookup = Lookup("knee"))
             {
                 bool openAfterCancel = false;
+                Form cancelled = null;
                 Ui.ShowDialog(lookup,
                     f =>
                     {
@@ -189,13 +206,18 @@ namespace Tests.SNOMEDCTSearch
                         openAfterCancel = f.Visible;
                         Ui.Press(f, "Select");
                     },
-                    side => Ui.Press(side, "Cancel"),
+                    side =>
+                    {
+                        cancelled = side;
+                        Ui.Press(side, "Cancel");
+                    },
                     side =>
                     {
                         Ui.Find<RadioButton>(side, "radRight").Checked = true;
                         Ui.Press(side, "Select");
                     });
                 Assert.True(openAfterCancel);
+                Assert.True(cancelled.IsDisposed && DSNOMEDCTLookup.m_Laterality.IsDisposed);
                 Assert.Equal(new object[] { "101", "1011", "Knee pain", "M25.561^M25.562", 1, "272741003|24028007", "Laterality|Right" },
                     new object[] { lookup.ConceptID, lookup.DescriptionID, lookup.Description, lookup.ICD, lookup.DisplayLaterality, lookup.InternalLateralityValues, lookup.ExternalLateralityValues });
             }
