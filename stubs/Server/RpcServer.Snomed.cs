@@ -1,5 +1,5 @@
 // Stand-in for the back-end server's SNOMED CT terminology calls, as the SNOMED CT search and the
-// ICD-9 to SNOMED CT lookup dialogs (003_GalvoZaSNOMEDCTSearch) send them. Each reply is computed
+// ICD-9 to SNOMED CT lookup dialogs (SNOMEDCTSearch) send them. Each reply is computed
 // from these records of the data file:
 //
 //   [subset]   name = <subset name>
