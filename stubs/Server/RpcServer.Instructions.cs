@@ -1,5 +1,5 @@
 // The server stand-in's answers to part 001's care plans, goal notes, visit instructions and OB
-// notes (001_NORVOTRO's ProblemRepos), computed from the data file's records
+// notes (NORVOTRO's ProblemRepos), computed from the data file's records
 //   [instruction] ien, type (C care plan, G goal note, V visit instruction, O OB note), patient,
 //                 problem, visit, event (FM date), author, status (A active, E entered in error,
 //                 R replaced, or as set), signed (1), signer, reason, comment, text (one a line)

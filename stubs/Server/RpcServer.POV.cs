@@ -1,5 +1,5 @@
 // The server stand-in's answers to what part 001's purpose-of-visit dialog asks of the terminology
-// (001_NORVOTRO's ProblemRepos): whether a code is an asthma code, a concept's fracture healings,
+// (NORVOTRO's ProblemRepos): whether a code is an asthma code, a concept's fracture healings,
 // whether a description takes a qualifier, a CPT code's long name. Each reply is computed from the
 // data file's records
 //   [asthma] icd, descid (either names an asthma code)
