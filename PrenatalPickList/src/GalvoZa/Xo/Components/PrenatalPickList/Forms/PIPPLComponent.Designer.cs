@@ -239,8 +239,8 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             this.Controls.Add(this.pnlTop);
             this.Name = "PIPPLComponent";
             this.Size = new System.Drawing.Size(779, 318);
-            this.Load += new System.EventHandler(this.PrenatalPickListComponent_Load);
-            this.VisibleChanged += new System.EventHandler(this.PrenatalPickListComponent_VisibleChanged);
+            this.Load += new System.EventHandler(this.PIPPLComponent_Load);
+            this.VisibleChanged += new System.EventHandler(this.PIPPLComponent_VisibleChanged);
             this.pnlTop.ResumeLayout(false);
             this.pnlTop.PerformLayout();
             this.pnlPickList.ResumeLayout(false);

@@ -540,7 +540,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
         #endregion
 
         #region Event Methods
-        private void PrenatalPickListComponent_Load(object sender, EventArgs e)
+        private void PIPPLComponent_Load(object sender, EventArgs e)
         {
             this.Startup();
         }
@@ -555,7 +555,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             RefreshAll();
         }
 
-        private void PrenatalPickListComponent_VisibleChanged(object sender, EventArgs e)
+        private void PIPPLComponent_VisibleChanged(object sender, EventArgs e)
         {
             // Each time the panel becomes visible, it re-reads edit rights, locks and the lists
             // from the server.
