@@ -99,7 +99,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
 
 		#endregion
 
-        private void PIPDeleteNote_Load(object sender, EventArgs e)
+        private void PIPPLDeleteNote_Load(object sender, EventArgs e)
         {
             // Before any typing this shows the full limit, "160 characters left".
             this.lblOtherLength.Text = this.tbOther.MaxLength.ToString() + " characters left";
@@ -364,7 +364,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             this.Name = "PIPPLDeleteNote";
             this.ShowIcon = false;
             this.Text = "Delete Reason";
-            this.Load += new System.EventHandler(this.PIPDeleteNote_Load);
+            this.Load += new System.EventHandler(this.PIPPLDeleteNote_Load);
             this.panel2.ResumeLayout(false);
             this.panel1.ResumeLayout(false);
             this.panel1.PerformLayout();
