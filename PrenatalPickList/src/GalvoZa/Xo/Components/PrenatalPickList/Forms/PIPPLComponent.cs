@@ -321,7 +321,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
                     {
                         DataRow row = rspChkStatus.Rows[0];
 
-                        string strCanEdit = row["VIEW_ONLY_REASON"].ToString();
+                        string strViewOnlyReason = row["VIEW_ONLY_REASON"].ToString();
 
                         switch (row["CAN_EDIT"].ToString())
                         {
