@@ -734,9 +734,9 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
 
                 // The item key is the pick-list entry IEN set in UpdatePickingList. The item text
                 // is shown on the delete note form.
-                string strProblemIEN = ((CancelableItemEventArgs)e).Item.Key.ToString();
+                string strProblemIEN = e.Item.Key.ToString();
                 //strSelectedItemText = value text
-                strSelectedItemText = ((CancelableItemEventArgs)e).Item.Text;
+                strSelectedItemText = e.Item.Text;
 
                 // The request is entry IEN ^ patient IEN. The reply carries CAN_DELETE and
                 // PIP_STATUS.
@@ -919,7 +919,7 @@ namespace GalvoZa.Xo.Components.PrenatalPickList.Forms
             else
             {
                 //Problem add
-                string strProblemIEN = ((CancelableItemEventArgs)e).Item.Key.ToString();
+                string strProblemIEN = e.Item.Key.ToString();
                 string strPRBIEN = String.Empty;
                 bool blnCancel = false;
 
