@@ -759,8 +759,8 @@ namespace GalvoZa.SNOMEDCTSearch
                         // example, "a<29>b<29>Disorder" becomes "is a Disorder" plus a line feed.
                         foreach (string str in strISA.Split(Convert.ToChar(28)))
                         {
-                            string[] str2 = str.Split(Convert.ToChar(29));
-                            row["ISA"] = row["ISA"] + "is a " + str2[2].ToString() + Convert.ToString(Convert.ToChar(10));
+                            string[] strISAFields = str.Split(Convert.ToChar(29));
+                            row["ISA"] = row["ISA"] + "is a " + strISAFields[2].ToString() + Convert.ToString(Convert.ToChar(10));
                         }
                     }
                     else
@@ -785,14 +785,14 @@ namespace GalvoZa.SNOMEDCTSearch
 
                         foreach (string str in strISA.Split(Convert.ToChar(28)))
                         {
-                            string[] str2 = str.Split(Convert.ToChar(29));
+                            string[] strISAFields = str.Split(Convert.ToChar(29));
                             if (radFully.Checked)
                             {
-                                row["ISA"] = row["ISA"] + "is a " + str2[2].ToString() + Convert.ToString(Convert.ToChar(10));
+                                row["ISA"] = row["ISA"] + "is a " + strISAFields[2].ToString() + Convert.ToString(Convert.ToChar(10));
                             }
                             else
                             {
-                                row["ISA"] = row["ISA"] + "   is a " + str2[2].ToString() + Convert.ToString(Convert.ToChar(10));
+                                row["ISA"] = row["ISA"] + "   is a " + strISAFields[2].ToString() + Convert.ToString(Convert.ToChar(10));
                             }
                         }
                     }
@@ -843,16 +843,16 @@ namespace GalvoZa.SNOMEDCTSearch
                     string strSYNS = row["SYNONYMS"].ToString();
                     foreach (string str in strSYNS.Split(Convert.ToChar(28)))
                     {
-                        string[] str2 = str.Split(Convert.ToChar(29));
+                        string[] strSynonymFields = str.Split(Convert.ToChar(29));
 
                         DataRow rowREMOTENEW = dtbREMOTENEW.NewRow();
                         rowREMOTENEW["CONCID"] = row["CONCID"].ToString();
-                        rowREMOTENEW["DESC_ID"] = str2[0].ToString();
+                        rowREMOTENEW["DESC_ID"] = strSynonymFields[0].ToString();
                         // The parent's ICD, subsets, laterality, status and episodicity are copied
                         // so a selected synonym row returns the same values as its concept.
                         rowREMOTENEW["MAPPED_ICD"] = row["MAPPED_ICD"].ToString();
-                        rowREMOTENEW["SYNONYMS"] = str2[1].ToString();
-                        rowREMOTENEW["SYN_SORT"] = str2[2].ToString();
+                        rowREMOTENEW["SYNONYMS"] = strSynonymFields[1].ToString();
+                        rowREMOTENEW["SYN_SORT"] = strSynonymFields[2].ToString();
                         rowREMOTENEW["SUBSETS"] = row["SUBSETS"].ToString();
                         rowREMOTENEW["PROMPT_LATERALITY"] = row["PROMPT_LATERALITY"].ToString();
                         rowREMOTENEW["DEFAULT_STATUS"] = row["DEFAULT_STATUS"].ToString();
