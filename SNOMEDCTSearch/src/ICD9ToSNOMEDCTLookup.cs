@@ -764,7 +764,7 @@ namespace GalvoZa.SNOMEDCTSearch {
             }
         }
 
-        private void DTableLookup_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e) {
+        private void ICD9ToSNOMEDCTLookup_FormClosing(object sender, System.Windows.Forms.FormClosingEventArgs e) {
             // A Tag of "Locked" cancels exactly one close attempt. The Tag is cleared, so the next
             // attempt closes the form.
             if (this.Tag != null && this.Tag.ToString() == "Locked") {
@@ -1108,7 +1108,7 @@ namespace GalvoZa.SNOMEDCTSearch {
             this.MinimizeBox = false;
             this.Name = "ICD9ToSNOMEDCTLookup";
             this.Text = "ICD 9 To SNOMED CT Lookup";
-            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.DTableLookup_FormClosing);
+            this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ICD9ToSNOMEDCTLookup_FormClosing);
             this.Load += new System.EventHandler(this.ICD9ToSNOMEDCTLookup_Load);
             this.pnlSNOMEDResults.ResumeLayout(false);
             ((System.ComponentModel.ISupportInitialize)(this.ugdSNOMEDResults)).EndInit();
