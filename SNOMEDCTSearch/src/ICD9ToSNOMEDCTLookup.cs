@@ -253,9 +253,9 @@ namespace GalvoZa.SNOMEDCTSearch {
                         // An entry of the form "NAME:1" preselects NAME and also locks it. Any
                         // other suffix only preselects. Matching against list items ignores case.
                         if(strThisSubset.Contains(":")) { //check for lock
-                            string[] test = strThisSubset.Split(':');
-                            strThisSubset = test[0];
-                            if(test[1].ToString() == "1") {
+                            string[] strThisSubsetSplit = strThisSubset.Split(':');
+                            strThisSubset = strThisSubsetSplit[0];
+                            if(strThisSubsetSplit[1].ToString() == "1") {
                                 alLocked.Add(strThisSubset);
                             }
                         }
