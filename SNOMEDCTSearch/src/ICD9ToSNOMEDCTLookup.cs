@@ -21,8 +21,8 @@ namespace GalvoZa.SNOMEDCTSearch {
         private string _strConceptID;
         private string _strDescriptionID;
         private string _strDescription;
-        private ArrayList _strDefaultSubset=null;
-        private ArrayList _strSelectedSubset=null;
+        private ArrayList _arrDefaultSubset=null;
+        private ArrayList _arrSelectedSubset=null;
         private Size _sizeForm;
         private ArrayList alLocked;
         private System.ComponentModel.IContainer components;
@@ -98,19 +98,19 @@ namespace GalvoZa.SNOMEDCTSearch {
 
         public ArrayList DefaultSubset {
             get {
-                return _strDefaultSubset;
+                return _arrDefaultSubset;
             }
             set {
-                _strDefaultSubset = value;
+                _arrDefaultSubset = value;
             }
         }
 
         public ArrayList SelectedSubset {
             get {
-                return _strSelectedSubset;
+                return _arrSelectedSubset;
             }
             set {
-                _strSelectedSubset = value;
+                _arrSelectedSubset = value;
             }
         }
 
