@@ -354,7 +354,7 @@ namespace GalvoZa.SNOMEDCTSearch {
                 // Within the AllData ICD9 field, \x1C marks a line break. Relation rows use \x1A
                 // instead, because \x1C already separates their entries.
                 string thisField = thisRow["ICD9"].ToString();
-                thisRow["ICD9"] = thisField.Replace("\x1C".ToString(), "\n".ToString());
+                thisRow["ICD9"] = thisField.Replace("\x1C", "\n");
             }
             dtTableList.AcceptChanges();
             if (m_dsSNOMEDCTLookup.Tables.IndexOf("AllData") != -1) {
@@ -401,7 +401,7 @@ namespace GalvoZa.SNOMEDCTSearch {
                         newrow["TERM"] = relationrowsplit[3].ToString();
                         newrow["ICD9"] = relationrowsplit[4].ToString();
                         string thisField = newrow["ICD9"].ToString();
-                        newrow["ICD9"] = thisField.Replace("\x1A".ToString(), "\n".ToString());       //replacing returned new lines
+                        newrow["ICD9"] = thisField.Replace("\x1A", "\n");       //replacing returned new lines
                         // Only P and C (case-insensitive) are mapped to readable names. Any other
                         // type code is shown as it arrives.
                         if (relationrowsplit[0].ToUpper().ToString() == "P") {
