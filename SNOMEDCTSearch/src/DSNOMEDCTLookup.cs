@@ -1623,9 +1623,7 @@ namespace GalvoZa.SNOMEDCTSearch
         {
             // A FormSize with both dimensions zero means none was given, and the designer size is
             // kept.
-            System.Drawing.Size sizeTemp = this.FormSize;
-
-            if (sizeTemp.Width != 0 || this.FormSize.Height != 0)
+            if (this.FormSize.Width != 0 || this.FormSize.Height != 0)
             {
                 this.Size = this.FormSize;
             }
