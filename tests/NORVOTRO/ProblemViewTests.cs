@@ -15,7 +15,7 @@ namespace Tests.NORVOTRO
     /// <summary>
     /// The problem entry dialog's jobs through ProblemViewModel (ProblemView's view model), the
     /// injury cause search's and the problem delete dialog's view models, on tests/data/problems.txt,
-    /// the SNOMED CT search (003's DSNOMEDCTLookup) driven as a user does. The commands that open a
+    /// the SNOMED CT search (SNOMEDCTSearch's DSNOMEDCTLookup) driven as a user does. The commands that open a
     /// WPF dialog (injury cause, delete) hold it in the same method, which does not load under Mono:
     /// the private methods they write through with the dialog's answer are called by reflection.
     /// </summary>
