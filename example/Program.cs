@@ -86,7 +86,7 @@ namespace Example
         }
 
         /// <summary>
-        /// The shell's part for 002's prenatal pick list: the shell's session holds the data file's
+        /// The shell's part for the prenatal pick list (PrenatalPickList): the shell's session holds the data file's
         /// patient and visit; the component is created and hosted on a form.
         /// </summary>
         private static int PickList()

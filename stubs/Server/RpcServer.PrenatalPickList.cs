@@ -1,4 +1,4 @@
-// Stand-in for the back-end server's prenatal pick-list RPCs (BJPN ...), which 002's
+// Stand-in for the back-end server's prenatal pick-list RPCs (BJPN ...), which
 // PrenatalPickListComponent sends through the broker's table requests. The data it answers from:
 //   [patient]    can edit (0-6, default 0), view only reason, definitive edd, prlist edd (yyyy-MM-dd)
 //   [visit]      locked = 1 when another user has the visit open
