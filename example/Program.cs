@@ -98,7 +98,7 @@ namespace Example
         }
 
         /// <summary>
-        /// The host's part for 001's purpose-of-visit dialog: the problem list of the data file's
+        /// The host's part for NORVOTRO's purpose-of-visit dialog: the problem list of the data file's
         /// patient at its visit (MainViewModel), every problem selected, and POVView on a
         /// POVViewModel of them. WPF does not run on Mono: this is compiled, not run, here.
         /// </summary>
@@ -122,7 +122,7 @@ namespace Example
         }
 
         /// <summary>
-        /// The host's part for 001's problem entry dialog: ProblemView on a new problem of the data
+        /// The host's part for NORVOTRO's problem entry dialog: ProblemView on a new problem of the data
         /// file's patient at its visit or, given its IEN, on one of the patient's problems as the
         /// problem list opens it (from MainViewModel, with its instructions); prints what was saved.
         /// WPF does not run on Mono: this is compiled, not run, here.
@@ -157,7 +157,7 @@ namespace Example
         }
 
         /// <summary>
-        /// A caller's part for 001's pick list dialog: PickListViewModel.Init for the data file's user
+        /// A caller's part for NORVOTRO's pick list dialog: PickListViewModel.Init for the data file's user
         /// and location over the patient's problems, then PickListView; prints the items picked. WPF
         /// does not run on Mono: this is compiled, not run, here.
         /// </summary>

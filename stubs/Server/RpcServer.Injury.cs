@@ -1,4 +1,4 @@
-// The server stand-in's answer to the injury cause search of part 001's problem entry dialog
+// The server stand-in's answer to the injury cause search of NORVOTRO's problem entry dialog
 // (NORVOTRO's ProblemRepos.RetrieveInjuryCauses), computed from the data file's records
 //   [injurycause] ien, code (the ICD code of the external cause), desc, sex (M or F: a cause of
 //                 that sex only; empty for both)

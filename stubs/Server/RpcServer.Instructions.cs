@@ -1,4 +1,4 @@
-// The server stand-in's answers to part 001's care plans, goal notes, visit instructions and OB
+// The server stand-in's answers to NORVOTRO's care plans, goal notes, visit instructions and OB
 // notes (NORVOTRO's ProblemRepos), computed from the data file's records
 //   [instruction] ien, type (C care plan, G goal note, V visit instruction, O OB note), patient,
 //                 problem, visit, event (FM date), author, status (A active, E entered in error,

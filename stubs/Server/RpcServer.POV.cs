@@ -1,4 +1,4 @@
-// The server stand-in's answers to what part 001's purpose-of-visit dialog asks of the terminology
+// The server stand-in's answers to what NORVOTRO's purpose-of-visit dialog asks of the terminology
 // (NORVOTRO's ProblemRepos): whether a code is an asthma code, a concept's fracture healings,
 // whether a description takes a qualifier, a CPT code's long name. Each reply is computed from the
 // data file's records

@@ -1,4 +1,4 @@
-// The server stand-in's answers to part 001's pick lists (NORVOTRO's PickListRepos and the pick
+// The server stand-in's answers to the pick lists (NORVOTRO's PickListRepos and the pick
 // list search's lookups). Each reply is computed from the data file's records:
 //   [problem pick list] ien, name, pov (1: its items may be set as POVs), owner (the user who
 //                       manages it), location and user (repeated: the locations and users it is for)

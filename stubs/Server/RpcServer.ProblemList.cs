@@ -1,4 +1,4 @@
-// The server stand-in's answers to part 001's problem list (NORVOTRO's repositories): the
+// The server stand-in's answers to the problem list (NORVOTRO's repositories): the
 // SNOMED lookup lists, the patient's problems and their comments, the visit's purposes of visit
 // (POVs), patient education, E&M levels and the visit's CPT code, security keys, parameters, and
 // the duplicate and laterality checks. Each reply is computed from the data file's records:

@@ -1,4 +1,4 @@
-// The server stand-in's answers to part 001's note templates (NORVOTRO's TemplateRepo): the
+// The server stand-in's answers to the note templates (NORVOTRO's TemplateRepo): the
 // template tree, a template's boilerplate, the boilerplate with its objects filled in for the
 // patient and visit, and the template fields' definitions. Each reply is computed from the data
 // file's records:
