@@ -1015,8 +1015,8 @@ namespace NORVOTRO.Model.Repository
 
         public static OperationResult SignInstruction(InstructionType type, long iIEN)
         {
-            var ien = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
-            var tmpResult = RPCClient.CallString(ien + " SIGN", iIEN, Context.User.Handle);
+            var rpcPrefix = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
+            var tmpResult = RPCClient.CallString(rpcPrefix + " SIGN", iIEN, Context.User.Handle);
             return GetOperationResult(tmpResult);
         }
 
@@ -1028,8 +1028,8 @@ namespace NORVOTRO.Model.Repository
 
         public static OperationResult DeleteInstruction(InstructionType type, long instrIEN)
         {
-            var ien = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
-            var tmpResult = RPCClient.CallString(ien + " DEL", instrIEN);
+            var rpcPrefix = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
+            var tmpResult = RPCClient.CallString(rpcPrefix + " DEL", instrIEN);
             var opResult = GetOperationResult(tmpResult);
             return opResult;
         }
@@ -1061,8 +1061,8 @@ namespace NORVOTRO.Model.Repository
 
         public static bool ProviderCanDelete(InstructionType type, long cpIen, long provIen)
         {
-            var ien = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
-            var tmpResult = RPCClient.CallString(ien + " OKDEL", cpIen, provIen);
+            var rpcPrefix = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
+            var tmpResult = RPCClient.CallString(rpcPrefix + " OKDEL", cpIen, provIen);
             return tmpResult == "1";
         }
 
