@@ -1410,10 +1410,10 @@ namespace NORVOTRO.Model.Repository
             var povIens = povs.Select(pov => pov.POVIEN.ToString()).ToArray();
 
             // Qualifier array only contains episodicity, others stored as problem text or dedicated node [.12]
-            var severity = pr.Qualifiers.Find(qr => qr.Type == "E");
+            var episodicityQualifier = pr.Qualifiers.Find(qr => qr.Type == "E");
             var qual = "";
-            if (severity != null)
-                qual = Params("Q", severity.Type, severity.Term, severity.SNOMEDConceptID, severity.EnteredByIEN.ToString(), severity.EnteredDate, severity.Delete);
+            if (episodicityQualifier != null)
+                qual = Params("Q", episodicityQualifier.Type, episodicityQualifier.Term, episodicityQualifier.SNOMEDConceptID, episodicityQualifier.EnteredByIEN.ToString(), episodicityQualifier.EnteredDate, episodicityQualifier.Delete);
 
             var injurySeg = "";
             if (injury != null)
@@ -1513,10 +1513,10 @@ namespace NORVOTRO.Model.Repository
                 }
             }
             // Qualifier array only contains episodicity, others stored as problem text
-            var severity = pvm.Problem.Qualifiers.Find(qr => qr.Type == "E");
-            rows[1] = (severity == null)
+            var episodicityQualifier = pvm.Problem.Qualifiers.Find(qr => qr.Type == "E");
+            rows[1] = (episodicityQualifier == null)
                 ? ""
-                : Params("Q", severity.Type, severity.Term, severity.SNOMEDConceptID, severity.EnteredByIEN.ToString(), severity.EnteredDate, severity.Delete);
+                : Params("Q", episodicityQualifier.Type, episodicityQualifier.Term, episodicityQualifier.SNOMEDConceptID, episodicityQualifier.EnteredByIEN.ToString(), episodicityQualifier.EnteredDate, episodicityQualifier.Delete);
 
             var injury = pvm.Problem.Injury;
             if (injury != null)
