@@ -1120,16 +1120,16 @@ namespace NORVOTRO.Model.Repository
         {
             OperationResult opResult = null;
             // Delete Old
-            bool showError = true;
+            bool saveNew = true;
             if (!string.IsNullOrEmpty(originalCPTIEN))
             {
                 opResult = GetOperationResult(RPCClient.CallString("BGOVCPT DEL", originalCPTIEN));
                 if (opResult.StatusOk.HasValue)
-                    showError = opResult.StatusOk.Value;
+                    saveNew = opResult.StatusOk.Value;
             }
 
             // Save New CPT
-            if (showError && !string.IsNullOrEmpty(cptCode))
+            if (saveNew && !string.IsNullOrEmpty(cptCode))
             {
                 opResult = GetOperationResult(RPCClient.CallString("BGOVCPT SET", 
                                 Params(visitIEN.ToString(), 
