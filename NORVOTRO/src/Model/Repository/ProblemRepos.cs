@@ -1364,7 +1364,7 @@ namespace NORVOTRO.Model.Repository
             ProblemRecord pr = pvm.Problem;
             bool isPrimary = pvm.IsPrimaryPOV;
             string provider = pvm.POVProviderText;
-            string status = pr.FindingSNOMEDConceptID;
+            string findingConceptID = pr.FindingSNOMEDConceptID;
             string asthmaControl = pr.AsthmaControl;
             InjuryRecord injury = pr.Injury;
             // A provider that is blank, or still equal to the original, is replaced by the
@@ -1431,9 +1431,7 @@ namespace NORVOTRO.Model.Repository
                 injurySeg = Params(injury.AssociatedWith, injury.Code, injury.Place, episodicity, (onffCondition) ? "@" : "", onset);
             }
 
-            string text = status;
-
-            var result = RPCClient.CallString("BGOVPOV3 EDIT", povRow, povIens, qual, injurySeg, text);
+            var result = RPCClient.CallString("BGOVPOV3 EDIT", povRow, povIens, qual, injurySeg, findingConceptID);
             var opResult = GetOperationResult(result);
             if (!opResult.StatusOk.GetValueOrDefault())
             {
