@@ -645,13 +645,13 @@ namespace NORVOTRO.Model.Repository
                 if (education[i].Topic.Contains("-")) topic = education[i].Topic.Piece("-", 2);
                 eduRows[i] = Params(pr.IEN.ToString(), pr.SNOMEDDescID, topic, education[i].IEN.ToString());
             }
-            string t = RPCClient.CallString("BGOVPED2 PROBEDU", Params(Context.Patient.Handle.ToString(), visitIEN.ToString()), parms, eduRows);
+            string tmpResult = RPCClient.CallString("BGOVPED2 PROBEDU", Params(Context.Patient.Handle.ToString(), visitIEN.ToString()), parms, eduRows);
 
-            var tmpResult = GetOperationResult(t);
+            var opResult = GetOperationResult(tmpResult);
 
-            if (tmpResult.StatusOk == false)
+            if (opResult.StatusOk == false)
                 RefreshManager.CancelSaving(education);
-            return tmpResult;
+            return opResult;
         }
 
         public static OperationResult DeleteVisitEducation(EducationRecord ed)
