@@ -55,8 +55,7 @@ namespace NORVOTRO.Model.Repository
         public static List<QualifierRecord> GetStaticEpisodicities()
         {
             LoadEpisodicities();
-            var qualifiers = _episodicityRecords.Values.ToList();
-            return qualifiers;
+            return _episodicityRecords.Values.ToList();
         }
 
         /// <summary>
@@ -932,16 +931,14 @@ namespace NORVOTRO.Model.Repository
         {
             var tmpResult = RPCClient.CallString("BGOVVI SET", Params(record.IEN.ToString(), record.VisitIEN.ToString(), record.ProblemIEN.ToString(),
                                                                       record.PatientIEN.ToString(), "", ""), record.Texts.GetRows());
-            var opResult = GetOperationResult(tmpResult);
-            return opResult;
+            return GetOperationResult(tmpResult);
         }
 
         public static OperationResult AddOBNote(VisitInstruction record)
         {
             var tmpResult = RPCClient.CallString("BGOVOB SET", Params(record.IEN.ToString(), record.VisitIEN.ToString(), record.ProblemIEN.ToString(),
                                                                       record.PatientIEN.ToString(), "", ""), record.Texts.GetRows());
-            var opResult = GetOperationResult(tmpResult);
-            return opResult;
+            return GetOperationResult(tmpResult);
         }
 
         /// <summary>
@@ -1030,15 +1027,13 @@ namespace NORVOTRO.Model.Repository
         {
             var rpcPrefix = type == InstructionType.VisitIns ? "BGOVVI" : "BGOCPLAN";
             var tmpResult = RPCClient.CallString(rpcPrefix + " DEL", instrIEN);
-            var opResult = GetOperationResult(tmpResult);
-            return opResult;
+            return GetOperationResult(tmpResult);
         }
 
         public static OperationResult DeleteOBNote(VisitInstruction obNote)
         {
             var tmpResult = RPCClient.CallString("BGOVOB DEL", obNote.IEN);
-            var opResult = GetOperationResult(tmpResult);
-            return opResult;
+            return GetOperationResult(tmpResult);
         }
 
         public static OperationResult SetCarePlanEnteredInError(PlanningInstruction record, string reason, string otherReason)
@@ -1108,8 +1103,7 @@ namespace NORVOTRO.Model.Repository
         
         public static string EMGetCPTLongName(string cptCode)
         {
-            var cpt = RPCClient.CallString("BGOCPTPR GETLNAME", cptCode);
-            return cpt;
+            return RPCClient.CallString("BGOCPTPR GETLNAME", cptCode);
         }
 
         /// <summary>
@@ -1233,8 +1227,7 @@ namespace NORVOTRO.Model.Repository
 
         public static string GetCoreTabSettings()
         {
-            var retVal = RPCClient.CallString("CIAVMRPC GETPAR", "BGO IPL CORE TABS", "ALL");
-            return retVal;
+            return RPCClient.CallString("CIAVMRPC GETPAR", "BGO IPL CORE TABS", "ALL");
         }
 
         public static void SetCoreTabSettings(string settings)
@@ -1244,8 +1237,7 @@ namespace NORVOTRO.Model.Repository
 
         public static string GetAppSettings(string setting, string id)
         {
-            var retVal = RPCClient.CallString("CIAVMRPC GETPAR", "BEH PARAMETER", id, setting);
-            return retVal;
+            return RPCClient.CallString("CIAVMRPC GETPAR", "BEH PARAMETER", id, setting);
         }
         public static void SetAppSettings(string setting, string id, string value)
         {
@@ -1295,8 +1287,7 @@ namespace NORVOTRO.Model.Repository
 
         public static string GetFractureHealings(string snomedConceptID)
         {
-            var results = RPCClient.CallString("BGOVPOV1 FRAC", snomedConceptID);
-            return results;
+            return RPCClient.CallString("BGOVPOV1 FRAC", snomedConceptID);
         }
 
         /// <summary>
