@@ -55,13 +55,11 @@ namespace NORVOTRO.Repository {
     }
     static IList<string> _getEMServiceLevels() {
       const int type = 0;
-      var cln = RpcClient.CallList("BGOVEM GETSL", type);
-      return cln;
+      return RpcClient.CallList("BGOVEM GETSL", type);
     }
     static IList<string> _getEMDefinitions(string serviceTypeIen, string serviceLevelIen) {
       // The server expects both values joined by a semicolon, e.g. "12;3".
-      var cln = RpcClient.CallList("BGOVEM GETDATA", serviceTypeIen + ";" + serviceLevelIen);
-      return cln;
+      return RpcClient.CallList("BGOVEM GETDATA", serviceTypeIen + ";" + serviceLevelIen);
     }
     static EMLevelOfService[] _emCache;
   }
