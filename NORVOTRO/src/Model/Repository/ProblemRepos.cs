@@ -308,8 +308,7 @@ namespace NORVOTRO.Model.Repository
                 // empty one) is kept as it is.
                 if (injury.Place != "~" && injury.Place.Contains("~"))
                 {
-                    var place = injury.Place.Substring(0, injury.Place.IndexOf('~'));
-                    injury.Place = place;
+                    injury.Place = injury.Place.Substring(0, injury.Place.IndexOf('~'));
                 }
 
                 pr.Injury = injury;
@@ -759,9 +758,8 @@ namespace NORVOTRO.Model.Repository
                     {
                         if (list == null)
                         {
-                            var l = new List<string>();
-                            l.Add(results[ii].Piece("^", 3));
-                            list = l;
+                            list = new List<string>();
+                            list.Add(results[ii].Piece("^", 3));
                         }
                         else
                         {
