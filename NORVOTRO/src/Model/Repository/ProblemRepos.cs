@@ -506,7 +506,7 @@ namespace NORVOTRO.Model.Repository
 
         public static ObservableCollection<string> GetComprehensionLevels()
         {
-            var comprehension = new ObservableCollection<string>
+            return new ObservableCollection<string>
                                {
                                    "POOR",
                                    "FAIR",
@@ -514,20 +514,18 @@ namespace NORVOTRO.Model.Repository
                                    "GROUP-NO ASSESSMENT",
                                    "REFUSED"
                                };
-            return comprehension;
         }
         
         public static ObservableCollection<string> AsthmaControls { get; set; } 
 
         public static ObservableCollection<string> GetAsthmaControls()
         {
-            var asthmaResult = new ObservableCollection<string>
+            return new ObservableCollection<string>
                                {
                                    "WELL CONTROLLED", 
                                    "NOT WELL CONTROLLED", 
                                    "VERY POORLY CONTROLLED"
                                };
-            return asthmaResult;
         }
 
         public static List<EducationRecord> GetVisitEducations(int visitIEN)
