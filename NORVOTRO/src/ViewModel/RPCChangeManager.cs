@@ -429,7 +429,7 @@ namespace NORVOTRO.ViewModel
             Dictionary<long, Dictionary<long, string>> dics = new Dictionary<long, Dictionary<long, string>>();
             long problemIen = 0, ien = 0;
             var actionType = rpcAction.ActionPerformed;
-            var snomed = string.Empty;
+            var instructionText = string.Empty;
             PlanningInstruction newInst = null;
             string x = "";
             switch (rpcAction.InstructionType)
@@ -442,7 +442,7 @@ namespace NORVOTRO.ViewModel
                     // Line breaks are removed without being replaced by spaces, unlike the
                     // constructor, which turns them into spaces; whitespace-stripping comparisons
                     // still treat both forms as equal.
-                    snomed = newInst.Texts.Value.Replace("\r\n", "");
+                    instructionText = newInst.Texts.Value.Replace("\r\n", "");
                     dics = ActvGNDic;
                     break;
                 case InstructionType.CarePlan:
@@ -450,21 +450,21 @@ namespace NORVOTRO.ViewModel
                     newInst = ((PlanningInstruction) rpcAction.ClonedTarget);
                     problemIen = newInst.ProblemIEN;
                     ien = newInst.IEN;
-                    snomed = newInst.Texts.Value.Replace("\r\n", "");
+                    instructionText = newInst.Texts.Value.Replace("\r\n", "");
                     dics = ActvCPDic;
                     break;
                 case InstructionType.VisitIns:
                     x = "VisitIns";
                     problemIen = ((VisitInstruction) rpcAction.ClonedTarget).ProblemIEN;
                     ien = ((VisitInstruction) rpcAction.ClonedTarget).IEN;
-                    snomed = ((VisitInstruction) rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
+                    instructionText = ((VisitInstruction) rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
                     dics = ActvVIDic;
                     break;
                 case InstructionType.OBNote:
                     x = "OBNote";
                     problemIen = ((VisitInstruction)rpcAction.ClonedTarget).ProblemIEN;
                     ien = ((VisitInstruction)rpcAction.ClonedTarget).IEN;
-                    snomed = ((VisitInstruction)rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
+                    instructionText = ((VisitInstruction)rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
                     dics = ActvOBDic;
                     break;
                 case InstructionType.ProviderText:
@@ -496,7 +496,7 @@ namespace NORVOTRO.ViewModel
                     // An entry already present for this IEN keeps its old text; Add and Replace
                     // never overwrite it.
                     if (!dics[problemIen].ContainsKey(ien))
-                        dics[problemIen].Add(ien, snomed);
+                        dics[problemIen].Add(ien, instructionText);
                     if (actionType == Model.RPCAction.Replace)
                         dics[problemIen].Remove(rpcAction.OldIEN);
                 }
@@ -507,7 +507,7 @@ namespace NORVOTRO.ViewModel
                     {
                         // Updates change only entries already tracked; an unknown problem or IEN
                         // is silently ignored.
-                        dics[problemIen][ien] = snomed;
+                        dics[problemIen][ien] = instructionText;
                     }
                 }
             }
