@@ -431,11 +431,11 @@ namespace NORVOTRO.ViewModel
             var actionType = rpcAction.ActionPerformed;
             var instructionText = string.Empty;
             PlanningInstruction newInst = null;
-            string x = "";
+            string instructionTypeName = "";
             switch (rpcAction.InstructionType)
             {
                 case InstructionType.GoalNote:
-                    x = "GoalNote";
+                    instructionTypeName = "GoalNote";
                     newInst = ((PlanningInstruction) rpcAction.ClonedTarget);
                     problemIen = newInst.ProblemIEN;
                     ien = newInst.IEN;
@@ -446,7 +446,7 @@ namespace NORVOTRO.ViewModel
                     dics = ActvGNDic;
                     break;
                 case InstructionType.CarePlan:
-                    x = "CarePlan";
+                    instructionTypeName = "CarePlan";
                     newInst = ((PlanningInstruction) rpcAction.ClonedTarget);
                     problemIen = newInst.ProblemIEN;
                     ien = newInst.IEN;
@@ -454,14 +454,14 @@ namespace NORVOTRO.ViewModel
                     dics = ActvCPDic;
                     break;
                 case InstructionType.VisitIns:
-                    x = "VisitIns";
+                    instructionTypeName = "VisitIns";
                     problemIen = ((VisitInstruction) rpcAction.ClonedTarget).ProblemIEN;
                     ien = ((VisitInstruction) rpcAction.ClonedTarget).IEN;
                     instructionText = ((VisitInstruction) rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
                     dics = ActvVIDic;
                     break;
                 case InstructionType.OBNote:
-                    x = "OBNote";
+                    instructionTypeName = "OBNote";
                     problemIen = ((VisitInstruction)rpcAction.ClonedTarget).ProblemIEN;
                     ien = ((VisitInstruction)rpcAction.ClonedTarget).IEN;
                     instructionText = ((VisitInstruction)rpcAction.ClonedTarget).Texts.Value.Replace("\r\n", "");
@@ -475,7 +475,7 @@ namespace NORVOTRO.ViewModel
             // so the sync is skipped after a message.
             if (problemIen == 0)
             {
-                ShowMessage("SyncInstruction ProblemIEN is empty.  InstructionType: " + x, "SyncInstruction");
+                ShowMessage("SyncInstruction ProblemIEN is empty.  InstructionType: " + instructionTypeName, "SyncInstruction");
                 return;
             }
             try
@@ -513,7 +513,7 @@ namespace NORVOTRO.ViewModel
             }
             catch (Exception e)
             {
-                ShowMessage("SyncInstruction has an error: " + e.Message + "\r\n\r\nrpcAction.InstructionType " + x + "\r\n\r\nActionType " + actionType.ToString() + "\r\n\r\nStack Trace\r\n" + e.StackTrace, "SyncInstruction");
+                ShowMessage("SyncInstruction has an error: " + e.Message + "\r\n\r\nrpcAction.InstructionType " + instructionTypeName + "\r\n\r\nActionType " + actionType.ToString() + "\r\n\r\nStack Trace\r\n" + e.StackTrace, "SyncInstruction");
             }
         }
     }
