@@ -375,44 +375,44 @@ namespace NORVOTRO.ViewModel
             if (c1.OrigOBDic[ien].Count != c2.OrigOBDic[ien].Count)
                 return true;
 
-            List<KeyValuePair<long, string>> t1 = c1.OrigGNDic[ien].ToList();
-            t1.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
-            List<KeyValuePair<long, string>> t2 = c2.OrigGNDic[ien].ToList();
-            t2.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
-            for (int i = 0; i < t1.Count; i++)
-                if (t1[i].Value.Trim() != t2[i].Value.Trim())
+            List<KeyValuePair<long, string>> gn1 = c1.OrigGNDic[ien].ToList();
+            gn1.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
+            List<KeyValuePair<long, string>> gn2 = c2.OrigGNDic[ien].ToList();
+            gn2.Sort ((x, y) => x.Value.Length.CompareTo (y.Value.Length));
+            for (int i = 0; i < gn1.Count; i++)
+                if (gn1[i].Value.Trim() != gn2[i].Value.Trim())
                     return true;
 
             // Counts are already known equal here, so indexing both sorted lists up to count
             // cannot run past either end.
             int count = c1.OrigCPDic[ien].Count;
-            List<KeyValuePair<long, string>> t3 = c1.OrigCPDic[ien].ToList();
+            List<KeyValuePair<long, string>> cp1 = c1.OrigCPDic[ien].ToList();
             // Entries are ordered by text length only, not by key, so two dictionaries holding the
             // same texts compare equal whatever IENs they carry. Texts of equal length keep no
             // fixed order, so a reorder of them can report a change.
-            t3.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
-            List<KeyValuePair<long, string>> t4 = c2.OrigCPDic[ien].ToList();
-            t4.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            cp1.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            List<KeyValuePair<long, string>> cp2 = c2.OrigCPDic[ien].ToList();
+            cp2.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
             for (int i = 0; i < count; i++)
-                if (t3[i].Value.Trim() != t4[i].Value.Trim())
+                if (cp1[i].Value.Trim() != cp2[i].Value.Trim())
                     return true;
 
             count = c1.OrigVIDic[ien].Count;
-            List<KeyValuePair<long, string>> t5 = c1.OrigVIDic[ien].ToList();
-            t5.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
-            List<KeyValuePair<long, string>> t6 = c2.OrigVIDic[ien].ToList();
-            t6.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            List<KeyValuePair<long, string>> vi1 = c1.OrigVIDic[ien].ToList();
+            vi1.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            List<KeyValuePair<long, string>> vi2 = c2.OrigVIDic[ien].ToList();
+            vi2.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
             for (int i = 0; i < count; i++)
-                if (t5[i].Value.Trim() != t6[i].Value.Trim())
+                if (vi1[i].Value.Trim() != vi2[i].Value.Trim())
                     return true;
 
             count = c1.OrigOBDic[ien].Count;
-            List<KeyValuePair<long, string>> cs = c1.OrigOBDic[ien].ToList();
-            cs.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
-            List<KeyValuePair<long, string>> x1 = c2.OrigOBDic[ien].ToList();
-            x1.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            List<KeyValuePair<long, string>> ob1 = c1.OrigOBDic[ien].ToList();
+            ob1.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
+            List<KeyValuePair<long, string>> ob2 = c2.OrigOBDic[ien].ToList();
+            ob2.Sort((x, y) => x.Value.Length.CompareTo(y.Value.Length));
             for (int i = 0; i < count; i++)
-                if (cs[i].Value.Trim() != x1[i].Value.Trim())
+                if (ob1[i].Value.Trim() != ob2[i].Value.Trim())
                     return true;
 
             return false;
