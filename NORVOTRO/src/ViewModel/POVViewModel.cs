@@ -375,8 +375,7 @@ namespace NORVOTRO.ViewModel
                 // This looks up the problem from the full problem list, not just the dialog's
                 // list. The existing primary POV may belong to a problem the user did not select
                 // this time.
-                ProblemViewModel pvm = MVM.AllProblems.FirstOrDefault(p => ExistingPOVs.Where(epe => epe.IsPrimaryPOV).Select(ep => ep.ProblemIEN).Contains(p.Problem.IEN));
-                return pvm;
+                return MVM.AllProblems.FirstOrDefault(p => ExistingPOVs.Where(epe => epe.IsPrimaryPOV).Select(ep => ep.ProblemIEN).Contains(p.Problem.IEN));
             }
         }
 
