@@ -732,9 +732,8 @@ namespace NORVOTRO.ViewModel
                 _emLevelOfServiceList.Add(emLevelOfServiceViewModel);
             }
             bool isNew = EMRepository.IsNewPatient();
-            // 0 and 1 map to the first two EMPatientType values: new when the repository reports a
-            // new patient, otherwise established.
-            SelectedPatientType = (EMPatientType)(isNew ? 0 : 1);
+            // New when the repository reports a new patient, otherwise established.
+            SelectedPatientType = isNew ? EMPatientType.NewPatient : EMPatientType.EstablishedPatient;
         }
 
         void AddVisitInstruction(VisitInstructionDTO viD, Action callback)
