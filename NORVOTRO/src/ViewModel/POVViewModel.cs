@@ -672,8 +672,7 @@ namespace NORVOTRO.ViewModel
                 return GetCommand("UpdateInstructionsCommand",
                     parameter =>
                     {
-                        var callBack = parameter as Action;
-                        UpdateInstructions(callBack);
+                        UpdateInstructions(parameter as Action);
                     },
                     parameter => true);
             }
