@@ -47,20 +47,20 @@ namespace NORVOTRO.ViewModel
 			{
 				// The value is "id^name"; only the first piece is looked up, the second is used
 				// only in the message.
-				string text = StringExtensions.Piece(value, "^", 1);
-				string text2 = StringExtensions.Piece(value, "^", 2);
-				string text3 = TemplateRepo.TemplateIDInfo(text);
+				string id = StringExtensions.Piece(value, "^", 1);
+				string name = StringExtensions.Piece(value, "^", 2);
+				string info = TemplateRepo.TemplateIDInfo(id);
 				// An empty lookup result means the ID is unknown: TemplateStr is cleared and
 				// _templateID keeps its earlier value.
-				if (text3 == "")
+				if (info == "")
 				{
 					TemplateStr = "";
-					BaseViewModel.ShowMessage("Template: " + text2 + "  Template ID (" + text + ") does not exist!\r\n\r\nThe templates must reside in the SHARED TEMPLATES folder.\r\n\r\n    BGO IPL CARE TEMPLATE   List of TIU Termplates for IPL Care Notes\r\n    BGO IPL GOAL TEMPLATE   List of TIU Termplates for IPL Goal Notes\r\n    BGO IPL VISIT TEMPLATE   List of TIU Termplates for IPL Visit Notes", "Missing Template " + text);
+					BaseViewModel.ShowMessage("Template: " + name + "  Template ID (" + id + ") does not exist!\r\n\r\nThe templates must reside in the SHARED TEMPLATES folder.\r\n\r\n    BGO IPL CARE TEMPLATE   List of TIU Termplates for IPL Care Notes\r\n    BGO IPL GOAL TEMPLATE   List of TIU Termplates for IPL Goal Notes\r\n    BGO IPL VISIT TEMPLATE   List of TIU Termplates for IPL Visit Notes", "Missing Template " + id);
 				}
 				else
 				{
-					TemplateStr = text3;
-					_templateID = text;
+					TemplateStr = info;
+					_templateID = id;
 				}
 			}
 		}
