@@ -97,7 +97,7 @@ namespace NORVOTRO.ViewModel
 			{
 				// A size of 5 or less, including the unset 0, is treated as no choice and replaced
 				// by the panel's current font size, which needs TView set.
-				if ((double)_fontSizeSelectorValue <= 5.0)
+				if (_fontSizeSelectorValue <= 5.0)
 				{
 					_fontSizeSelectorValue = TView.MainPanel.Font.Size;
 				}
