@@ -114,7 +114,7 @@ namespace NORVOTRO.ViewModel
 					try
 					{
 						FontFamily fontFamily = TView.MainPanel.Font.FontFamily;
-						TView.MainPanel.Font = new Font(fontFamily, Convert.ToSingle(_fontSizeSelectorValue));
+						TView.MainPanel.Font = new Font(fontFamily, _fontSizeSelectorValue);
 						// Walks the whole control tree breadth-first from the panel's first child,
 						// giving every control the same Font object.
 						Queue<Control> queue = new Queue<Control>();
