@@ -113,8 +113,7 @@ namespace NORVOTRO.ViewModel
 					TView.MainPanel.SuspendLayout();
 					try
 					{
-						FontFamily fontFamily = TView.MainPanel.Font.FontFamily;
-						TView.MainPanel.Font = new Font(fontFamily, _fontSizeSelectorValue);
+						TView.MainPanel.Font = new Font(TView.MainPanel.Font.FontFamily, _fontSizeSelectorValue);
 						// Walks the whole control tree breadth-first from the panel's first child,
 						// giving every control the same Font object.
 						Queue<Control> queue = new Queue<Control>();
