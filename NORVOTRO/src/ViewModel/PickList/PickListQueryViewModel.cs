@@ -26,7 +26,7 @@ namespace NORVOTRO.ViewModel.PickList
                     // The picker edits a copy and the property is set only when ExecuteCommand
                     // returns true, so a cancelled pick leaves the current value and raises no
                     // change notice.
-                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Location", locationsFetcher, 44, ref input))
+                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Location", locationsFetcher, PagedDataHandler.PagedDataConstants.DEFAULT_ROW_COUNT, ref input))
                         HospitalLocation = input;
                 }, delegate (object param)
                 {
@@ -43,7 +43,7 @@ namespace NORVOTRO.ViewModel.PickList
                 {
                     var input = ClinicStop;
                     PagedDataHandler.NeedDataHandler clinicStopsFetcher = GetInputViewEventHandlers.ClinicalStopsDataHandler;
-                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Clinic", clinicStopsFetcher, 44, ref input))
+                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Clinic", clinicStopsFetcher, PagedDataHandler.PagedDataConstants.DEFAULT_ROW_COUNT, ref input))
                         ClinicStop = input;
                 }, delegate (object param)
                 {
@@ -60,7 +60,7 @@ namespace NORVOTRO.ViewModel.PickList
                 {
                     var input = Provider;
                     PagedDataHandler.NeedDataHandler providersFetcher = GetInputViewEventHandlers.ProvidersDataHandler;
-                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Provider", providersFetcher, 44, ref input))
+                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Provider", providersFetcher, PagedDataHandler.PagedDataConstants.DEFAULT_ROW_COUNT, ref input))
                         Provider = input;
                 }, delegate (object param)
                 {
@@ -77,7 +77,7 @@ namespace NORVOTRO.ViewModel.PickList
                 {
                     var input = ProviderClass;
                     PagedDataHandler.NeedDataHandler providerClassesFetcher = GetInputViewEventHandlers.ProviderClassesDataHandler;
-                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Provider Class", providerClassesFetcher, 44, ref input))
+                    if (GetInputViewEventHandlers.ExecuteCommand(null, "Provider Class", providerClassesFetcher, PagedDataHandler.PagedDataConstants.DEFAULT_ROW_COUNT, ref input))
                         ProviderClass = input;
                 }, delegate (object param)
                 {
