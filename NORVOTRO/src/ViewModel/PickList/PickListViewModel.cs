@@ -325,7 +325,6 @@ namespace NORVOTRO.ViewModel.PickList
             string sCheckVals, sKeyVals, sParmVals;
             bool bOKKL, bOKUC, bOKRP, bOKFC;
             string sDisUC, sIn;
-            string s1;
 
             string LP1, LP2, LP3, LP4, LP5;
 
@@ -336,9 +335,7 @@ namespace NORVOTRO.ViewModel.PickList
 
             LP5 = sDisableParam;            // e.g. (param name)^(user class)
 
-            s1 = LP1 + "|" + LP2 + "|" + LP3 + "|" + LP4 + "^" + LP5;
-
-            sIn = s1;
+            sIn = LP1 + "|" + LP2 + "|" + LP3 + "|" + LP4 + "^" + LP5;
 
             sCheckVals = RpcClient.CallString("BGOUTL CHKSEC", sIn);
             sKeyVals = sCheckVals.Piece("^", 1);
