@@ -47,8 +47,8 @@ namespace NORVOTRO.Util
             // Every item, including the last, gets a trailing "\r\n"; ToList on the result
             // therefore adds one empty item at the end.
             string str = "";
-            foreach (string text1 in list)
-                str = str + text1 + "\r\n";
+            foreach (string line in list)
+                str = str + line + "\r\n";
             return str;
         }
 
