@@ -323,14 +323,14 @@ namespace NORVOTRO.Util.Refresh
 
             // The error record's first piece is compared with the POV IEN and its third with the
             // problem IEN.
-            var provIen = recordWithError.Piece(1).ToLongDef(-1);
-            var fixIen = recordWithError.Piece(3).ToLongDef(-1);
+            var povIen = recordWithError.Piece(1).ToLongDef(-1);
+            var problemIen = recordWithError.Piece(3).ToLongDef(-1);
             bool stopCancel = false;
             foreach (var pov in povs)
             {
                 // From the failing record onward every POV is cancelled; the ones before it were
                 // saved and keep their expected events.
-                if (pov.POVIEN == provIen && pov.ProblemIEN == fixIen)
+                if (pov.POVIEN == povIen && pov.ProblemIEN == problemIen)
                     stopCancel = true;
 
                 if (stopCancel)
