@@ -379,17 +379,17 @@ namespace NORVOTRO.Util.Refresh
             {
                 ReleaseExternalEventhandlers();
 
-                object obj = null;
+                object component = null;
 
                 // FindObjectByProgID is called with the previous result to walk every instance of
                 // the ProgId until it returns null.
                 do
                 {
-                    obj = Context.Session.FindObjectByProgID(ProgId, obj);
-                    if (obj != null)
-                        ExternalHandlers.Add((ICSS_SessionEvents)obj);
+                    component = Context.Session.FindObjectByProgID(ProgId, component);
+                    if (component != null)
+                        ExternalHandlers.Add((ICSS_SessionEvents)component);
                 }
-                while (obj != null);
+                while (component != null);
             }
 
             public void ReconnectAndRefresh(IEnumerable<RefreshRequest> eventsReceived = null)
