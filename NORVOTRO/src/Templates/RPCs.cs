@@ -84,21 +84,21 @@ namespace NORVOTRO.Templates
 				builder.Append("\r  Call Arguments:");
 				// Only string[] arguments are listed item by item; any other array prints through
 				// its ToString.
-				foreach (object obj in _lastArgs)
+				foreach (object arg in _lastArgs)
 				{
-					if (obj != null)
+					if (arg != null)
 					{
-						if (obj.GetType() == typeof(string[]))
+						if (arg.GetType() == typeof(string[]))
 						{
 							builder.Append("\r    array");
-							foreach (string s in (obj as string[]))
+							foreach (string s in (arg as string[]))
 							{
 								builder.Append("\r      " + s);
 							}
 						}
 						else
 						{
-							builder.Append("\r    " + obj);
+							builder.Append("\r    " + arg);
 						}
 					}
 					else
