@@ -300,7 +300,7 @@ namespace NORVOTRO.Templates
                     }
                     else if (control.Control is Panel)
                     {
-                        foreach (object child in (Control.ControlCollection)control.Control.Controls)
+                        foreach (object child in control.Control.Controls)
                         {
                             if (child is NumericUpDown)
                             {
