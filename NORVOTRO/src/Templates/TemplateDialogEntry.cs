@@ -318,8 +318,7 @@ namespace NORVOTRO.Templates
             }
             // The indent is applied as leading spaces only when noCommas is false.
             if (indent > 0 && !noCommas) result = new string(' ', indent) + result;
-            string str = result;
-            return str;
+            return result;
         }
 
         private void DoLabel(string text)
