@@ -195,9 +195,8 @@ namespace NORVOTRO.Templates
                     if (indent < 0)
                     {
                         string indentNum = "";
-                        ControlsClass current = control;
                         IndentClass indentClass = FIndents
-                            .FirstOrDefault(ct => ct.Control == current.Control);
+                            .FirstOrDefault(ct => ct.Control == control.Control);
                         if (indentClass != null) indentNum = indentClass.Num;
                         indent = indentNum == "" ? 0 : indentNum.Piece("^", 2).ToIntDef(5);
                     }
@@ -420,8 +419,7 @@ namespace NORVOTRO.Templates
                     {
                         if(fcontrol.Control is null) continue;
                         var nIndent = "";
-                        Control ctrl1 = fcontrol.Control;
-                        IndentClass indentClass = FIndents.FirstOrDefault(ic => ic.Control == ctrl1);
+                        IndentClass indentClass = FIndents.FirstOrDefault(ic => ic.Control == fcontrol.Control);
                         if (indentClass != null)
                             nIndent = indentClass.Num;
                         // The layout uses the first "^" piece of the indent string, while
