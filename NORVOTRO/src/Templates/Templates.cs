@@ -489,10 +489,8 @@ namespace NORVOTRO.Templates
 			// does not already end with one.
 			if ((boilerPlate != "") && (itemBoilerplate != "") && (!boilerPlate.EndsWith("\r\n")))
 				boilerPlate += "\r\n";
-			string strEnd = boilerPlate;
 			string dlgProp = DialogProperties();
-			string result = TemplateView.DlgText(strEnd, dlgProp) + itemBoilerplate;
-			return result;
+			return TemplateView.DlgText(boilerPlate, dlgProp) + itemBoilerplate;
 		}
 
 		private static string BoolChar(bool val)
