@@ -283,9 +283,7 @@ namespace NORVOTRO.Util
         {
            // Any value whose text does not parse as a non-zero integer, such as "abc" or "0",
            // collapses the element; a null value throws.
-           var hide = value.ToString().ToIntDef(0) == 0 ? Visibility.Collapsed : Visibility.Visible;
-
-            return hide;
+           return value.ToString().ToIntDef(0) == 0 ? Visibility.Collapsed : Visibility.Visible;
         }
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
