@@ -35,7 +35,7 @@ namespace NORVOTRO.Util.Refresh
             // GetOperation's -1.
             var o = (Operation)eventStub.Piece(3).ToLongDef(1);
 
-            RefreshRequest req = new RefreshRequest
+            return new RefreshRequest
             {
                 SourceIsExternal = true,
                 EventType = eventType,
@@ -44,8 +44,6 @@ namespace NORVOTRO.Util.Refresh
                 IEN = eventStub.Piece(1).ToLongDef(-1),
                 OperationType = o
             };
-
-            return req;
         }
 
         /// <summary>
