@@ -33,9 +33,7 @@ namespace NORVOTRO.Util
 
             // When the outermost BusyCursor is disposed the stack is empty and null clears the
             // override, returning to normal cursors.
-            Cursor c = SStack.Count > 0 ? SStack.Peek() : null;
-
-            Mouse.OverrideCursor = c;
+            Mouse.OverrideCursor = SStack.Count > 0 ? SStack.Peek() : null;
         }
     }
 }
