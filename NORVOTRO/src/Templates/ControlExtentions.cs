@@ -35,11 +35,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this RadioButton rb)
         {
-            string info = string.Format("RadioButton ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
+            return string.Format("RadioButton ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
                                         rb.Location.X, rb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", rb.Font.FontFamily.Name, rb.Font.Style, rb.Font.SizeInPoints)),
                                         StringExtensions.AddQuotes(rb.Text), rb.AutoSize, rb.Width, rb.Height 
                                         );
-            return info;
         }
 
         /// <summary>
@@ -47,11 +46,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this Label lb)
         {
-            string info = string.Format("Label ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
+            return string.Format("Label ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
                             lb.Location.X, lb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", lb.Font.FontFamily.Name, lb.Font.Style, lb.Font.SizeInPoints)),
                             StringExtensions.AddQuotes(lb.Text), lb.AutoSize, lb.Width, lb.Height
                                         );
-            return info;
 
         }
 
@@ -61,11 +59,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this TextBox tb)
         {
-            string info = string.Format("TextBox ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
+            return string.Format("TextBox ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
                             tb.Location.X, tb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", tb.Font.FontFamily.Name, tb.Font.Style, tb.Font.SizeInPoints)),
                             StringExtensions.AddQuotes(tb.Text), tb.AutoSize, tb.Width, tb.Height
                                         );
-            return info;
 
         }
 
@@ -74,11 +71,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this CheckBox cb)
         {
-            string info = string.Format("CheckBox ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
+            return string.Format("CheckBox ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6}",
                                                 cb.Location.X, cb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", cb.Font.FontFamily.Name, cb.Font.Style, cb.Font.SizeInPoints)),
                                                 StringExtensions.AddQuotes(cb.Text), cb.AutoSize, cb.Width, cb.Height
                                                 );
-            return info;
         }
 
         /// <summary>
@@ -87,11 +83,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this NumericUpDown cb)
         {
-            string info = string.Format("NumericUpDown ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6} Value={7}",
+            return string.Format("NumericUpDown ({0},{1}) Font={2} Text={3} AutoSize={4} Width={5} Height={6} Value={7}",
                                                 cb.Location.X, cb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", cb.Font.FontFamily.Name, cb.Font.Style, cb.Font.SizeInPoints)),
                                                 StringExtensions.AddQuotes(cb.Text), cb.AutoSize, cb.Width, cb.Height, cb.Value
                                                 );
-            return info;
         }
 
         /// <summary>
@@ -100,11 +95,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this GroupBox gb)
         {
-            string info = string.Format("GroupBox ({0},{1}) Font={2} AutoSize={3} Width={4} Height={5}",
+            return string.Format("GroupBox ({0},{1}) Font={2} AutoSize={3} Width={4} Height={5}",
                                                         gb.Location.X, gb.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", gb.Font.FontFamily.Name, gb.Font.Style, gb.Font.SizeInPoints)),
                                                         gb.AutoSize, gb.Width, gb.Height
                                                         );
-            return info;
 
         }
 
@@ -113,11 +107,10 @@ namespace NORVOTRO.Templates
         /// </summary>
         public static string ShowInfo(this DateTimePicker dp)
         {
-            string info = string.Format("DateTimePicker ({0},{1}) Font={2} AutoSize={3} Width={4} Height={5} Value={6}",
+            return string.Format("DateTimePicker ({0},{1}) Font={2} AutoSize={3} Width={4} Height={5} Value={6}",
                                                         dp.Location.X, dp.Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", dp.Font.FontFamily.Name, dp.Font.Style, dp.Font.SizeInPoints)),
                                                         dp.AutoSize, dp.Width, dp.Height, dp.Value
                                                         );
-            return info;
 
         }
     }

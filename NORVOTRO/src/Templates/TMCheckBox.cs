@@ -31,12 +31,11 @@ namespace NORVOTRO.Templates
         /// </summary>
         public string ShowInfo()
         {
-            string info = string.Format("TMCheckBox ({0},{1}) Font={2} Template={3} Text={4} AutoSize={5} Width={6}, displayHeight={7}",
+            return string.Format("TMCheckBox ({0},{1}) Font={2} Template={3} Text={4} AutoSize={5} Width={6}, displayHeight={7}",
                                     Location.X, Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", Font.FontFamily.Name, Font.Style, Font.SizeInPoints)), 
                                                             Template, StringExtensions.AddQuotes(Text), 
                                                             AutoSize, Width, DisplayHeight
                                     );
-            return info;
 
         }
     }

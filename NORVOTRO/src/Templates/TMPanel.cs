@@ -32,10 +32,9 @@ namespace NORVOTRO.Templates
         public string ShowInfo()
         {
 
-            string info = string.Format("TMPanel ({0},{1}) Font={2} Template={3} AutoSize={4} Width={5} DisplayHeight={6}",
+            return string.Format("TMPanel ({0},{1}) Font={2} Template={3} AutoSize={4} Width={5} DisplayHeight={6}",
                                     Location.X, Location.Y, StringExtensions.AddBraces(string.Format("{0} {1} {2}", Font.FontFamily.Name, Font.Style, Font.SizeInPoints)),
                                     Template, AutoSize, Width, DisplayHeight);
-            return info;
                 
                                     
         }
