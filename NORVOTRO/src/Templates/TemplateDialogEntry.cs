@@ -82,7 +82,7 @@ namespace NORVOTRO.Templates
                 if (txt.Substring(n + "{FLD:".Length, 1) == "`")
                 {
                     size = txt.Substring(n + "{FLD:".Length + 1, 5).ToIntDef(0);
-                    txt = txt.Remove(n + "{FLD:".Length, 6);
+                    txt = txt.Remove(n + "{FLD:".Length, TConst.FIELD_ID_LEN);
                 }
                 // i is the offset of "}" after the marker; i > 0 requires a field id of at least
                 // one character, so "{FLD:}" and a missing "}" both fall to the else branch.

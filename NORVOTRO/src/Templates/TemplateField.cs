@@ -479,8 +479,8 @@ namespace NORVOTRO.Templates
                 if (vEmbs.Substring(vEmb + "{FLD:".Length, 1) == "`")
                 {
                     vSecMsg = vEmbs.Substring(vEmb + "{FLD:".Length + 1, 5).ToIntDef();
-                    vEmbs = vEmbs.Remove(vEmb + "{FLD:".Length, 6);
-                    vRet = vRet.Remove(vEmb + "{FLD:".Length, 6);
+                    vEmbs = vEmbs.Remove(vEmb + "{FLD:".Length, TConst.FIELD_ID_LEN);
+                    vRet = vRet.Remove(vEmb + "{FLD:".Length, TConst.FIELD_ID_LEN);
                 }
 
                 // Strip off embed
