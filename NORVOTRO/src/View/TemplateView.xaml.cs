@@ -428,13 +428,13 @@ namespace NORVOTRO.View
                     if (Collect)
                     {
                         pc = FIndex.Piece("^", (int)cc.Control.Tag);
-                        var s1 = pc.Piece("~", 1).ToIntDef(0);
-                        int l2 = pc.Piece("~", 2).ToIntDef(0);
+                        var textStart = pc.Piece("~", 1).ToIntDef(0);
+                        int textLength = pc.Piece("~", 2).ToIntDef(0);
                         // The second flag in the props decides whether fields inside the text must
                         // contain meaningful values.
                         bool onOff = (pc.Piece("~", 3).Substring(1, 1) == "1");
 
-                        string s = TemplateField.ResolveTemplateFields(text.Substring(s1, l2), false, onOff, includeEmbeddedFields);
+                        string s = TemplateField.ResolveTemplateFields(text.Substring(textStart, textLength), false, onOff, includeEmbeddedFields);
                         dest.Add(s);
                     } //if
                 } //foreach
@@ -460,25 +460,25 @@ namespace NORVOTRO.View
             bool RemoveCB;
             bool SkipCBtext;
 
-           int s1          = indexPiece.Piece("~", 1).ToIntDef(0);
-            int l2          = indexPiece.Piece("~", 2).ToIntDef(0);
-            string s3       = indexPiece.Piece("~", 3);
-            // The first three flags are fixed positions in s3: plain (no checkbox), needs
+           int textStart   = indexPiece.Piece("~", 1).ToIntDef(0);
+            int textLength  = indexPiece.Piece("~", 2).ToIntDef(0);
+            string props    = indexPiece.Piece("~", 3);
+            // The first three flags are fixed positions in props: plain (no checkbox), needs
             // meaningful text, and skip line.
-            bool ChkBox     = (s3.Substring(0, 1) == "1");
-            bool cbNeedsMeaningfulText = s3.Substring(1, 1) == "1";
-            bool cbSkipLine = s3.Substring(2, 1) == "1";
+            bool ChkBox     = (props.Substring(0, 1) == "1");
+            bool cbNeedsMeaningfulText = props.Substring(1, 1) == "1";
+            bool cbSkipLine = props.Substring(2, 1) == "1";
             byte cbTextIndent = 0;
             // The fifth character gives the number of leading line breaks to strip.
-            if (s3.Length >= 5)
-                cbTextIndent = (byte)s3.Substring(4, 1).ToIntDef(0);
+            if (props.Length >= 5)
+                cbTextIndent = (byte)props.Substring(4, 1).ToIntDef(0);
 
-            int GroupID       = s3.Piece(";",2).ToIntDef(0);
-            string cbID       = s3.Piece(";",3);
-            string kbID       = s3.Piece(";",4);
+            int GroupID       = props.Piece(";",2).ToIntDef(0);
+            string cbID       = props.Piece(";",3);
+            string kbID       = props.Piece(";",4);
             // The indent is relative to the smallest indent in the template, so the outermost row
             // sits at zero.
-            int dlgIndent     = s3.Piece(";",5).ToIntDef(0) - FFirstIndent;
+            int dlgIndent     = props.Piece(";",5).ToIntDef(0) - FFirstIndent;
             System.Windows.Forms.Control newControl = null;
             System.Windows.Forms.Control tst1       = null;
 
@@ -544,7 +544,7 @@ namespace NORVOTRO.View
             } //if
             else // Build new or revise existing control
             {
-                string txtValue = FTemplate.ToStr().Substring(s1, l2);
+                string txtValue = FTemplate.ToStr().Substring(textStart, textLength);
                 if (txtValue.EndsWith("\r\n"))
                     txtValue = txtValue.Trim();
 
@@ -636,7 +636,7 @@ namespace NORVOTRO.View
                             if (ctl.GroupIndex != 0)
                                 ctl.RadioStyle = true;
                             ((System.Windows.Forms.Control)ctl).Click += ItemChecked;
-                            ctl.StringData = s3;
+                            ctl.StringData = props;
                         }
 
 
