@@ -683,16 +683,16 @@ namespace NORVOTRO.View
             } //if
         }
 
-        void SetControl(System.Windows.Forms.Control control, bool flag)
+        void SetControl(System.Windows.Forms.Control control, bool enabled)
         {
             if (control == null)
                 return;
 
-            control.Enabled = flag;
+            control.Enabled = enabled;
 
             // Nested children are included, so fields inside a panel follow its state.
             foreach (System.Windows.Forms.Control ctrl in control.Controls)
-                SetControl(ctrl, flag);
+                SetControl(ctrl, enabled);
         }
 
         void EntryDestroyed(object sender, EventArgs e)
