@@ -365,7 +365,7 @@ namespace NORVOTRO.View
                 // On the first build no existing control is looked up for reuse.
                 bool firstTime = MainPanel.Controls.Count == 0;
                 FNoTextID.Clear();
-                int left = 4;
+                int y = 4;
                 MainPanel.VerticalScroll.Value = 0;
 
                 // FIndex can hold fewer entries than FCount; missing rows are built from an empty
@@ -374,9 +374,9 @@ namespace NORVOTRO.View
                 for (int cnt = 1; cnt <= FCount; cnt++)
                 {
                     if (cnt <= iCount)
-                        BuildCB(FIndex.Piece("^", cnt), cnt, ref left, firstTime); // the last character i the text is "^"
+                        BuildCB(FIndex.Piece("^", cnt), cnt, ref y, firstTime); // the last character i the text is "^"
                     else
-                        BuildCB("", cnt, ref left, firstTime);                     // New text has been added to the template
+                        BuildCB("", cnt, ref y, firstTime);                     // New text has been added to the template
                 } //for
 
                 // AutoScrollPosition reads back negative but must be set with positive values.
