@@ -325,7 +325,7 @@ namespace NORVOTRO.View
                         {
                             txt =  txt.Insert(idx, TemplateField.UDlgEntries.GetNewFieldID());  // Add a new ID field beginning with "`" followed by 5 digits and another "`"
                             // Together with the idx++ below this skips the inserted ID.
-                            idx += 6;                                                         // Skip the new text just added
+                            idx += TConst.FIELD_ID_LEN;                                       // Skip the new text just added
                         }
                 }
                 idx++;
