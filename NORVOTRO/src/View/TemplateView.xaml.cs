@@ -465,7 +465,7 @@ namespace NORVOTRO.View
             string props    = indexPiece.Piece("~", 3);
             // The first three flags are fixed positions in props: plain (no checkbox), needs
             // meaningful text, and skip line.
-            bool ChkBox     = (props.Substring(0, 1) == "1");
+            bool displayOnly = (props.Substring(0, 1) == "1");
             bool cbNeedsMeaningfulText = props.Substring(1, 1) == "1";
             bool cbSkipLine = props.Substring(2, 1) == "1";
             byte cbTextIndent = 0;
@@ -604,7 +604,7 @@ namespace NORVOTRO.View
                         ((System.Windows.Forms.Control)p).Show();
                         // Plain rows and single-option templates show the panel alone; every other
                         // row gets a checkbox paired with the panel.
-                        if (!ChkBox && !FOneOnly)
+                        if (!displayOnly && !FOneOnly)
                         {
                             TvcCheckBox cb = new TvcCheckBox();
                             cb.AutoSize         = false;
@@ -621,7 +621,7 @@ namespace NORVOTRO.View
                         newControl.Tag  = cbIdx;
 
                         // Plain rows sit one level further in to line up with checkbox panels.
-                        if (ChkBox)
+                        if (displayOnly)
                             dlgIndent++;
 
                         newControl.Left = GAP + dlgIndent * INDENT_GAP;
