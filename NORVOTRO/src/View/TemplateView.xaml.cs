@@ -480,7 +480,7 @@ namespace NORVOTRO.View
             // sits at zero.
             int dlgIndent     = props.Piece(";",5).ToIntDef(0) - FFirstIndent;
             System.Windows.Forms.Control newControl = null;
-            System.Windows.Forms.Control tst1       = null;
+            System.Windows.Forms.Control parentControl = null;
 
             // A row whose parent has visible text is not skipped; a row with no parent is always
             // treated as skipped.
@@ -505,22 +505,22 @@ namespace NORVOTRO.View
                     if (f == cbID)
                         newControl = ctrl;
 
-                if (SkipCBtext && tst1 == null && kbID != "")
+                if (SkipCBtext && parentControl == null && kbID != "")
                     if (f == kbID)
-                        tst1 = ctrl;
+                        parentControl = ctrl;
 
                 // The scan stops once the row's own control and, where needed, its parent have
                 // been found.
-                if(newControl != null && (!SkipCBtext || tst1 != null || kbID == "") )
+                if(newControl != null && (!SkipCBtext || parentControl != null || kbID == "") )
                     break;
             } // foreach
 
             if (kbID == "")                                 // determine whether to remove the control
                 RemoveCB = false;
             else
-                if (tst1 != null)
-                    if (tst1 is TvcCheckBox && !cbSkipLine)
-                        RemoveCB = ((TvcCheckBox)tst1).Checked == false;
+                if (parentControl != null)
+                    if (parentControl is TvcCheckBox && !cbSkipLine)
+                        RemoveCB = ((TvcCheckBox)parentControl).Checked == false;
                     else
                         RemoveCB = false;
                 else
