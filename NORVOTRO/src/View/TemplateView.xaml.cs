@@ -666,12 +666,12 @@ namespace NORVOTRO.View
                     NextTabCtrl(ref newControl);
                     if (newControl is TvcCheckBox)
                     {
-                        System.Windows.Forms.Control control1 = ((TvcCheckBox)newControl).Associate;
-                        control1.Top = newControl.Top;
-                        NextTabCtrl(ref control1);
+                        System.Windows.Forms.Control associate = ((TvcCheckBox)newControl).Associate;
+                        associate.Top = newControl.Top;
+                        NextTabCtrl(ref associate);
                         // The panel is usually taller than the checkbox, so its height sets where
                         // the next row goes.
-                        y += control1.Height + 1;
+                        y += associate.Height + 1;
                     } //if
                     else
                     {
