@@ -283,12 +283,12 @@ namespace NORVOTRO.View
             }
         }
 
-        static void CountDlgProps(ref string dlgID, ref List<IDCount> dlgIDCounts)
+        static void CountDlgProps(ref string dlgProps, ref List<IDCount> dlgIDCounts)
         {
                 // Piece 3 is the item's own ID and piece 4 its parent's ID; both are rewritten
                 // into the same numbered form.
-                string t = dlgID.Piece(";", 3);
-                string p = dlgID.Piece(";", 4);
+                string t = dlgProps.Piece(";", 3);
+                string p = dlgProps.Piece(";", 4);
                 if (p != "")
                 {
                     var pid1 = p;    
@@ -303,8 +303,8 @@ namespace NORVOTRO.View
                 if (t != "")
                     IncDlgID(ref t, ref dlgIDCounts);
 
-                MFunctions.SetPiece(ref dlgID, ";", t, 3, 0);
-                MFunctions.SetPiece(ref dlgID, ";", p, 4, 0);
+                MFunctions.SetPiece(ref dlgProps, ";", t, 3, 0);
+                MFunctions.SetPiece(ref dlgProps, ";", p, 4, 0);
         }
 
         static string AssignFieldIDs(string txt)
