@@ -601,7 +601,7 @@ namespace NORVOTRO.View
 
 
                         System.Windows.Forms.Panel p = (dlgEntry.GetPanel(FMaxPnlWidth, MainPanel));
-                        ((System.Windows.Forms.Control)p).Show();
+                        p.Show();
                         // Plain rows and single-option templates show the panel alone; every other
                         // row gets a checkbox paired with the panel.
                         if (!displayOnly && !FOneOnly)
@@ -612,7 +612,7 @@ namespace NORVOTRO.View
                             cb.Parent           = MainPanel;
                             cb.Width            = 15;
                             newControl          = cb;
-                            ((TvcCheckBox)newControl).Associate = ((System.Windows.Forms.Control)p);
+                            ((TvcCheckBox)newControl).Associate = p;
 
                         }
                         else
@@ -629,7 +629,7 @@ namespace NORVOTRO.View
                         var ctl = newControl as TvcCheckBox;
                         if (ctl != null)
                         {
-                            ((System.Windows.Forms.Control)p).Left = ctl.Left + INDENT_GAP;  // Indent the panel within the check box
+                            p.Left = ctl.Left + INDENT_GAP;  // Indent the panel within the check box
                             ctl.GroupIndex = GroupID;
                             // A nonzero group ID turns the checkbox into a radio button within
                             // that group.
