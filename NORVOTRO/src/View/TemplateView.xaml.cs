@@ -39,7 +39,7 @@ namespace NORVOTRO.View
         List<TemplateDialogEntry> FEntries       { get { return _fEntries;  } }
         int                       FFirstIndent   { get;                    set; }
         string                    FIndex         { get;                    set; }
-        int                       FMaxPnlWidth   { get { if (_maxPnlWidth == 0) _maxPnlWidth = (int)(MainPanel.Font.Size * 80); return _maxPnlWidth; } }
+        int                       FMaxPnlWidth   { get { if (_maxPnlWidth == 0) _maxPnlWidth = (int)(MainPanel.Font.Size * TConst.MAX_ENTRY_WIDTH); return _maxPnlWidth; } }
         List<string>              FNoTextID      { get { return _noTextID;  } }
         static bool               FOneOnly       { get;                    set; }
         bool                      FRepaintBuild  { get;                    set; }
