@@ -134,10 +134,10 @@ namespace NORVOTRO.View
                         cnt        += (ix + "^@@^".Length);
                         // The fifth ";" piece of the props is the nesting level used for
                         // indentation.
-                        int indx    = p.Piece(";",5).ToIntDef(0);
+                        int indent  = p.Piece(";",5).ToIntDef(0);
                 
-                        if (FFirstIndent > indx)
-                            FFirstIndent = indx;
+                        if (FFirstIndent > indent)
+                            FFirstIndent = indent;
                     }
 
                     if (ix > 0)
