@@ -475,7 +475,7 @@ namespace NORVOTRO.View
 
             int GroupID       = props.Piece(";",2).ToIntDef(0);
             string cbID       = props.Piece(";",3);
-            string kbID       = props.Piece(";",4);
+            string parentID   = props.Piece(";",4);
             // The indent is relative to the smallest indent in the template, so the outermost row
             // sits at zero.
             int dlgIndent     = props.Piece(";",5).ToIntDef(0) - FFirstIndent;
@@ -484,8 +484,8 @@ namespace NORVOTRO.View
 
             // A row whose parent has visible text is not skipped; a row with no parent is always
             // treated as skipped.
-            if (kbID != "")
-                SkipCBtext = FNoTextID.IndexOf(kbID) < 0;
+            if (parentID != "")
+                SkipCBtext = FNoTextID.IndexOf(parentID) < 0;
             else
                 SkipCBtext = true;
 
@@ -505,17 +505,17 @@ namespace NORVOTRO.View
                     if (f == cbID)
                         newControl = ctrl;
 
-                if (SkipCBtext && parentControl == null && kbID != "")
-                    if (f == kbID)
+                if (SkipCBtext && parentControl == null && parentID != "")
+                    if (f == parentID)
                         parentControl = ctrl;
 
                 // The scan stops once the row's own control and, where needed, its parent have
                 // been found.
-                if(newControl != null && (!SkipCBtext || parentControl != null || kbID == "") )
+                if(newControl != null && (!SkipCBtext || parentControl != null || parentID == "") )
                     break;
             } // foreach
 
-            if (kbID == "")                                 // determine whether to remove the control
+            if (parentID == "")                                 // determine whether to remove the control
                 RemoveCB = false;
             else
                 if (parentControl != null)
