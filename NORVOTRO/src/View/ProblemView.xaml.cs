@@ -349,9 +349,9 @@ namespace NORVOTRO.View
         {
             // All selected rows are copied into a new list, so multiple comments can be acted on
             // together. An empty selection gives an empty list, not null.
-            List<CommentRecord> out1 = this.CommentGrid.SelectedItems.Cast<CommentRecord>().ToList();            
+            List<CommentRecord> selectedComments = this.CommentGrid.SelectedItems.Cast<CommentRecord>().ToList();            
             ProblemViewModel vm = (ProblemViewModel)this.DataContext;
-            vm.SelectedComments = out1; 
+            vm.SelectedComments = selectedComments; 
         }
 
         /// <summary>
