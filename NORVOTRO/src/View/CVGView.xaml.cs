@@ -214,8 +214,7 @@ namespace NORVOTRO.View
 
         private void CheckBox_Click(object sender, RoutedEventArgs e)
         {
-            System.Collections.IList l = LbEducation.SelectedItems;
-            CbGrid.Visibility = l.Count == 0 ? Visibility.Hidden : Visibility.Visible;
+            CbGrid.Visibility = LbEducation.SelectedItems.Count == 0 ? Visibility.Hidden : Visibility.Visible;
             _vm.SelectedEdSubtopics = LbEducation.SelectedItems.Cast<EducationRecord>().ToList();
             CheckBox cb = (CheckBox)sender;
 
