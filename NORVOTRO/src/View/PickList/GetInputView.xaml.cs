@@ -32,13 +32,13 @@ namespace NORVOTRO.View.PickList
         {
             // Walk up from the clicked element to the ListView; a double-click on a header,
             // scrollbar or empty space finds no ListViewItem and does nothing.
-            for (var vulnerableObject = (DependencyObject) e.OriginalSource;
-                vulnerableObject != null && !Equals(vulnerableObject, ItemsGrid);
-                vulnerableObject = VisualTreeHelper.GetParent(vulnerableObject))
+            for (var element = (DependencyObject) e.OriginalSource;
+                element != null && !Equals(element, ItemsGrid);
+                element = VisualTreeHelper.GetParent(element))
             {
-                if (vulnerableObject.GetType() != typeof(ListViewItem)) continue;
+                if (element.GetType() != typeof(ListViewItem)) continue;
                 // Item was clicked on, determine if it was selected
-                if (((ListViewItem)vulnerableObject).IsSelected)
+                if (((ListViewItem)element).IsSelected)
                     // process double-click
                     BtnOk.Command.Execute(ItemsGrid.SelectedItem);
 
