@@ -371,7 +371,7 @@ namespace NORVOTRO.ViewModel
         }
 
         /// <summary>
-        /// Looks the hint up in SNOMED CT (the SNOMED CT search dialog DSNOMEDCTLookup, on the problem list's terms, asking for the
+        /// Looks the hint up in SNOMED CT (DSNOMEDCTLookup, on the problem list's terms, asking for the
         /// side of a concept that takes one); the chosen term becomes the problem's.
         /// </summary>
         public ICommand GetSNOMEDCommand
